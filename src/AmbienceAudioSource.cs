@@ -1,0 +1,9 @@
+using RLToolkit.Audio;
+
+public class AmbienceAudioSource : VolumizedAudioSource<AmbienceVolumeChangeEvent>
+{
+    protected override void setInitialVolume()
+    {
+        audioSource.volume = UserProfile.Active.AmbienceVolume;
+    }
+}

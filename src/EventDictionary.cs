@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+public class EventDictionary<K, A> : Dictionary<K, Action<A>>
+{
+	/// <summary>
+	/// Multicast: a second registration under the same key combines handlers instead of replacing
+	/// them.
+	/// </summary>
+	public void Register(K key, Action<A> val)
+	{
+		if (ContainsKey(key))
+		{
+			base[key] = (Action<A>)Delegate.Combine(base[key], val);
+		}
+		else
+		{
+			base[key] = val;
+		}
+	}
+
+	public void Deregister(K key, Action<A> val)
+	{
+		if (ContainsKey(key))
+		{
+			// Removing the last handler leaves the key mapped to null rather than deleting it.
+			base[key] = (Action<A>)Delegate.Remove(base[key], val);
+		}
+	}
+}

@@ -1,0 +1,28 @@
+public class ExerciseInfo {
+
+    public int TotemNum;
+    public int ExerciseNum;
+    public GameType GameType;
+
+    /// <summary>
+    /// Only totems up to 8 show a sheet, and only for General and Rhythm games.
+    /// </summary>
+    public bool HasVisibleSheet() {
+        return TotemNum <= 8 && (GameType == GameType.General || GameType == GameType.Rhythm);
+    }
+
+    public bool HasTutorial() {
+        return TotemNum <= 8 && GameType != GameType.Puzzle;
+    }
+
+    /// <summary>
+    /// Totem 9 alone is infinite; it also has no tutorial and no visible sheet.
+    /// </summary>
+    public bool IsInfinite() {
+        return TotemNum == 9;
+    }
+
+    public string GetID() {
+        return string.Format("{0}/{1}", TotemNum, ExerciseNum);
+    }
+}

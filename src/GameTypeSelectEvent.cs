@@ -1,0 +1,6 @@
+/// <summary>
+/// Message object naming the GameType that was chosen.
+/// </summary>
+public class GameTypeSelectEvent {
+    public GameType GameType;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Raised to pause or resume the game.
+/// </summary>
+public class PauseGameEvent
+{
+    public bool paused;
+}

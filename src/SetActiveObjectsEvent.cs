@@ -1,0 +1,7 @@
+/// <summary>
+/// Toggles whether the listened-for objects are active.
+/// </summary>
+public class SetActiveObjectsEvent 
+{
+    public bool Active;
+}
