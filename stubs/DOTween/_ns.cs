@@ -1,0 +1,1 @@
+namespace DG.Tweening { class __a {} }

@@ -1,0 +1,1 @@
+namespace TMPro { class __a {} }

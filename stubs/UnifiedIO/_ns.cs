@@ -1,0 +1,1 @@
+namespace UnifiedIO { class __a {} }

@@ -1,0 +1,84 @@
+// Stand-in for UnityEngine.Input: keys, mouse and touches, set by the host for each frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        static readonly List<Touch> touches = new List<Touch>();
+
+        public static Vector3 mousePosition { get; private set; }
+        public static bool anyKey => held.Count > 0;
+        public static bool anyKeyDown => down.Count > 0;
+        public static int touchCount => touches.Count;
+        public static bool touchSupported => false;
+        public static bool mousePresent => true;
+        public static bool multiTouchEnabled { get; set; }
+        public static string inputString => "";
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static Touch GetTouch(int index) => touches[index];
+        public static float GetAxis(string axisName) => 0f;
+        public static float GetAxisRaw(string axisName) => 0f;
+        public static bool GetButton(string buttonName) => false;
+        public static bool GetButtonDown(string buttonName) => false;
+        public static bool GetButtonUp(string buttonName) => false;
+
+        // The host's side.
+
+        /// <summary>The key goes down in the coming frame and stays held until <see cref="Release"/>.</summary>
+        public static void Press(KeyCode key)
+        {
+            if (held.Add(key)) down.Add(key);
+        }
+
+        /// <summary>The key goes up in the coming frame.</summary>
+        public static void Release(KeyCode key)
+        {
+            if (held.Remove(key)) up.Add(key);
+        }
+
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
+
+        public static void SetTouches(params Touch[] current)
+        {
+            touches.Clear();
+            touches.AddRange(current);
+        }
+
+        internal static void EndFrame()
+        {
+            down.Clear();
+            up.Clear();
+        }
+
+        internal static void Reset()
+        {
+            held.Clear();
+            EndFrame();
+            touches.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+}

@@ -1,0 +1,400 @@
+// Stand-in for Unity's rendering types: textures, sprites, materials, renderers, the camera and
+// the canvas. Nothing is drawn; the values the scripts read and write are kept.
+using System;
+using System.Linq;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RFloat = 18, RGBAFloat = 20 }
+
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public float mipMapBias { get; set; }
+        public int anisoLevel { get; set; } = 1;
+    }
+
+    /// <summary>A texture whose pixels are kept in memory (white until set).</summary>
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            base.width = width;
+            base.height = height;
+            format = textureFormat;
+        }
+
+        public TextureFormat format { get; }
+
+        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
+
+        public static Texture2D blackTexture
+        {
+            get
+            {
+                var t = new Texture2D(4, 4) { name = "black" };
+                t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray());
+                return t;
+            }
+        }
+
+        Color[] Pixels => pixels ??= Enumerable.Repeat(Color.white, width * height).ToArray();
+
+        public Color GetPixel(int x, int y) => Pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color;
+        }
+
+        public Color[] GetPixels() => (Color[])Pixels.Clone();
+
+        /// <summary>The block of pixels, rows from the bottom, as Unity counts them.</summary>
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            if (x < 0 || y < 0 || x + blockWidth > width || y + blockHeight > height)
+                throw new ArgumentException($"Texture rectangle is out of bounds ({x} + {blockWidth} > {width} or {y} + {blockHeight} > {height})");
+            var block = new Color[blockWidth * blockHeight];
+            for (var row = 0; row < blockHeight; row++)
+                Array.Copy(Pixels, (y + row) * width + x, block, row * blockWidth, blockWidth);
+            return block;
+        }
+
+        public Color32[] GetPixels32() => Pixels.Select(c => (Color32)c).ToArray();
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != width * height) throw new ArgumentException("Array size must be at least width*height");
+            pixels = (Color[])colors.Clone();
+        }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (var row = 0; row < blockHeight; row++)
+                Array.Copy(colors, row * blockWidth, Pixels, (y + row) * width + x, blockWidth);
+        }
+
+        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
+
+        public void Apply() { }
+
+        public void Apply(bool updateMipmaps) { }
+
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+        public bool Resize(int newWidth, int newHeight)
+        {
+            width = newWidth;
+            height = newHeight;
+            pixels = null;
+            return true;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect => rect;
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Vector4 border => Vector4.zero;
+
+        /// <summary>The sprite's extent in world units around its pivot.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
+                var center = new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0);
+                return new Bounds(center, size);
+            }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+    }
+
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+
+        public static int PropertyToID(string name) => name.GetHashCode();
+    }
+
+    public class Material : Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
+
+        public Material(Shader shader) => this.shader = shader;
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            color = source.color;
+            mainTexture = source.mainTexture;
+            name = source.name;
+            foreach (var p in source.properties) properties[p.Key] = p.Value;
+        }
+
+        public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+        public Vector2 mainTextureOffset { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public int renderQueue { get; set; } = 2000;
+
+        public void SetColor(string name, Color value) => properties[name] = value;
+        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : Color.white;
+        public void SetFloat(string name, float value) => properties[name] = value;
+        public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
+        public void SetInt(string name, int value) => properties[name] = value;
+        public int GetInt(string name) => properties.TryGetValue(name, out var v) ? (int)v : 0;
+        public void SetTexture(string name, Texture value) => properties[name] = value;
+        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? (Texture)v : null;
+        public void SetVector(string name, Vector4 value) => properties[name] = value;
+        public bool HasProperty(string name) => true;
+        public void EnableKeyword(string keyword) { }
+        public void DisableKeyword(string keyword) { }
+    }
+
+    public sealed class Font : Object
+    {
+    }
+
+    public class Renderer : Component
+    {
+        Material sharedMat;
+        Material instanceMat;
+
+        public bool enabled { get; set; } = true;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get; set; }
+
+        /// <summary>The renderer's own copy of its material, made on first use as Unity does.</summary>
+        public Material material
+        {
+            get => instanceMat ??= new Material(sharedMat ?? new Material((Shader)null) { name = "Default-Material" }) { name = (sharedMat?.name ?? "Default-Material") + " (Instance)" };
+            set => instanceMat = value;
+        }
+
+        public Material sharedMaterial
+        {
+            get => instanceMat ?? sharedMat;
+            set
+            {
+                sharedMat = value;
+                instanceMat = null;
+            }
+        }
+
+        public Material[] materials { get => new[] { material }; set => material = value.FirstOrDefault(); }
+        public Material[] sharedMaterials { get => new[] { sharedMaterial }; set => sharedMaterial = value.FirstOrDefault(); }
+
+        public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+    }
+
+    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+
+    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
+        public SpriteDrawMode drawMode { get; set; }
+        public Vector2 size { get; set; } = Vector2.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
+                var b = sprite.bounds;
+                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
+            }
+        }
+    }
+
+    public sealed class MeshRenderer : Renderer
+    {
+    }
+
+    public sealed class SpriteMask : Renderer
+    {
+        public Sprite sprite { get; set; }
+    }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    /// <summary>An orthographic camera over a 1920x1080 screen.</summary>
+    public sealed class Camera : Behaviour
+    {
+        public Camera()
+        {
+            Cameras.Add(this);
+        }
+
+        internal static readonly System.Collections.Generic.List<Camera> Cameras = new System.Collections.Generic.List<Camera>();
+
+        /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                Cameras.RemoveAll(c => c == null);
+                var active = Cameras.Where(c => c.isActiveAndEnabled && !c.gameObject.isAsset).ToList();
+                return active.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? active.FirstOrDefault();
+            }
+        }
+
+        public static Camera current => main;
+
+        public static Camera[] allCameras => Cameras.Where(c => c != null && c.isActiveAndEnabled).ToArray();
+
+        public bool orthographic { get; set; } = true;
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public Color backgroundColor { get; set; } = Color.black;
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public int cullingMask { get; set; } = -1;
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public float aspect => (float)Screen.width / Screen.height;
+
+        float halfHeight => orthographicSize;
+        float halfWidth => orthographicSize * aspect;
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            return new Vector3((local.x / halfWidth + 1) * Screen.width / 2f, (local.y / halfHeight + 1) * Screen.height / 2f, local.z);
+        }
+
+        /// <summary>The world point under a screen point; its z is the distance in front of the camera.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            var local = new Vector3((position.x / (Screen.width / 2f) - 1) * halfWidth, (position.y / (Screen.height / 2f) - 1) * halfHeight, position.z);
+            return transform.rotation * local + transform.position;
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            var s = WorldToScreenPoint(position);
+            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
+
+        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
+
+        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            var origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0));
+            return new Ray(origin, transform.rotation * Vector3.forward);
+        }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public bool overrideSorting { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+        public float planeDistance { get; set; } = 100f;
+        public bool pixelPerfect { get; set; }
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        public Canvas rootCanvas
+        {
+            get
+            {
+                var found = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                    if (t.GetComponent<Canvas>() is Canvas c && c.enabled) found = c;
+                return found;
+            }
+        }
+
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+        public float GetAlpha() => alpha;
+        public void SetAlpha(float value) => alpha = value;
+        public Color GetColor() => color;
+        public void SetColor(Color value) => color = value;
+        internal float alpha = 1f;
+        internal Color color = Color.white;
+        public bool cull { get; set; }
+    }
+
+    public static class SortingLayer
+    {
+        public static int NameToID(string name) => name == "Default" ? 0 : name.GetHashCode();
+        public static string IDToName(int id) => id == 0 ? "Default" : id.ToString();
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public sealed class SortingGroup : Behaviour
+    {
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get; set; }
+    }
+}
+
+namespace UnityEngine.Analytics
+{
+    public static class Analytics
+    {
+        public static bool enabled { get; set; } = true;
+        public static bool deviceStatsEnabled { get; set; } = true;
+        public static bool limitUserTracking { get; set; }
+    }
+
+    public static class PerformanceReporting
+    {
+        public static bool enabled { get; set; } = true;
+    }
+}

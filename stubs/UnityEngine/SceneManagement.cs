@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are built by the host's scene table at the end
+// of the frame in which they are loaded; every root object not kept by DontDestroyOnLoad goes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene : IEquatable<Scene>
+    {
+        internal Scene(string name, int handle)
+        {
+            this.name = name;
+            this.handle = handle;
+        }
+
+        internal static Scene DontDestroyOnLoadScene => new Scene("DontDestroyOnLoad", -1);
+
+        public string name { get; }
+        public int handle { get; }
+        public int buildIndex => SceneManager.BuildIndexOf(name);
+        public bool isLoaded => handle != 0 && (handle == -1 || handle == SceneManager.GetActiveScene().handle);
+        public string path => "Assets/Scenes/" + name + ".unity";
+        public int rootCount => GetRootGameObjects().Length;
+
+        public bool IsValid() => handle != 0;
+
+        public GameObject[] GetRootGameObjects()
+        {
+            var h = handle;
+            return Player.RootObjects.Where(go => go.scene.handle == h).ToArray();
+        }
+
+        public bool Equals(Scene other) => handle == other.handle;
+        public override bool Equals(object other) => other is Scene s && Equals(s);
+        public override int GetHashCode() => handle;
+        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
+        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        static Scene active;
+        static int nextHandle = 1;
+        static string requested;
+        static AsyncOperation requestOperation;
+
+        /// <summary>The scene names in build order, as the host's table lists them.</summary>
+        public static readonly List<string> BuildScenes = new List<string>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        public static int sceneCount => active.IsValid() ? 1 : 0;
+        public static int sceneCountInBuildSettings => BuildScenes.Count;
+
+        internal static int BuildIndexOf(string name) => BuildScenes.IndexOf(name);
+
+        public static Scene GetActiveScene() => active;
+
+        public static Scene GetSceneAt(int index) => active;
+
+        public static Scene GetSceneByName(string name) => active.name == name ? active : default;
+
+        public static bool SetActiveScene(Scene scene) => scene == active;
+
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName);
+
+        public static void LoadScene(int sceneBuildIndex) => Request(BuildScenes[sceneBuildIndex]);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            Request(sceneName);
+            return requestOperation = new AsyncOperation { progress = 0.9f };
+        }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(BuildScenes[sceneBuildIndex]);
+
+        static void Request(string sceneName)
+        {
+            requested = sceneName;
+            requestOperation = null;
+        }
+
+        internal static void SwitchIfRequested()
+        {
+            if (requested == null || (requestOperation != null && !requestOperation.allowSceneActivation)) return;
+            var name = requested;
+            var operation = requestOperation;
+            requested = null;
+            requestOperation = null;
+            Switch(name);
+            operation?.Complete();
+        }
+
+        /// <summary>Unloads the active scene and builds the named one now (the host's first scene).</summary>
+        public static void Switch(string name)
+        {
+            var old = active;
+            if (old.IsValid())
+            {
+                foreach (var root in Player.RootObjects.Where(go => !go.persistent).ToList()) Object.DestroyObject(root);
+                sceneUnloaded?.Invoke(old);
+            }
+            active = new Scene(name, nextHandle++);
+            Time.LevelLoaded();
+            Player.Log("scene loaded: " + name);
+            Player.BeginLoad();
+            bool known;
+            try
+            {
+                known = Player.SceneBuilder?.Invoke(name) ?? false;
+            }
+            finally
+            {
+                Player.EndLoad();
+            }
+            if (!known) Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            activeSceneChanged?.Invoke(old, active);
+        }
+
+        internal static void Reset()
+        {
+            active = default;
+            requested = null;
+            requestOperation = null;
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
+        }
+    }
+}
