@@ -115,7 +115,7 @@ namespace UnityEngine
             if (field.IsNotSerialized || field.IsLiteral || typeof(Delegate).IsAssignableFrom(field.FieldType)) return false;
             if (field.Name.Contains("k__BackingField") && !engine) return false;
             if (engine) return true;
-            if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null && field.GetCustomAttribute<SerializeReference>() == null) return false;
+            if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) return false;
             return IsSerializable(field.FieldType);
         }
 
@@ -140,7 +140,10 @@ namespace UnityEngine
                 case string _:
                     return value;
                 case UnityEventBase e:
-                    return e.CloneWithPersistentCalls(map);
+                    // The copy's wiring comes from the original; listeners its own constructor added stay.
+                    var copiedEvent = e.CloneWithPersistentCalls(map);
+                    if (existing is UnityEventBase own) copiedEvent.listeners.AddRange(own.listeners);
+                    return copiedEvent;
                 case Array array:
                     var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (var i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), null, map, engine), i);
@@ -155,6 +158,12 @@ namespace UnityEngine
                 return list;
             }
             if (type.IsValueType) return value;
+            if (value is IDictionary dictionary && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var d = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary) d[entry.Key] = CopyValue(entry.Value, null, map, engine);
+                return d;
+            }
             if (engine && !type.IsSerializable) return existing ?? value;
             var instance = existing != null && existing.GetType() == type ? existing : Activator.CreateInstance(type, true);
             CopyObjectFields(value, instance, map);

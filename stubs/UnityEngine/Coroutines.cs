@@ -21,6 +21,7 @@ namespace UnityEngine
         internal object waiting;
         internal float resumeTime;
         internal int minFrame;
+        internal int ranInPass = -1;
         internal CoroutinePhase phase;
     }
 
@@ -114,16 +115,26 @@ namespace UnityEngine
             running.Remove(c);
         }
 
+        static int pass;
+
         internal static void Run(CoroutinePhase phase)
         {
-            foreach (var c in running.ToList())
+            pass++;
+            // A coroutine that waits for another resumes in the same pass as the one it waits for ends.
+            for (var progress = true; progress;)
             {
-                if (c.done) continue;
-                if (c.owner == null || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
-                if (c.phase != phase || Time.frameCount < c.minFrame) continue;
-                if (c.waiting is Coroutine other && !other.done) continue;
-                if (c.waiting is WaitForSeconds && Time.time < c.resumeTime) continue;
-                Step(c);
+                progress = false;
+                foreach (var c in running.ToList())
+                {
+                    if (c.done) continue;
+                    if (c.owner == null || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
+                    if (c.phase != phase || Time.frameCount < c.minFrame || c.ranInPass == pass) continue;
+                    if (c.waiting is Coroutine other && !other.done) continue;
+                    if (c.waiting is WaitForSeconds && Time.time < c.resumeTime) continue;
+                    c.ranInPass = pass;
+                    Step(c);
+                    progress = true;
+                }
             }
         }
 

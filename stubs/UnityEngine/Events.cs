@@ -37,14 +37,6 @@ namespace UnityEngine.Events
         public void AddPersistentCall(Object target, string methodName, object argument)
             => persistentCalls.Add(new PersistentCall { target = target, method = methodName, argument = argument, hasArgument = true });
 
-        public int GetPersistentEventCount() => persistentCalls.Count;
-
-        public string GetPersistentMethodName(int index) => persistentCalls[index].method;
-
-        public Object GetPersistentTarget(int index) => persistentCalls[index].target;
-
-        public void RemoveAllListeners() => listeners.Clear();
-
         internal UnityEventBase CloneWithPersistentCalls(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)MemberwiseClone();

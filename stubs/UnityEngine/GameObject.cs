@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public bool isStatic { get; set; }
-
         public Scene scene => isAsset ? default : persistent || transform.root.gameObject.persistent ? Scene.DontDestroyOnLoadScene : SceneManager.GetActiveScene();
 
         public bool CompareTag(string tag) => this.tag == tag;
@@ -201,12 +199,6 @@ namespace UnityEngine
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var t in transform.GetComponentsInChildren<Transform>(true))
-                t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
         static MethodInfo FindMessage(Type type, string name, object value)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -238,13 +230,6 @@ namespace UnityEngine
             }
             return Player.SceneObjects.FirstOrDefault(go => go != null && go.name == name && go.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => Player.SceneObjects.Where(go => go != null && go.tag == tag && go.activeInHierarchy).ToArray();
 
         internal void DestroyHierarchy()
         {

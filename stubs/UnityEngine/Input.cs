@@ -11,14 +11,8 @@ namespace UnityEngine
         static readonly List<Touch> touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static int touchCount => touches.Count;
-        public static bool touchSupported => false;
-        public static bool mousePresent => true;
-        public static bool multiTouchEnabled { get; set; }
-        public static string inputString => "";
-        public static Vector2 mouseScrollDelta => Vector2.zero;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -27,11 +21,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static Touch GetTouch(int index) => touches[index];
-        public static float GetAxis(string axisName) => 0f;
-        public static float GetAxisRaw(string axisName) => 0f;
-        public static bool GetButton(string buttonName) => false;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
 
         // The host's side.
 
@@ -74,11 +63,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 }

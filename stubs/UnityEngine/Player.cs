@@ -27,8 +27,9 @@ namespace UnityEngine.StandIn
         /// <summary>Raised by Application.Quit.</summary>
         public static event Action Quitting;
 
-        /// <summary>Raised every frame after the coroutines, with the scaled and unscaled delta.</summary>
-        public static event Action<float, float> LateTick;
+        /// <summary>Raised every frame after Update and before the coroutines resume (tweens, audio
+        /// and UI advance here), with the scaled and unscaled delta.</summary>
+        public static event Action<float, float> Tick;
 
         public static bool HasQuit { get; private set; }
 
@@ -65,13 +66,16 @@ namespace UnityEngine.StandIn
             pendingAwake.Clear();
             destroyQueue.Clear();
             Coroutines.Clear();
+            Invokes.Clear();
+            Application.Reset();
+            Random.Reset();
             loading = 0;
             HasQuit = false;
             Time.Reset();
             Input.Reset();
             Resources.Clear();
             SceneManager.Reset();
-            LateTick = null;
+            Tick = null;
             Quitting = null;
             ResetHooks?.Invoke();
         }
@@ -111,9 +115,11 @@ namespace UnityEngine.StandIn
             }
             foreach (var b in Behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) Messages.Send(b, "Update");
+            Tick?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
             Coroutines.Run(CoroutinePhase.Update);
             Invokes.Run();
-            LateTick?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
+            Animator.AdvanceAll(Time.deltaTime);
+            Animation.AdvanceAll(Time.deltaTime);
             foreach (var b in Behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) Messages.Send(b, "LateUpdate");
             Coroutines.Run(CoroutinePhase.EndOfFrame);

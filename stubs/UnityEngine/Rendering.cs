@@ -8,18 +8,11 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RFloat = 18, RGBAFloat = 20 }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
         public float mipMapBias { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     /// <summary>A texture whose pixels are kept in memory (white until set).</summary>
@@ -38,26 +31,7 @@ namespace UnityEngine
 
         public TextureFormat format { get; }
 
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                var t = new Texture2D(4, 4) { name = "black" };
-                t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray());
-                return t;
-            }
-        }
-
         Color[] Pixels => pixels ??= Enumerable.Repeat(Color.white, width * height).ToArray();
-
-        public Color GetPixel(int x, int y) => Pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color;
-        }
 
         public Color[] GetPixels() => (Color[])Pixels.Clone();
 
@@ -72,8 +46,6 @@ namespace UnityEngine
             return block;
         }
 
-        public Color32[] GetPixels32() => Pixels.Select(c => (Color32)c).ToArray();
-
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != width * height) throw new ArgumentException("Array size must be at least width*height");
@@ -86,31 +58,20 @@ namespace UnityEngine
                 Array.Copy(colors, row * blockWidth, Pixels, (y + row) * width + x, blockWidth);
         }
 
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
-
         public void Apply() { }
 
         public void Apply(bool updateMipmaps) { }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        public bool Resize(int newWidth, int newHeight)
-        {
-            width = newWidth;
-            height = newHeight;
-            pixels = null;
-            return true;
-        }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border => Vector4.zero;
 
         /// <summary>The sprite's extent in world units around its pivot.</summary>
         public Bounds bounds
@@ -132,14 +93,10 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
-
-        public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public class Material : Object
     {
-        readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
-
         public Material(Shader shader) => this.shader = shader;
 
         public Material(Material source)
@@ -148,28 +105,11 @@ namespace UnityEngine
             color = source.color;
             mainTexture = source.mainTexture;
             name = source.name;
-            foreach (var p in source.properties) properties[p.Key] = p.Value;
         }
 
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public int renderQueue { get; set; } = 2000;
-
-        public void SetColor(string name, Color value) => properties[name] = value;
-        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : Color.white;
-        public void SetFloat(string name, float value) => properties[name] = value;
-        public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetInt(string name, int value) => properties[name] = value;
-        public int GetInt(string name) => properties.TryGetValue(name, out var v) ? (int)v : 0;
-        public void SetTexture(string name, Texture value) => properties[name] = value;
-        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? (Texture)v : null;
-        public void SetVector(string name, Vector4 value) => properties[name] = value;
-        public bool HasProperty(string name) => true;
-        public void EnableKeyword(string keyword) { }
-        public void DisableKeyword(string keyword) { }
     }
 
     public sealed class Font : Object
@@ -182,9 +122,7 @@ namespace UnityEngine
         Material instanceMat;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
 
         /// <summary>The renderer's own copy of its material, made on first use as Unity does.</summary>
@@ -204,25 +142,16 @@ namespace UnityEngine
             }
         }
 
-        public Material[] materials { get => new[] { material }; set => material = value.FirstOrDefault(); }
-        public Material[] sharedMaterials { get => new[] { sharedMaterial }; set => sharedMaterial = value.FirstOrDefault(); }
-
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
 
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
-
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteMaskInteraction maskInteraction { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
 
         public override Bounds bounds
         {
@@ -238,13 +167,6 @@ namespace UnityEngine
     public sealed class MeshRenderer : Renderer
     {
     }
-
-    public sealed class SpriteMask : Renderer
-    {
-        public Sprite sprite { get; set; }
-    }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>An orthographic camera over a 1920x1080 screen.</summary>
     public sealed class Camera : Behaviour
@@ -267,22 +189,8 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => main;
-
-        public static Camera[] allCameras => Cameras.Where(c => c != null && c.isActiveAndEnabled).ToArray();
-
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public float aspect => (float)Screen.width / Screen.height;
 
         float halfHeight => orthographicSize;
@@ -301,23 +209,6 @@ namespace UnityEngine
             return transform.rotation * local + transform.position;
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            var s = WorldToScreenPoint(position);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-
-        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
-
-        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            var origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0));
-            return new Ray(origin, transform.rotation * Vector3.forward);
-        }
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -328,11 +219,9 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float planeDistance { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
         public Canvas rootCanvas
         {
@@ -344,8 +233,6 @@ namespace UnityEngine
                 return found;
             }
         }
-
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -366,12 +253,6 @@ namespace UnityEngine
         internal Color color = Color.white;
         public bool cull { get; set; }
     }
-
-    public static class SortingLayer
-    {
-        public static int NameToID(string name) => name == "Default" ? 0 : name.GetHashCode();
-        public static string IDToName(int id) => id == 0 ? "Default" : id.ToString();
-    }
 }
 
 namespace UnityEngine.Rendering
@@ -379,7 +260,6 @@ namespace UnityEngine.Rendering
     public sealed class SortingGroup : Behaviour
     {
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
     }
 }

@@ -26,18 +26,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var one = Load<T>(path);
-            return one == null ? new T[0] : new[] { one };
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
-
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
-
         internal static void Clear() => loaded.Clear();
 
         static Object Create(string path, Type type)
@@ -68,18 +56,6 @@ namespace UnityEngine
             var name = Path.GetFileName(path);
             return Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name && !f.EndsWith(".meta"));
         }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal ResourceRequest(Object asset)
-        {
-            this.asset = asset;
-            isDone = true;
-            progress = 1f;
-        }
-
-        public Object asset { get; }
     }
 
     /// <summary>Asset creation: prefabs built outside any scene, and the blank placeholders.</summary>
@@ -171,7 +147,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 

@@ -19,18 +19,8 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
         public int handle { get; }
-        public int buildIndex => SceneManager.BuildIndexOf(name);
-        public bool isLoaded => handle != 0 && (handle == -1 || handle == SceneManager.GetActiveScene().handle);
-        public string path => "Assets/Scenes/" + name + ".unity";
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool IsValid() => handle != 0;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var h = handle;
-            return Player.RootObjects.Where(go => go.scene.handle == h).ToArray();
-        }
 
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object other) => other is Scene s && Equals(s);
@@ -52,27 +42,13 @@ namespace UnityEngine.SceneManagement
         public static readonly List<string> BuildScenes = new List<string>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => active.IsValid() ? 1 : 0;
-        public static int sceneCountInBuildSettings => BuildScenes.Count;
-
-        internal static int BuildIndexOf(string name) => BuildScenes.IndexOf(name);
-
         public static Scene GetActiveScene() => active;
-
-        public static Scene GetSceneAt(int index) => active;
-
-        public static Scene GetSceneByName(string name) => active.name == name ? active : default;
-
-        public static bool SetActiveScene(Scene scene) => scene == active;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName);
-
-        public static void LoadScene(int sceneBuildIndex) => Request(BuildScenes[sceneBuildIndex]);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
@@ -81,8 +57,6 @@ namespace UnityEngine.SceneManagement
             Request(sceneName);
             return requestOperation = new AsyncOperation { progress = 0.9f };
         }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(BuildScenes[sceneBuildIndex]);
 
         static void Request(string sceneName)
         {
@@ -108,10 +82,8 @@ namespace UnityEngine.SceneManagement
             if (old.IsValid())
             {
                 foreach (var root in Player.RootObjects.Where(go => !go.persistent).ToList()) Object.DestroyObject(root);
-                sceneUnloaded?.Invoke(old);
             }
             active = new Scene(name, nextHandle++);
-            Time.LevelLoaded();
             Player.Log("scene loaded: " + name);
             Player.BeginLoad();
             bool known;
@@ -134,7 +106,6 @@ namespace UnityEngine.SceneManagement
             requested = null;
             requestOperation = null;
             sceneLoaded = null;
-            sceneUnloaded = null;
             activeSceneChanged = null;
         }
     }

@@ -7,16 +7,9 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-
-        static float levelLoadTime;
 
         internal static void Advance(float seconds)
         {
@@ -27,11 +20,9 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded() => levelLoadTime = time;
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -68,11 +68,6 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) child.HierarchyActiveChanged(isActive);
         }
 
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToList()) child.SetParent(null);
-        }
-
         public int GetSiblingIndex() => parentTransform == null ? Player_RootIndex() : parentTransform.children.IndexOf(this);
 
         int Player_RootIndex() => StandIn.Player.RootObjects.ToList().IndexOf(gameObject);
@@ -99,8 +94,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public Transform FindChild(string n) => Find(n);
 
         public bool IsChildOf(Transform p)
         {
@@ -157,10 +150,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale);
 
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
         public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -169,27 +158,12 @@ namespace UnityEngine
             return parentTransform == null ? local : parentTransform.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var local = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
             var unrotated = Quaternion.Inverse(m_LocalRotation) * (local - localPosition);
             return new Vector3(Div(unrotated.x, m_LocalScale.x), Div(unrotated.y, m_LocalScale.y), Div(unrotated.z, m_LocalScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
-        public void Translate(Vector3 translation, Space relativeTo)
-            => position += relativeTo == Space.World ? translation : TransformDirection(translation);
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -200,19 +174,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-
-        public void LookAt(Transform target) => LookAt(target.position);
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-
-        public bool hasChanged { get; set; }
     }
 
     public enum Space { World, Self }
@@ -271,16 +232,6 @@ namespace UnityEngine
             set => m_AnchoredPosition = value;
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
-            set
-            {
-                m_AnchoredPosition = value;
-                m_LocalPosition.z = value.z;
-            }
-        }
-
         public Vector2 anchorMin
         {
             get => m_AnchorMin;
@@ -305,28 +256,6 @@ namespace UnityEngine
             set => m_Pivot = value;
         }
 
-        public Vector2 offsetMin
-        {
-            get => m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set
-            {
-                var offset = value - offsetMin;
-                m_SizeDelta -= offset;
-                m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set
-            {
-                var offset = value - offsetMax;
-                m_SizeDelta += offset;
-                m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
-            }
-        }
-
         /// <summary>The rectangle in local space: size from sizeDelta and the stretched anchors.</summary>
         public Rect rect
         {
@@ -335,26 +264,6 @@ namespace UnityEngine
                 var size = m_SizeDelta + Vector2.Scale(parentSize, m_AnchorMax - m_AnchorMin);
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var current = rect.size;
-            var i = (int)axis;
-            var delta = m_SizeDelta;
-            delta[i] += size - current[i];
-            m_SizeDelta = delta;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            var axis = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
-            var end = edge == Edge.Right || edge == Edge.Top;
-            var min = m_AnchorMin; var max = m_AnchorMax; var delta = m_SizeDelta; var pos = m_AnchoredPosition;
-            min[axis] = max[axis] = end ? 1 : 0;
-            delta[axis] = size;
-            pos[axis] = end ? -inset - size * (1 - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            m_AnchorMin = min; m_AnchorMax = max; m_SizeDelta = delta; m_AnchoredPosition = pos;
         }
 
         /// <summary>The rectangle's corners in world space: bottom left, top left, top right, bottom right.</summary>
@@ -366,20 +275,5 @@ namespace UnityEngine
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin);
-            corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax);
-            corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-
-        public void ForceUpdateRectTransforms() { }
-
-        public enum Axis { Horizontal, Vertical }
-
-        public enum Edge { Left, Right, Top, Bottom }
     }
 }

@@ -31,53 +31,10 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            var n = axis.normalized;
-            var h = angle * Mathf.Deg2Rad * 0.5f;
-            var s = (float)Math.Sin(h);
-            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
-        }
-
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            var f = forward.normalized;
-            var yaw = Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-            var pitch = -Math.Asin(Mathf.Clamp(f.y, -1, 1)) * Mathf.Rad2Deg;
-            return Euler((float)pitch, (float)yaw, 0);
-        }
-
         public static Quaternion Inverse(Quaternion q)
         {
             var n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             return n == 0 ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Slerp(a, b, t);
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            var dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-            if (dot < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); dot = -dot; }
-            float wa, wb;
-            if (dot > 0.9995f) { wa = 1 - t; wb = t; }
-            else
-            {
-                var theta = Math.Acos(dot);
-                var sin = Math.Sin(theta);
-                wa = (float)(Math.Sin((1 - t) * theta) / sin);
-                wb = (float)(Math.Sin(t * theta) / sin);
-            }
-            var r = new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-            var m = (float)Math.Sqrt(r.x * r.x + r.y * r.y + r.z * r.z + r.w * r.w);
-            return new Quaternion(r.x / m, r.y / m, r.z / m, r.w / m);
-        }
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            var dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
-            return dot > 0.999999f ? 0f : (float)(Math.Acos(dot) * 2 * Mathf.Rad2Deg);
         }
 
         /// <summary>Euler angles in degrees, each in [0, 360).</summary>
@@ -144,15 +101,9 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
-        public static Color red => new Color(1, 0, 0, 1);
         public static Color green => new Color(0, 1, 0, 1);
-        public static Color blue => new Color(0, 0, 1, 1);
         public static Color white => new Color(1, 1, 1, 1);
         public static Color black => new Color(0, 0, 0, 1);
-        public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f, 1);
-        public static Color cyan => new Color(0, 1, 1, 1);
-        public static Color magenta => new Color(1, 0, 1, 1);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
         public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1);
         public static Color clear => new Color(0, 0, 0, 0);
 
@@ -233,7 +184,6 @@ namespace UnityEngine
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains((Vector2)point);
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
@@ -257,17 +207,6 @@ namespace UnityEngine
 
         public bool Contains(Vector3 p)
             => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-
-        public void Encapsulate(Vector3 point)
-        {
-            var lo = Vector3.Min(min, point); var hi = Vector3.Max(max, point);
-            center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
-        }
-
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
-        public bool Intersects(Bounds b)
-            => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
 
         /// <summary>Slab test of a ray against the box; distance along the ray to the entry point.</summary>
         public bool IntersectRay(Ray ray, out float distance)
@@ -326,8 +265,6 @@ namespace UnityEngine
         public static readonly List<string> Layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
         public static int NameToLayer(string layerName) => Layers.IndexOf(layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < Layers.Count ? Layers[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {

@@ -1,1 +1,0 @@
-namespace DG.Tweening { class __a {} }

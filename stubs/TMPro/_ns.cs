@@ -1,1 +1,0 @@
-namespace TMPro { class __a {} }

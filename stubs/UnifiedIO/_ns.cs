@@ -1,1 +1,0 @@
-namespace UnifiedIO { class __a {} }

@@ -1,0 +1,360 @@
+// Stand-in for UnityEngine.UI's controls: Selectable (interactable, selection), Button, Toggle,
+// Slider, ScrollRect and the legacy InputField, whose TypeText is the host's keyboard.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct SpriteState
+    {
+        public Sprite pressedSprite { get; set; }
+    }
+
+    /// <summary>A control: interactable when its own flag is on and no enclosing enabled CanvasGroup
+    /// says otherwise; a press selects it. The transition and sprite state are kept, not shown.</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, ISelectHandler, IDeselectHandler
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+        [SerializeField] Transition m_Transition = Transition.ColorTint;
+        [SerializeField] SpriteState m_SpriteState;
+        [SerializeField] bool m_Interactable = true;
+
+        public Transition transition
+        {
+            get => m_Transition;
+            set => m_Transition = value;
+        }
+
+        public SpriteState spriteState
+        {
+            get => m_SpriteState;
+            set => m_SpriteState = value;
+        }
+
+        /// <summary>The object's own graphic (what the editor fills in when the control is added).</summary>
+        public Graphic targetGraphic => GetComponent<Graphic>();
+
+        public Image image => targetGraphic as Image;
+
+        /// <summary>The control's own flag (see <see cref="IsInteractable"/> for the CanvasGroups).</summary>
+        public bool interactable
+        {
+            get => m_Interactable;
+            set
+            {
+                if (m_Interactable == value) return;
+                m_Interactable = value;
+                var system = EventSystem.current;
+                if (!value && system != null && system.currentSelectedGameObject == gameObject) system.SetSelectedGameObject(null);
+            }
+        }
+
+        public virtual bool IsInteractable() => m_Interactable && UIRuntime.GroupsAllow(transform, g => g.interactable);
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            var system = EventSystem.current;
+            if (IsInteractable() && system != null) system.SetSelectedGameObject(gameObject, eventData);
+        }
+
+        public virtual void OnSelect(BaseEventData eventData) { }
+
+        public virtual void OnDeselect(BaseEventData eventData) { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        protected Button() { }
+
+        public ButtonClickedEvent onClick => m_OnClick;
+
+        void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData) => Press();
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] bool m_IsOn;
+
+        protected Toggle() { }
+
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
+    }
+
+    /// <summary>A slider: the value is kept within its serialized range (0 to 1 unless the scene says
+    /// otherwise), rounded when it takes whole numbers.</summary>
+    public class Slider : Selectable
+    {
+        [SerializeField] float m_MinValue;
+        [SerializeField] float m_MaxValue = 1f;
+        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] protected float m_Value;
+
+        protected Slider() { }
+
+        public virtual float value
+        {
+            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            set
+            {
+                var v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                m_Value = m_WholeNumbers ? Mathf.Round(v) : v;
+            }
+        }
+    }
+
+    /// <summary>A scroll view. The normalized positions move the content when it is larger than the
+    /// view; otherwise the values set are kept and read back. onValueChanged fires when they move the
+    /// content and when something else has moved it (checked in LateUpdate).</summary>
+    public class ScrollRect : UIBehaviour
+    {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        [SerializeField] Vector2 m_KeptPosition = new Vector2(0f, 1f);
+        [NonSerialized] Vector2? m_PrevContentPosition;
+
+        protected ScrollRect() { }
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+        public ScrollRectEvent onValueChanged => m_OnValueChanged;
+
+        RectTransform viewRect => transform as RectTransform;
+
+        Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
+
+        public float horizontalNormalizedPosition
+        {
+            get => GetNormalizedPosition(0);
+            set => SetNormalizedPosition(value, 0);
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get => GetNormalizedPosition(1);
+            set => SetNormalizedPosition(value, 1);
+        }
+
+        /// <summary>The view's rectangle and the content's, both in the view's local space.</summary>
+        bool GetBounds(out Rect view, out Rect contentRect)
+        {
+            view = contentRect = default;
+            var vr = viewRect;
+            if (m_Content == null || vr == null) return false;
+            view = vr.rect;
+            var corners = new Vector3[4];
+            m_Content.GetWorldCorners(corners);
+            var min = new Vector2(float.MaxValue, float.MaxValue);
+            var max = new Vector2(float.MinValue, float.MinValue);
+            foreach (var c in corners)
+            {
+                var p = (Vector2)vr.InverseTransformPoint(c);
+                min = Vector2.Min(min, p);
+                max = Vector2.Max(max, p);
+            }
+            contentRect = new Rect(min, max - min);
+            return true;
+        }
+
+        float GetNormalizedPosition(int axis)
+        {
+            if (!GetBounds(out var view, out var c)) return m_KeptPosition[axis];
+            var hidden = c.size[axis] - view.size[axis];
+            return hidden <= 0.001f ? m_KeptPosition[axis] : (view.min[axis] - c.min[axis]) / hidden;
+        }
+
+        void SetNormalizedPosition(float value, int axis)
+        {
+            var before = normalizedPosition;
+            m_KeptPosition[axis] = value;
+            if (GetBounds(out var view, out var c))
+            {
+                var hidden = c.size[axis] - view.size[axis];
+                if (hidden > 0.001f)
+                {
+                    var delta = Vector2.zero;
+                    delta[axis] = view.min[axis] - value * hidden - c.min[axis];
+                    MoveContent(delta);
+                }
+            }
+            if (normalizedPosition != before) Changed();
+        }
+
+        void MoveContent(Vector2 viewDelta)
+        {
+            var vr = viewRect;
+            m_Content.position += vr.TransformPoint(viewDelta) - vr.TransformPoint(Vector3.zero);
+            m_PrevContentPosition = m_Content.anchoredPosition;
+        }
+
+        void Changed() => m_OnValueChanged.Invoke(normalizedPosition);
+
+        /// <summary>onValueChanged when something else moved the content.</summary>
+        protected virtual void LateUpdate()
+        {
+            if (m_Content == null) return;
+            var position = m_Content.anchoredPosition;
+            if (m_PrevContentPosition.HasValue && m_PrevContentPosition.Value != position) Changed();
+            m_PrevContentPosition = position;
+        }
+    }
+
+    /// <summary>The legacy input field. <see cref="TypeText"/> is the host's keyboard: each typed
+    /// character goes through onValidateInput.</summary>
+    public class InputField : Selectable, IPointerClickHandler
+    {
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        [SerializeField] protected string m_Text = "";
+        [NonSerialized] TextEditing edit = new TextEditing();
+
+        protected InputField() { }
+
+        public OnValidateInput onValidateInput { get; set; }
+
+        /// <summary>Setting the text runs each character through onValidateInput, as Unity's legacy
+        /// field does.</summary>
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value ??= "";
+                if (m_Text == value) return;
+                if (onValidateInput != null)
+                {
+                    var validated = "";
+                    foreach (var ch in value)
+                    {
+                        var c = onValidateInput(validated, validated.Length, ch);
+                        if (c != '\0') validated += c;
+                    }
+                    value = validated;
+                }
+                m_Text = value;
+                edit.caret = edit.anchor = Math.Min(edit.caret, value.Length);
+            }
+        }
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable() || edit.focused) return;
+            edit.focused = true;
+            edit.anchor = 0;
+            edit.caret = m_Text.Length;
+        }
+
+        public void DeactivateInputField() => edit.focused = false;
+
+        /// <summary>The host's keyboard: types the characters one by one into the field (focusing it
+        /// first); '\b' deletes, '\n' (Enter) leaves the field.</summary>
+        public void TypeText(string input)
+        {
+            foreach (var ch in input ?? "")
+            {
+                if (ch == '\n' || ch == '\r') { DeactivateInputField(); continue; }
+                ActivateInputField();
+                if (!edit.focused) continue;
+                var validate = onValidateInput;
+                edit.Type(ref m_Text, ch, validate == null ? null : (t, i, c) => validate(t, i, c));
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            ActivateInputField();
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+        }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    /// <summary>The caret, selection and typing of an input field (legacy and TextMeshPro).</summary>
+    internal sealed class TextEditing
+    {
+        public bool focused;
+        public int caret;
+        public int anchor;
+
+        public void Move(int position, bool shift)
+        {
+            caret = position;
+            if (!shift) anchor = position;
+        }
+
+        /// <summary>Types one character: '\b' deletes the selection or the character before the caret;
+        /// any other character replaces the selection after onValidateInput ('\0' drops it).</summary>
+        public void Type(ref string text, char ch, Func<string, int, char, char> validate)
+        {
+            var start = Math.Min(Math.Min(caret, anchor), text.Length);
+            var end = Math.Min(Math.Max(caret, anchor), text.Length);
+            if (ch == '\b')
+            {
+                if (start == end && start == 0) return;
+                if (start == end) start--;
+                text = text.Remove(start, end - start);
+                caret = anchor = start;
+                return;
+            }
+            if (char.IsSurrogate(ch)) return;
+            if (validate != null) ch = validate(text, start, ch);
+            if (ch == '\0') return;
+            text = text.Remove(start, end - start).Insert(start, ch.ToString());
+            caret = anchor = start + 1;
+        }
+    }
+}
