@@ -1,0 +1,226 @@
+// The host's scene and prefab tables: what each Unity scene and prefab would hold, written as code
+// instead of Unity assets, and the rules that fill what the tables leave out.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class SceneTable
+    {
+        /// <summary>The scenes in build order; the first is the start-up scene.</summary>
+        static readonly List<(string name, Action<SceneBuilder> build)> scenes = new List<(string, Action<SceneBuilder>)>
+        {
+            ("Startup", s => s.Root("App Startup", "AppStartup", "PrivacyPolicyUpdater")),
+        };
+
+        /// <summary>The prefabs that the scripts load with Resources.Load, by path.</summary>
+        static readonly Dictionary<string, Action<SceneBuilder>> prefabs = new Dictionary<string, Action<SceneBuilder>>
+        {
+        };
+
+        public static IEnumerable<string> SceneNames => scenes.Select(s => s.name);
+
+        internal static bool Build(string name, GameHost host)
+        {
+            var entry = scenes.FirstOrDefault(s => s.name == name);
+            if (entry.build == null) return false;
+            var builder = new SceneBuilder(host, "scene " + name);
+            entry.build(builder);
+            builder.Fill();
+            return true;
+        }
+
+        internal static GameObject BuildPrefab(string path, GameHost host)
+        {
+            if (!prefabs.TryGetValue(path, out var build)) return null;
+            var builder = new SceneBuilder(host, "prefab " + path);
+            build(builder);
+            builder.Fill();
+            return builder.Objects.FirstOrDefault();
+        }
+    }
+
+    /// <summary>Builds the objects of one scene or prefab, then fills their unset serialized fields
+    /// the way the scene would have them.</summary>
+    public sealed class SceneBuilder
+    {
+        readonly GameHost host;
+        readonly string what;
+        readonly List<GameObject> objects = new List<GameObject>();
+
+        internal SceneBuilder(GameHost host, string what)
+        {
+            this.host = host;
+            this.what = what;
+        }
+
+        public IReadOnlyList<GameObject> Objects => objects;
+
+        /// <summary>A root object with the named components.</summary>
+        public GameObject Root(string name, params string[] components) => Child(null, name, components);
+
+        /// <summary>A child object with the named components (a RectTransform under UI).</summary>
+        public GameObject Child(GameObject parent, string name, params string[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null)
+            {
+                if (parent.transform is RectTransform) go.AddComponent<RectTransform>();
+                go.transform.SetParent(parent.transform, false);
+            }
+            objects.Add(go);
+            foreach (var component in components) Add(go, component);
+            return go;
+        }
+
+        /// <summary>A screen-space canvas covering the 1920x1080 screen, with its raycaster.</summary>
+        public GameObject Canvas(string name)
+        {
+            var go = Root(name);
+            go.AddComponent<RectTransform>();
+            go.AddComponent<Canvas>();
+            go.AddComponent<GraphicRaycaster>();
+            return go;
+        }
+
+        /// <summary>Adds the component of that type name (the game's, or the engine's).</summary>
+        public Component Add(GameObject go, string typeName)
+        {
+            var type = TypeNamed(typeName);
+            if (type == null)
+            {
+                host.Print($"[host] {what}: {typeName} is not in the build");
+                return null;
+            }
+            return go.AddComponent(type);
+        }
+
+        /// <summary>Sets a field or property of a component, public or not.</summary>
+        public void Set(Component component, string member, object value)
+        {
+            if (component == null) return;
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            for (var t = component.GetType(); t != null; t = t.BaseType)
+            {
+                var field = t.GetField(member, flags | System.Reflection.BindingFlags.DeclaredOnly);
+                if (field != null) { field.SetValue(component, value); return; }
+                var property = t.GetProperty(member, flags | System.Reflection.BindingFlags.DeclaredOnly);
+                if (property != null && property.CanWrite) { property.SetValue(component, value); return; }
+            }
+            host.Print($"[host] {what}: {component.GetType().Name} has no member {member}");
+        }
+
+        static readonly System.Reflection.Assembly[] assemblies =
+        {
+            GameHost.GameAssembly, typeof(GameObject).Assembly, typeof(TMPro.TMP_Text).Assembly,
+        };
+
+        public static Type TypeNamed(string name)
+            => assemblies.Select(a => a.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name)).FirstOrDefault(t => t != null);
+
+        internal void Fill() => new Filler(objects).Run();
+    }
+
+    /// <summary>The filling rules: a null serialized field of a game component type binds to the
+    /// instance that this scene (or prefab) holds, else to a new child named after the field; an engine
+    /// type gets a new child; a field whose name ends in "Prefab" gets a detached template; assets
+    /// get placeholders; null arrays, lists, strings and serializable classes become empty ones.</summary>
+    sealed class Filler
+    {
+        readonly List<GameObject> objects;
+        readonly Queue<Component> queue = new Queue<Component>();
+
+        internal Filler(List<GameObject> roots)
+        {
+            objects = roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Distinct().ToList();
+        }
+
+        internal void Run()
+        {
+            foreach (var c in objects.SelectMany(o => o.GetComponents<Component>()).ToList()) queue.Enqueue(c);
+            while (queue.Count > 0) FillComponent(queue.Dequeue());
+        }
+
+        static bool IsGame(Type t) => t.Assembly == GameHost.GameAssembly;
+
+        void FillComponent(Component c)
+        {
+            if (!IsGame(c.GetType())) return;
+            for (var t = c.GetType(); t != null && IsGame(t); t = t.BaseType)
+                foreach (var field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsNotSerialized || field.IsInitOnly) continue;
+                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) continue;
+                    var value = Value(c, field.Name, field.FieldType, field.GetValue(c));
+                    if (value != null) field.SetValue(c, value);
+                }
+        }
+
+        /// <summary>The value that a null field gets, or null to leave the field as it is.</summary>
+        object Value(Component owner, string name, Type type, object current)
+        {
+            if (current is UnityEngine.Object o ? o != null : current != null) return null;
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(type))
+                return type.IsClass && type.IsSerializable && IsGame(type) && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                return Assets.Placeholder(Concrete(type) ?? type, name);
+            if (name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) return Template(type, name);
+            if (IsGame(type))
+            {
+                var instance = objects.SelectMany(go => go.GetComponents(type)).FirstOrDefault();
+                if (instance != null) return instance;
+            }
+            var concrete = Concrete(type);
+            if (concrete == null) return null;
+            var child = new GameObject(name);
+            if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
+            child.transform.SetParent(owner.transform, false);
+            objects.Add(child);
+            return Attach(child, concrete);
+        }
+
+        object Attach(GameObject go, Type concrete)
+        {
+            if (concrete == typeof(GameObject)) return go;
+            var component = typeof(Transform).IsAssignableFrom(concrete) ? go.AddComponent(concrete) : go.GetComponent(concrete) ?? go.AddComponent(concrete);
+            foreach (var c in go.GetComponents<Component>()) queue.Enqueue(c);
+            return component;
+        }
+
+        /// <summary>A detached template, brought to life only by Instantiate.</summary>
+        object Template(Type type, string name)
+        {
+            var concrete = Concrete(type);
+            if (concrete == null) return null;
+            return Assets.Build(() =>
+            {
+                var go = new GameObject(name);
+                var filler = new Filler(new List<GameObject> { go });
+                var result = filler.Attach(go, concrete);
+                filler.Run();
+                return result;
+            });
+        }
+
+        /// <summary>The type a scene would hold for a field of that type.</summary>
+        static Type Concrete(Type type)
+        {
+            if (type == typeof(TMPro.TMP_Text)) return typeof(TMPro.TextMeshProUGUI);
+            if (type == typeof(Graphic) || type == typeof(MaskableGraphic)) return typeof(Image);
+            if (type == typeof(Selectable)) return typeof(Button);
+            if (type == typeof(Collider)) return typeof(BoxCollider);
+            if (type == typeof(Collider2D)) return typeof(BoxCollider2D);
+            if (type == typeof(Renderer)) return typeof(MeshRenderer);
+            if (type == typeof(Texture)) return typeof(Texture2D);
+            if (!type.IsAbstract) return type;
+            return IsGame(type) ? GameHost.GameAssembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract) : null;
+        }
+    }
+}
