@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -208,11 +206,8 @@ namespace Host
             var parts = args.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             var target = Target(parts[0]);
             var text = parts.Length > 1 ? parts[1] : "";
-            var tmp = target.GetComponentInChildren<TMP_InputField>();
-            var legacy = target.GetComponentInChildren<InputField>();
-            if (tmp != null) tmp.TypeText(text);
-            else if (legacy != null) legacy.TypeText(text);
-            else throw new HostException("no input field in " + parts[0]);
+            var field = target.GetComponentInChildren<TextInput>() ?? throw new HostException("no input field in " + parts[0]);
+            field.TypeText(text);
             Frame();
         }
     }

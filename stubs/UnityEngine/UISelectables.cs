@@ -4,6 +4,7 @@ using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace UnityEngine.UI
 {
@@ -241,14 +242,10 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>The legacy input field. <see cref="TypeText"/> is the host's keyboard: each typed
-    /// character goes through onValidateInput.</summary>
-    public class InputField : Selectable, IPointerClickHandler
+    /// <summary>The legacy input field.</summary>
+    public class InputField : TextInput
     {
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
-        [SerializeField] protected string m_Text = "";
-        [NonSerialized] TextEditing edit = new TextEditing();
 
         protected InputField() { }
 
@@ -273,20 +270,52 @@ namespace UnityEngine.UI
                     }
                     value = validated;
                 }
-                m_Text = value;
-                edit.caret = edit.anchor = Math.Min(edit.caret, value.Length);
+                SetText(value);
             }
         }
 
-        public void ActivateInputField()
+        protected override char Validate(string text, int charIndex, char addedChar)
+            => onValidateInput == null ? addedChar : onValidateInput(text, charIndex, addedChar);
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    /// <summary>What the legacy and the TextMeshPro input fields share: the text, the caret and
+    /// selection, and typing. <see cref="TypeText"/> is the host's keyboard.</summary>
+    public abstract class TextInput : Selectable, IPointerClickHandler
+    {
+        [SerializeField] protected string m_Text = "";
+        [NonSerialized] bool focused;
+        [NonSerialized] int caret;
+        [NonSerialized] int anchor;
+
+        /// <summary>The field's onValidateInput for a typed character; '\0' drops it.</summary>
+        protected abstract char Validate(string text, int charIndex, char addedChar);
+
+        protected void SetText(string value)
         {
-            if (!IsActive() || !IsInteractable() || edit.focused) return;
-            edit.focused = true;
-            edit.anchor = 0;
-            edit.caret = m_Text.Length;
+            m_Text = value;
+            caret = Math.Min(caret, value.Length);
+            anchor = Math.Min(anchor, value.Length);
         }
 
-        public void DeactivateInputField() => edit.focused = false;
+        /// <summary>Focuses the field with the whole text selected.</summary>
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable() || focused) return;
+            focused = true;
+            caret = m_Text.Length;
+            anchor = 0;
+        }
+
+        public void DeactivateInputField() => focused = false;
+
+        public void MoveTextEnd(bool shift)
+        {
+            caret = m_Text.Length;
+            if (!shift) anchor = caret;
+        }
 
         /// <summary>The host's keyboard: types the characters one by one into the field (focusing it
         /// first); '\b' deletes, '\n' (Enter) leaves the field.</summary>
@@ -296,10 +325,29 @@ namespace UnityEngine.UI
             {
                 if (ch == '\n' || ch == '\r') { DeactivateInputField(); continue; }
                 ActivateInputField();
-                if (!edit.focused) continue;
-                var validate = onValidateInput;
-                edit.Type(ref m_Text, ch, validate == null ? null : (t, i, c) => validate(t, i, c));
+                if (focused) Type(ch);
             }
+        }
+
+        /// <summary>Types one character: '\b' deletes the selection or the character before the caret;
+        /// any other character replaces the selection after onValidateInput ('\0' drops it).</summary>
+        void Type(char ch)
+        {
+            var start = Math.Min(Math.Min(caret, anchor), m_Text.Length);
+            var end = Math.Min(Math.Max(caret, anchor), m_Text.Length);
+            if (ch == '\b')
+            {
+                if (start == end && start == 0) return;
+                if (start == end) start--;
+                m_Text = m_Text.Remove(start, end - start);
+                caret = anchor = start;
+                return;
+            }
+            if (char.IsSurrogate(ch)) return;
+            ch = Validate(m_Text, start, ch);
+            if (ch == '\0') return;
+            m_Text = m_Text.Remove(start, end - start).Insert(start, ch.ToString());
+            caret = anchor = start + 1;
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -317,44 +365,6 @@ namespace UnityEngine.UI
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-        }
-    }
-}
-
-namespace UnityEngine.StandIn
-{
-    /// <summary>The caret, selection and typing of an input field (legacy and TextMeshPro).</summary>
-    internal sealed class TextEditing
-    {
-        public bool focused;
-        public int caret;
-        public int anchor;
-
-        public void Move(int position, bool shift)
-        {
-            caret = position;
-            if (!shift) anchor = position;
-        }
-
-        /// <summary>Types one character: '\b' deletes the selection or the character before the caret;
-        /// any other character replaces the selection after onValidateInput ('\0' drops it).</summary>
-        public void Type(ref string text, char ch, Func<string, int, char, char> validate)
-        {
-            var start = Math.Min(Math.Min(caret, anchor), text.Length);
-            var end = Math.Min(Math.Max(caret, anchor), text.Length);
-            if (ch == '\b')
-            {
-                if (start == end && start == 0) return;
-                if (start == end) start--;
-                text = text.Remove(start, end - start);
-                caret = anchor = start;
-                return;
-            }
-            if (char.IsSurrogate(ch)) return;
-            if (validate != null) ch = validate(text, start, ch);
-            if (ch == '\0') return;
-            text = text.Remove(start, end - start).Insert(start, ch.ToString());
-            caret = anchor = start + 1;
         }
     }
 }
