@@ -146,7 +146,6 @@ namespace DG.Tweening
                 t.isPlaying = false;
             }
             tweens.Clear();
-            hooked = false;
             component = null;
         }
 

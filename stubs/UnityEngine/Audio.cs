@@ -394,7 +394,6 @@ namespace UnityEngine
         {
             foreach (var source in sources) source.Clear();
             sources.Clear();
-            hooked = false;
             AudioListener.Reset();
             Microphone.Reset();
         }

@@ -92,7 +92,7 @@ namespace UnityEngine
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObject = this;
             components.Add(component);
-            if (component is Behaviour behaviour) Player.Behaviours.Add(behaviour);
+            if (component is Behaviour behaviour && !isAsset) Player.Behaviours.Add(behaviour);
             foreach (var required in componentType.GetCustomAttributes<RequireComponent>(true))
                 foreach (var t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);

@@ -28,7 +28,7 @@ namespace UnityEngine.StandIn
         public static event Action Quitting;
 
         /// <summary>Raised every frame after Update and before the coroutines resume (tweens, audio
-        /// and UI advance here), with the scaled and unscaled delta.</summary>
+        /// and UI advance here), with the scaled and unscaled delta. Reset keeps its subscribers.</summary>
         public static event Action<float, float> Tick;
 
         public static bool HasQuit { get; private set; }
@@ -75,7 +75,6 @@ namespace UnityEngine.StandIn
             Input.Reset();
             Resources.Clear();
             SceneManager.Reset();
-            Tick = null;
             Quitting = null;
             ResetHooks?.Invoke();
         }

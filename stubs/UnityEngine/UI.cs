@@ -205,7 +205,6 @@ namespace UnityEngine.StandIn
                 fades.Clear();
                 EventSystem.Clear();
                 BaseRaycaster.all.Clear();
-                Player.Tick += Tick;
             };
         }
 
