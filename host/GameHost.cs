@@ -36,8 +36,6 @@ namespace Host
             Player.Output = output;
             Player.SceneBuilder = name => SceneTable.Build(name, this);
             Player.PrefabProvider = path => SceneTable.BuildPrefab(path, this);
-            UnityEngine.SceneManagement.SceneManager.BuildScenes.Clear();
-            UnityEngine.SceneManagement.SceneManager.BuildScenes.AddRange(SceneTable.SceneNames);
             Player.RunInitializeMethods(GameAssembly, RuntimeInitializeLoadType.BeforeSceneLoad);
             UnityEngine.SceneManagement.SceneManager.Switch(SceneTable.SceneNames.First());
             Player.RunInitializeMethods(GameAssembly, RuntimeInitializeLoadType.AfterSceneLoad);

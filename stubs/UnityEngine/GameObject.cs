@@ -59,11 +59,7 @@ namespace UnityEngine
             foreach (var c in components.ToList())
             {
                 if (c.destroyed) continue;
-                if (isActive)
-                {
-                    if (Player.Deferring) { Player.DeferAwake(c); continue; }
-                    c.SendAwakeAndEnable();
-                }
+                if (isActive) Player.Awaken(c);
                 else
                 {
                     c.SendDisable();
@@ -96,11 +92,7 @@ namespace UnityEngine
             foreach (var required in componentType.GetCustomAttributes<RequireComponent>(true))
                 foreach (var t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            if (!isAsset && activeInHierarchy)
-            {
-                if (Player.Deferring) Player.DeferAwake(component);
-                else component.SendAwakeAndEnable();
-            }
+            if (!isAsset && activeInHierarchy) Player.Awaken(component);
             return component;
         }
 

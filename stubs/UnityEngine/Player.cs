@@ -24,9 +24,6 @@ namespace UnityEngine.StandIn
         /// <summary>Where log lines, played sounds and opened URLs are written.</summary>
         public static Action<string> Output = Console.WriteLine;
 
-        /// <summary>Raised by Application.Quit.</summary>
-        public static event Action Quitting;
-
         /// <summary>Raised every frame after Update and before the coroutines resume (tweens, audio
         /// and UI advance here), with the scaled and unscaled delta. Reset keeps its subscribers.</summary>
         public static event Action<float, float> Tick;
@@ -53,9 +50,12 @@ namespace UnityEngine.StandIn
                     c.SendAwakeAndEnable();
         }
 
-        internal static bool Deferring => loading > 0;
-
-        internal static void DeferAwake(Component c) => pendingAwake.Add(c);
+        /// <summary>Awake and OnEnable now, or at EndLoad while a batch is loading.</summary>
+        internal static void Awaken(Component c)
+        {
+            if (loading > 0) pendingAwake.Add(c);
+            else c.SendAwakeAndEnable();
+        }
 
         /// <summary>Resets the player to a fresh start (used between tests).</summary>
         public static void Reset()
@@ -75,7 +75,6 @@ namespace UnityEngine.StandIn
             Input.Reset();
             Resources.Clear();
             SceneManager.Reset();
-            Quitting = null;
             ResetHooks?.Invoke();
         }
 
@@ -145,7 +144,6 @@ namespace UnityEngine.StandIn
             if (HasQuit) return;
             HasQuit = true;
             Output("quit");
-            Quitting?.Invoke();
         }
 
         internal static void Log(string line) => Output?.Invoke(line);

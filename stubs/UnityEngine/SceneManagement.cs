@@ -38,9 +38,6 @@ namespace UnityEngine.SceneManagement
         static string requested;
         static AsyncOperation requestOperation;
 
-        /// <summary>The scene names in build order, as the host's table lists them.</summary>
-        public static readonly List<string> BuildScenes = new List<string>();
-
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
