@@ -104,7 +104,12 @@ public class AppStartup : AppStartupBase
 
     protected override bool LoadLastUser()
     {
-        return UserProfile.LoadLastUser();
+        if (UserProfile.LoadLastUser())
+            return true;
+
+        // A first run has no last user: the default profile is made and loaded.
+        UserProfile.Initialize();
+        return false;
     }
 
     protected override void CallLanguageChooser(Action onLanguageChosen)
@@ -122,6 +127,6 @@ public class AppStartup : AppStartupBase
 
     protected override void RunApp()
     {
-        SceneLoader.LoadScene(SceneId.Home_Enjoying);
+        SceneLoader.LoadScene(SceneId.MainMenu);
     }
 }

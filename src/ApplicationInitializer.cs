@@ -61,7 +61,7 @@ public class ApplicationInitializer
         var useConversionLevels = true;
 
         var sceneName = SceneManager.GetActiveScene().name;
-        if (sceneName == SceneId.PuzzleMinigame.ToSceneName())
+        if (sceneName == SceneId.PuzzleGame.ToSceneName())
         {
             Overlord.CurrentExercise = new ExerciseInfo
             {
@@ -70,7 +70,7 @@ public class ApplicationInitializer
                 GameType =  GameType.Puzzle
             };
         }
-        if (sceneName == SceneId.DrumExercise.ToSceneName())
+        if (sceneName == SceneId.DrumGame.ToSceneName())
         {
             Overlord.CurrentExercise = new ExerciseInfo
             {
@@ -79,7 +79,7 @@ public class ApplicationInitializer
                 GameType = GameType.Drum
             };
         }
-        if (sceneName == SceneId.RhythmExcercise.ToSceneName())
+        if (sceneName == SceneId.RhythmGame.ToSceneName())
         {
             Overlord.CurrentExercise = new ExerciseInfo
             {
@@ -88,7 +88,7 @@ public class ApplicationInitializer
                 GameType = GameType.Rhythm
             };
         }
-        if (sceneName == SceneId.ChoiceExercise.ToSceneName())
+        if (sceneName == SceneId.ChoiceAnswerGame.ToSceneName())
         {
             Overlord.CurrentExercise = new ExerciseInfo
             {
@@ -97,7 +97,7 @@ public class ApplicationInitializer
                 GameType = GameType.Choice
             };
         }
-        if (sceneName == SceneId.MathExercise.ToSceneName())
+        if (sceneName == SceneId.MathGame.ToSceneName())
         {
             Overlord.CurrentExercise = new ExerciseInfo
             {

@@ -8,3 +8,7 @@ public static class Defines
 {
     public static readonly bool NO_INTERNET_VERSION;
 }
+
+namespace HashStrings
+{
+}

@@ -23,6 +23,6 @@ public class EndingSceneController : MonoBehaviour
 	{
 		// Fades the theme over the same time as a slide fade while the next scene loads.
 		themeAudioSource.FadeTo(0f, SwapFadeAnimatedVisualSequence.FadeDuration);
-		SceneLoader.LoadScene(SceneId.MinigameLauncher, false, 0.15f, 0.4f);
+		SceneLoader.LoadScene(SceneId.LevelSelection, false, 0.15f, 0.4f);
 	}
 }

@@ -5,10 +5,10 @@ public class ExerciseInfo {
     public GameType GameType;
 
     /// <summary>
-    /// Only totems up to 8 show a sheet, and only for General and Rhythm games.
+    /// Only totems up to 8 show a sheet, and only for Drum and Rhythm games.
     /// </summary>
     public bool HasVisibleSheet() {
-        return TotemNum <= 8 && (GameType == GameType.General || GameType == GameType.Rhythm);
+        return TotemNum <= 8 && (GameType == GameType.Drum || GameType == GameType.Rhythm);
     }
 
     public bool HasTutorial() {

@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static LicenseCheck.LicenseChecker;
+using static LicenseCheck;
 
 public class MainMenuSceneController : MonoBehaviour
 {

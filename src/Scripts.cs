@@ -161,7 +161,7 @@ public class WWWDialog : Dialog {
 		setButtonListenerToURL(app2Button, "https://www.music-apps.example/redirect/app-link/rhythmic-village");
 		// Only the German zone gets the German publisher link; every other language gets the
 		// English one.
-		if (UserProfile.Active.Language == LanguageZone.MAIN_GERMAN) {
+		if (UserProfile.Active.Language == LanguageZone.german) {
 			setButtonListenerToURL(partner1Button, "https://www.music-apps.example/redirect/app-link/publisher-de");
 		} else {
 			setButtonListenerToURL(partner1Button, "https://www.music-apps.example/redirect/app-link/publisher-en");

@@ -22,11 +22,11 @@ public class StorySceneController : MonoBehaviour
 	{
 		if (wasForced)
 		{
-			SceneLoader.LoadScene(SceneId.SongSelect, false, 0.15f, 0.4f);
+			SceneLoader.LoadScene(SceneId.LevelSelection, false, 0.15f, 0.4f);
 		}
 		else
 		{
-			SceneLoader.LoadScene(SceneId.StheMenu, false, 0.15f, 0.4f);
+			SceneLoader.LoadScene(SceneId.LevelSelection, false, 0.15f, 0.4f);
 		}
 	}
 }

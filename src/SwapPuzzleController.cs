@@ -421,7 +421,7 @@ public class SwapPuzzleController : MonoBehaviour
         }
         
         Overlord.CurrentExercise = null;
-        SceneLoader.LoadScene(SceneId.ExercisePicker, transitionDuration: swapDuration);
+        SceneLoader.LoadScene(SceneId.LevelSelection, transitionDuration: swapDuration);
     }
 
     private IEnumerator prepareForAnimation()

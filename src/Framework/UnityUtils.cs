@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class UnityUtils
+{
+	public static void ExitApplication()
+	{
+		Application.Quit();
+	}
+}
