@@ -15,11 +15,56 @@ namespace Host
         static readonly List<(string name, Action<SceneBuilder> build)> scenes = new List<(string, Action<SceneBuilder>)>
         {
             ("Startup", s => s.Root("App Startup", "AppStartup", "PrivacyPolicyUpdater")),
+            ("Main Menu", s =>
+            {
+                var canvas = s.Canvas("Main Menu");
+                var menu = s.Add(canvas, "MainMenuSceneController");
+                var intro = s.Child(canvas, "Intro", "Animator");
+                intro.GetComponent<Animator>().DefineState("intro", 7f, true);
+                s.Set(menu, "Animated", intro);
+                s.Button(canvas, "Start", menu, "OnStartClick");
+                s.Set(menu, "SignOptions", s.Button(canvas, "Options", menu, "OnOptionsClick").gameObject);
+                s.Set(menu, "SignWWW", s.Button(canvas, "Links", menu, "OnWWWClick").gameObject);
+                s.Button(canvas, "Credits", menu, "OnCreditsClick");
+                s.Set(menu, "PlayerAreaButton", s.Button(canvas, "Profiles", menu, "OnProfileClick").gameObject);
+                s.Set(menu, "PlayerAreaBackButton", s.Inactive(s.Button(canvas, "Profiles Back", menu, "CloseMenu").gameObject));
+                foreach (var (field, name) in new[] { ("PlayersMenu", "Players Menu"), ("OptionsMenu", "Options Menu"), ("WWWMenu", "Links Menu") })
+                    s.Set(menu, field, s.Inactive(s.Child(canvas, name)).GetComponent<RectTransform>());
+                // Shown when the intro ends.
+                s.Set(menu, "ExitButton", s.Inactive(s.Button(canvas, "Exit", menu, "OnExitClick").gameObject));
+                s.Set(menu, "AmbientAudio", s.Inactive(s.Child(canvas, "Ambience")));
+                s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
+            }),
         };
 
         /// <summary>The prefabs that the scripts load with Resources.Load, by path.</summary>
         static readonly Dictionary<string, Action<SceneBuilder>> prefabs = new Dictionary<string, Action<SceneBuilder>>
         {
+            ["Prefabs/[Event System]"] = p => p.Root("[Event System]", "EventSystem"),
+            ["Prefabs/[Application]"] = p => p.Root("[Application]"),
+            ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoader"),
+            ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog"), "OK", "Confirm"),
+            ["Dialogs/Confirmation Dialog"] = p =>
+            {
+                var dialog = p.Dialog("ConfirmationDialog");
+                p.Button(dialog, "Yes", "Confirm");
+                p.Button(dialog, "No", "Cancel");
+            },
+            ["Dialogs/Privacy Policy Dialog"] = p =>
+            {
+                var dialog = p.Dialog("PrivacyPolicyDialog");
+                var accept = p.Button(dialog, "Accept", "Confirm");
+                p.Set(dialog, "ConfirmButton", accept);
+                p.Set(dialog, "ConfirmText", p.Child(accept.gameObject, "Label", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+            },
+            ["Dialogs/Language Chooser Dialog"] = p => p.Dialog("LanguageChooserDialog"),
+            ["Dialogs/Unlock Full Version Dialog"] = p =>
+            {
+                var dialog = p.Dialog("UnlockFullVersionDialog");
+                foreach (var (field, name) in new[] { ("purchaseButton", "Buy"), ("licenseButton", "Licence"), ("skipButton", "Skip"), ("exitButton", "Exit") })
+                    p.Set(dialog, field, p.Child(dialog.gameObject, name, "Button").GetComponent<Button>());
+                p.Button(dialog, "Close", "Cancel");
+            },
         };
 
         public static IEnumerable<string> SceneNames => scenes.Select(s => s.name);
@@ -84,6 +129,25 @@ namespace Host
             go.AddComponent<RectTransform>();
             go.AddComponent<Canvas>();
             go.AddComponent<GraphicRaycaster>();
+            return go;
+        }
+
+        /// <summary>A button (with its image) whose click calls the target's method, wired as in the scene.</summary>
+        public Button Button(GameObject parent, string name, Component target, string method)
+        {
+            var button = Child(parent, name, "Image", "Button").GetComponent<Button>();
+            if (target != null) button.onClick.AddPersistentCall(target, method);
+            return button;
+        }
+
+        public Button Button(Component dialog, string name, string method) => Button(dialog.gameObject, name, dialog, method);
+
+        /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>
+        public Component Dialog(string typeName) => Add(Canvas(typeName), typeName);
+
+        public GameObject Inactive(GameObject go)
+        {
+            go.SetActive(false);
             return go;
         }
 
