@@ -44,6 +44,7 @@ namespace Host
             ["Prefabs/[Application]"] = p => p.Root("[Application]"),
             ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoader"),
             ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog"), "OK", "Confirm"),
+            ["Dialogs/Information Dialog Without Interaction"] = p => p.Dialog("InformationDialog_WithoutInteraction"),
             ["Dialogs/Confirmation Dialog"] = p =>
             {
                 var dialog = p.Dialog("ConfirmationDialog");
