@@ -4,7 +4,7 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static LicenseCheck.LicenseChecker;
+using static LicenseCheck;
 
 /// <summary>
 /// Plain serializable helper that has no MonoBehaviour of its own. Setup must supply one before any
@@ -90,7 +90,7 @@ public class OptionsFullGameInfo
         // both success and error.
         pleaseWaitDialog = InformationDialog_WithoutInteraction.Create(Language.Get("key-checker/connecting"));
 
-        behaviour.StartCoroutine(CheckLicenseWithServer(Userdata.License.ID, Userdata.License.Key, OnLicenseCheckResponse));        
+        behaviour.StartCoroutine(LicenseCheck.LicenseChecker.CheckLicenseWithServer(Userdata.License.ID, Userdata.License.Key, OnLicenseCheckResponse));        
     }
 
     private void OnLicenseCheckResponse(LicenseCheckMessage message, LicenseCheckResponse response)

@@ -65,6 +65,11 @@ public static class Userdata
 		return License != null && Array.IndexOf(License.Features, feature) >= 0 && !HasLicenseExpired();
 	}
 
+	public static bool HasLicenseData()
+	{
+		return License != null;
+	}
+
 	public static bool HasLicenseExpirationDate()
 	{
 		return License != null && License.ExpirationDate.HasValue;
