@@ -85,20 +85,25 @@ namespace Host
             public HostException(string message) : base(message) { }
         }
 
-        /// <summary>The active object with that name, or whose path ends in "A/B".</summary>
+        /// <summary>The active object with that name, or whose path ends in "A/B"; failing that, a part
+        /// of the path may be the text that an object shows (a profile's name in a list).</summary>
         public static GameObject FindActive(string name)
         {
             var path = name.Split('/');
-            foreach (var go in AllActive())
-            {
-                var t = go.transform;
-                var matches = true;
-                for (var i = path.Length - 1; i >= 0 && matches; i--, t = t?.parent)
-                    matches = t != null && t.name == path[i];
-                if (matches) return go;
-            }
+            foreach (var byText in new[] { false, true })
+                foreach (var go in AllActive())
+                {
+                    var t = go.transform;
+                    var matches = true;
+                    for (var i = path.Length - 1; i >= 0 && matches; i--, t = t?.parent)
+                        matches = t != null && (t.name == path[i] || byText && Shows(t.gameObject, path[i]));
+                    if (matches) return go;
+                }
             return null;
         }
+
+        static bool Shows(GameObject go, string text)
+            => go.GetComponent<TMPro.TMP_Text>()?.text == text || go.GetComponent<UnityEngine.UI.Text>()?.text == text;
 
         /// <summary>Active scene objects, depth first, children after their parent.</summary>
         public static IEnumerable<GameObject> AllActive()
@@ -203,7 +208,8 @@ namespace Host
         {
             var parts = args.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             var target = Target(parts[0]);
-            var text = parts.Length > 1 ? parts[1] : "";
+            // The two characters \b in the text are the backspace key.
+            var text = (parts.Length > 1 ? parts[1] : "").Replace("\\b", "\b");
             var field = target.GetComponentInChildren<TextInput>() ?? throw new HostException("no input field in " + parts[0]);
             field.TypeText(text);
             Frame();

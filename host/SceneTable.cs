@@ -26,14 +26,54 @@ namespace Host
                 s.Set(menu, "SignOptions", s.Button(canvas, "Options", menu, "OnOptionsClick").gameObject);
                 s.Set(menu, "SignWWW", s.Button(canvas, "Links", menu, "OnWWWClick").gameObject);
                 s.Button(canvas, "Credits", menu, "OnCreditsClick");
-                s.Set(menu, "PlayerAreaButton", s.Button(canvas, "Profiles", menu, "OnProfileClick").gameObject);
-                s.Set(menu, "PlayerAreaBackButton", s.Inactive(s.Button(canvas, "Profiles Back", menu, "CloseMenu").gameObject));
-                foreach (var (field, name) in new[] { ("PlayersMenu", "Players Menu"), ("OptionsMenu", "Options Menu"), ("WWWMenu", "Links Menu") })
-                    s.Set(menu, field, s.Inactive(s.Child(canvas, name)).GetComponent<RectTransform>());
+                var area = s.Child(canvas, "Player Area", "PlayerArea");
+                s.Set(menu, "PlayerArea", area);
+                s.Set(area.GetComponent("PlayerArea"), "label", s.Child(area, "Player Name", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+                s.Set(menu, "PlayerAreaButton", s.Button(area, "Profiles", menu, "OnProfileClick").gameObject);
+                s.Set(menu, "PlayerAreaBackButton", s.Inactive(s.Button(area, "Profiles Back", menu, "CloseMenu").gameObject));
+
+                // The players menu starts in place; the controller's Start slides it away.
+                var players = s.Child(canvas, "Players Menu", "ScrollRect", "InputContextComponent", "PlayersMenuController");
+                s.Set(menu, "PlayersMenu", players.GetComponent<RectTransform>());
+                var onBack = new UnityEngine.Events.UnityEvent();
+                onBack.AddPersistentCall(menu, "CloseMenu");
+                s.Set(players.GetComponent("InputContextComponent"), "onBack", onBack);
+                s.Set(players.GetComponent("PlayersMenuController"), "SceneController", canvas);
+                s.Set(players.GetComponent("PlayersMenuController"), "PlayersParent", s.Child(players, "Players").transform);
+                s.Set(players.GetComponent("PlayersMenuController"), "AddPlayerButton", s.Button(players, "Add Player", null, null));
+
+                s.Set(menu, "OptionsMenu", s.Inactive(s.Options(canvas, "Options Menu")).GetComponent<RectTransform>());
+                var links = s.Inactive(s.Child(canvas, "Links Menu", "WWWMenuController"));
+                s.Set(menu, "WWWMenu", links.GetComponent<RectTransform>());
+                foreach (var (name, method) in new[] { ("Cornelius Composer", "CorneliusComposerClick"), ("Flute Master", "FluteMasterClick"), ("Visit", "OnVisitClick"), ("Website", "OnBrarolorClick") })
+                    s.Button(links, name, links.GetComponent("WWWMenuController"), method);
                 // Shown when the intro ends.
                 s.Set(menu, "ExitButton", s.Inactive(s.Button(canvas, "Exit", menu, "OnExitClick").gameObject));
-                s.Set(menu, "AmbientAudio", s.Inactive(s.Child(canvas, "Ambience")));
+                var ambience = s.Inactive(s.Child(canvas, "Ambience", "AudioSource", "AmbienceAudioSource"));
+                ambience.GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Ambience");
+                s.Set(menu, "AmbientAudio", ambience);
                 s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
+                s.Root("Theme", "AudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
+                s.Add(s.Objects.Last(), "ThemeAudioSource");
+            }),
+            ("Credits", s =>
+            {
+                var canvas = s.Canvas("Credits");
+                var credits = s.Add(canvas, "CreditsSceneController");
+                // The credits scroll for as long as their music plays.
+                var music = s.Child(canvas, "Music", "AudioSource").GetComponent<AudioSource>();
+                music.clip = AudioClip.Create("Credits Music", 60 * 44100, 1, 44100, false);
+                s.Set(credits, "musicSource", music);
+            }),
+            // Level selection's own objects come with its controller; the story and the menu already lead here.
+            ("Level Selection", s => s.Canvas("Level Selection")),
+            ("Story", s =>
+            {
+                var canvas = s.Canvas("Story");
+                var story = s.Add(canvas, "StorySceneController");
+                var sections = s.Child(canvas, "Sections");
+                for (var i = 1; i <= 5; i++) s.Child(sections, "Section " + i, "CanvasGroup");
+                s.Set(story, "sectionsParent", sections.transform);
             }),
         };
 
@@ -59,6 +99,33 @@ namespace Host
                 p.Set(dialog, "ConfirmText", p.Child(accept.gameObject, "Label", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
             },
             ["Dialogs/Language Chooser Dialog"] = p => p.Dialog("LanguageChooserDialog"),
+            ["Main Menu/Prefabs/Player Item"] = p =>
+            {
+                // The item shows the profile's name, so a player can tell the items apart ("NAME/Delete").
+                var item = p.Root("Player Item", "RectTransform", "TextMeshProUGUI", "PlayerItem");
+                p.Button(item, "Player", item.GetComponent("PlayerItem"), "OnPlayerButtonClick");
+                p.Button(item, "Delete", item.GetComponent("PlayerItem"), "OnDeleteButtonClick");
+            },
+            ["Dialogs/Player Name Input Dialog"] = p =>
+            {
+                var dialog = p.Dialog("PlayerNameInputDialog");
+                p.Set(dialog, "InputField", p.Child(dialog.gameObject, "Name", "TMP_InputField", "InputFieldFilenameValidator").GetComponent<TMPro.TMP_InputField>());
+                p.Button(dialog, "OK", "Confirm");
+                p.Button(dialog, "Cancel", "Cancel");
+            },
+            ["Dialogs/WWW Dialog"] = p =>
+            {
+                var dialog = p.Dialog("WWWDialog");
+                foreach (var (field, name) in new[] { ("app1Button", "Cornelius Composer"), ("app2Button", "Rhythmic Village"), ("partner1Button", "Publisher"), ("partner2Button", "Partner"), ("extraButton", "World of Music"), ("social1Button", "Facebook"), ("social2Button", "Website") })
+                    p.Set(dialog, field, p.Button(dialog.gameObject, name, null, null));
+                p.Button(dialog, "Close", "Cancel");
+            },
+            ["Dialogs/Options Menu Dialog"] = p =>
+            {
+                var dialog = p.Dialog("OptionsMenuDialog");
+                p.Set(dialog, "optionsMenu", p.Options(dialog.gameObject, "Options").GetComponent("OptionsMenuController"));
+                p.Set(dialog, "BackButton", p.Button(dialog.gameObject, "Back", null, null));
+            },
             ["Dialogs/Unlock Full Version Dialog"] = p =>
             {
                 var dialog = p.Dialog("UnlockFullVersionDialog");
@@ -146,6 +213,60 @@ namespace Host
         /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>
         public Component Dialog(string typeName) => Add(Canvas(typeName), typeName);
 
+        /// <summary>A toggle whose change calls the target's method with the new state, wired as in the scene.</summary>
+        public Toggle Toggle(GameObject parent, string name, Component target, string method)
+        {
+            var toggle = Child(parent, name, "Image", "Toggle").GetComponent<Toggle>();
+            toggle.onValueChanged.AddPersistentCall(target, method);
+            return toggle;
+        }
+
+        /// <summary>A slider with the range it has in the scene, whose change calls the target's method.</summary>
+        public Slider Slider(GameObject parent, string name, float min, float max, Component target, string method)
+        {
+            var slider = Child(parent, name, "Slider").GetComponent<Slider>();
+            Set(slider, "m_MinValue", min);
+            Set(slider, "m_MaxValue", max);
+            Set(slider, "m_WholeNumbers", true);
+            slider.onValueChanged.AddPersistentCall(target, method);
+            return slider;
+        }
+
+        /// <summary>The options panel (main menu and options dialog): OptionsMenuController with its
+        /// controls wired to its handlers (a player's slider move is `send` to its handler).</summary>
+        public GameObject Options(GameObject parent, string name)
+        {
+            var panel = Child(parent, name, "ScrollRect", "OptionsMenuController");
+            var options = panel.GetComponent("OptionsMenuController");
+            foreach (var (field, label, min, max, method) in new[]
+            {
+                ("MasterVolumeSlider", "Master Volume", 0, 100, "OnChangeMasterVolume"),
+                ("MetronomeSlider", "Metronome Volume", 0, 100, "OnChangeMetronomeVolume"),
+                ("InstrumentsSlider", "Instruments Volume", 0, 100, "OnChangeInstrumentsVolume"),
+                ("BackingTrackSlider", "Backing Track Volume", 0, 100, "OnChangeBackingTrackVolume"),
+                ("AmbienceSlider", "Ambience Volume", 0, 100, "OnChangeAmbienceVolume"),
+                ("RhythmiacsSlider", "Rhythmiacs Volume", 0, 100, "OnChangeRhythmiacsVolume"),
+                ("MicrophoneSensitivitySlider", "Microphone Sensitivity", 0, 100, "OnChangeMicrophoneSensitivity"),
+                ("DelaySlider", "Delay", -500, 500, "OnChangeDelay"),
+                ("DifficultySlider", "Difficulty", 0, 2, "OnChangeDifficulty"),
+            })
+                Set(options, field, Slider(panel, label, min, max, options, method));
+            Set(options, "MicrophoneToggle", Toggle(panel, "Microphone", options, "OnMicrophoneClick"));
+            Set(options, "RestsHaveVoicesToggle", Toggle(panel, "Rests Have Voices", options, "OnRestsHaveVoicesToggleClick"));
+            Set(options, "fullscreenToggle", Child(panel, "Fullscreen", "Image", "Toggle").GetComponent<Toggle>());
+            Set(options, "LanguageImage", Button(panel, "Language", options, "OnLanguageClick"));
+            Button(panel, "Reset", options, "OnResetButtonClick");
+            var fullGameInfo = Activator.CreateInstance(TypeNamed("OptionsFullGameInfo"));
+            Set(fullGameInfo, "unlockFullGameButton", Button(panel, "Unlock Full Game", options, "OnUnlockButtonClick"));
+            Set(fullGameInfo, "changeLicenseButton", Button(panel, "Change Licence", options, "OnUnlockButtonClick"));
+            var licence = Child(panel, "Licence Information");
+            Set(fullGameInfo, "licenseInformationParent", licence.transform);
+            Set(fullGameInfo, "licenseInformation", Child(licence, "Licence Text", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+            Set(fullGameInfo, "licenseUpdateButton", Button(licence, "Refresh Licence", options, "OnRefreshLicenseButtonClick"));
+            Set(options, "fullGameInfo", fullGameInfo);
+            return panel;
+        }
+
         public GameObject Inactive(GameObject go)
         {
             go.SetActive(false);
@@ -164,10 +285,10 @@ namespace Host
             return go.AddComponent(type);
         }
 
-        /// <summary>Sets a field or property of a component, public or not.</summary>
-        public void Set(Component component, string member, object value)
+        /// <summary>Sets a field or property of a component (or of a serializable object it holds), public or not.</summary>
+        public void Set(object component, string member, object value)
         {
-            if (component == null) return;
+            if (component == null || component is Component c && c == null) return;
             var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             for (var t = component.GetType(); t != null; t = t.BaseType)
             {
@@ -233,7 +354,7 @@ namespace Host
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (!typeof(UnityEngine.Object).IsAssignableFrom(type))
-                return type.IsClass && type.IsSerializable && IsGame(type) && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+                return type.IsClass && type.IsSerializable && (IsGame(type) || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type)) && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
             if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
                 return Assets.Placeholder(Concrete(type) ?? type, name);
             if (name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) return Template(type, name);

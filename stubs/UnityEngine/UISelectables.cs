@@ -123,9 +123,14 @@ namespace UnityEngine.UI
     }
 
     /// <summary>A slider: the value is kept within its serialized range (0 to 1 unless the scene says
-    /// otherwise), rounded when it takes whole numbers.</summary>
+    /// otherwise), rounded when it takes whole numbers; a change calls the handlers that the scene wires
+    /// to onValueChanged.</summary>
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
+        public SliderEvent onValueChanged = new SliderEvent();
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] bool m_WholeNumbers;
@@ -139,7 +144,10 @@ namespace UnityEngine.UI
             set
             {
                 var v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                m_Value = m_WholeNumbers ? Mathf.Round(v) : v;
+                if (m_WholeNumbers) v = Mathf.Round(v);
+                if (v == m_Value) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
             }
         }
     }
