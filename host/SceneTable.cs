@@ -53,8 +53,7 @@ namespace Host
                 ambience.GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Ambience");
                 s.Set(menu, "AmbientAudio", ambience);
                 s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
-                s.Root("Theme", "AudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
-                s.Add(s.Objects.Last(), "ThemeAudioSource");
+                s.Root("Theme", "AudioSource", "ThemeAudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
             }),
             ("Credits", s =>
             {

@@ -62,7 +62,7 @@ public static class Userdata
 	/// </summary>
 	public static bool HasFeature(AppFeatures feature)
 	{
-		return License != null && Array.IndexOf(License.Features, feature) >= 0 && !HasLicenseExpired();
+		return HasLicenseData() && Array.IndexOf(License.Features, feature) >= 0 && !HasLicenseExpired();
 	}
 
 	public static bool HasLicenseData()
@@ -72,7 +72,7 @@ public static class Userdata
 
 	public static bool HasLicenseExpirationDate()
 	{
-		return License != null && License.ExpirationDate.HasValue;
+		return HasLicenseData() && License.ExpirationDate.HasValue;
 	}
 
 	public static bool HasLicenseExpired()
