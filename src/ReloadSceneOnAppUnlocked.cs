@@ -37,3 +37,7 @@ public class ReloadSceneOnAppUnlocked : MonoBehaviour
     		SceneLoader.LoadScene(SceneManager.GetActiveScene().name);
     }
 }
+
+namespace AssetLoaders
+{
+}

@@ -18,6 +18,14 @@ public static class ProtectedData
 		return LicenseServer + "/confirm";
 	}
 
+	/// <summary>
+	/// The highest totem that the free version plays.
+	/// </summary>
+	public static int GetLastFreeTotem()
+	{
+		return 3;
+	}
+
 	public static string GetUserdataXorKey()
 	{
 		return "Drum-Totem:7Moons";

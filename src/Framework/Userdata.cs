@@ -16,14 +16,24 @@ public static class Userdata
 
 	public static LicenseData License { get; set; }
 
+	/// <summary>What the app remembers about the licence across starts.</summary>
+	public static DynamicData LicenseDynamicData { get; private set; } = new DynamicData();
+
+	public class DynamicData
+	{
+		public bool HasShownLicenseExpiredMessage;
+	}
+
 	class Contents
 	{
 		public LicenseData License;
+		public DynamicData LicenseDynamicData;
 	}
 
 	public static bool Load()
 	{
 		License = null;
+		LicenseDynamicData = new DynamicData();
 		if (!File.Exists(FilePath))
 			return false;
 
@@ -31,6 +41,7 @@ public static class Userdata
 		{
 			var contents = JsonConvert.DeserializeObject<Contents>(Obfuscation.Xor(File.ReadText(FilePath), GetXorKey()));
 			License = contents.License;
+			LicenseDynamicData = contents.LicenseDynamicData ?? new DynamicData();
 			return true;
 		}
 		catch (Exception e)
@@ -45,7 +56,7 @@ public static class Userdata
 		try
 		{
 			Directory.Create("Internal");
-			File.WriteText(FilePath, Obfuscation.Xor(JsonConvert.SerializeObject(new Contents { License = License }), GetXorKey()));
+			File.WriteText(FilePath, Obfuscation.Xor(JsonConvert.SerializeObject(new Contents { License = License, LicenseDynamicData = LicenseDynamicData }), GetXorKey()));
 		}
 		catch (Exception e)
 		{
@@ -63,6 +74,15 @@ public static class Userdata
 	public static bool HasFeature(AppFeatures feature)
 	{
 		return HasLicenseData() && Array.IndexOf(License.Features, feature) >= 0 && !HasLicenseExpired();
+	}
+
+	/// <summary>
+	/// The features follow the stored licence and its expiry; this keeps what changed with them
+	/// (the expiry notice shown) and lets the listeners update.
+	/// </summary>
+	public static void UpdateAppFeatures()
+	{
+		Save();
 	}
 
 	public static bool HasLicenseData()

@@ -4,6 +4,7 @@
 public enum AppFeatures
 {
 	FullVersion = 0,
-	FullGame = 1,
+	/// <summary>The full game is the full version under the name that some scripts use.</summary>
+	FullGame = FullVersion,
 	Figurator = 2,
 }

@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// Checks licences with the licence server; subclasses give the server's addresses, what it is
@@ -35,17 +34,22 @@ public abstract class LicenseCheckerBase : ILicenseChecker
 			["zone"] = LanguageZone,
 			["version"] = VersionAsInt.ToString(),
 		};
-		var check = Post(WebserverCheckURL, form);
-		yield return new WaitUntil(() => check.IsCompleted);
 
 		JObject answer = null;
-		try
+		using (var check = UnityWebRequest.Post(WebserverCheckURL, form))
 		{
-			answer = JObject.Parse(check.Result);
-		}
-		catch (Exception e)
-		{
-			Debug.LogWarning("Licence check failed: " + e.GetBaseException().Message);
+			yield return check.SendWebRequest();
+			try
+			{
+				if (check.result == UnityWebRequest.Result.Success)
+					answer = JObject.Parse(check.downloadHandler.text);
+				else
+					Debug.LogWarning("Licence check failed: " + check.error);
+			}
+			catch (JsonException e)
+			{
+				Debug.LogWarning("Licence check failed: " + e.Message);
+			}
 		}
 
 		if (answer == null)
@@ -68,17 +72,8 @@ public abstract class LicenseCheckerBase : ILicenseChecker
 			yield break;
 		}
 
-		var confirm = Post(WebserverConfirmURL, form);
-		yield return new WaitUntil(() => confirm.IsCompleted);
+		using (var confirm = UnityWebRequest.Post(WebserverConfirmURL, form))
+			yield return confirm.SendWebRequest();
 		onDone(new LicenseCheckMessage { IsError = false, Message = global::Language.Get("license-updated") }, response);
-	}
-
-	private static async Task<string> Post(string url, Dictionary<string, string> form)
-	{
-		using (var client = new HttpClient())
-		using (var answer = await client.PostAsync(url, new FormUrlEncodedContent(form)))
-		{
-			return await answer.Content.ReadAsStringAsync();
-		}
 	}
 }

@@ -1,8 +1,9 @@
 using System;
+using UnityEngine.Purchasing;
 
 /// <summary>
-/// The store purchase of the full version. This build sells through the web page and holds no
-/// store: the module is never initialized, so nothing is bought through it.
+/// The store purchase of the full version, through the platform's billing service. A paid
+/// purchase is reported to the module's listeners and on the event bus.
 /// </summary>
 public class PurchasingModule
 {
@@ -11,12 +12,19 @@ public class PurchasingModule
 
 	public bool IsInitialized()
 	{
-		return false;
+		return BillingService.IsAvailable;
 	}
 
 	public void InitiatePurchase(string productId)
 	{
-		DisplayBillingUnavailableMessage();
+		if (!BillingService.Purchase(productId))
+		{
+			InformationDialog.Create(Language.Get("purchase-not-completed"));
+			return;
+		}
+
+		OnPurchaseSuccess?.Invoke(productId);
+		Events.Raise(new ClassplashIAP.OnPurchaseComplete { ProductId = productId });
 	}
 
 	public void DisplayBillingUnavailableMessage()
