@@ -86,12 +86,14 @@ namespace Host
         }
 
         /// <summary>The active object with that name, or whose path ends in "A/B"; failing that, a part
-        /// of the path may be the text that an object shows (a profile's name in a list).</summary>
+        /// of the path may be the text that an object shows (a profile's name in a list). The newest
+        /// root (a dialog over the scene) is searched first, as a player sees it on top.</summary>
         public static GameObject FindActive(string name)
         {
             var path = name.Split('/');
+            var topFirst = Player.RootObjects.Reverse().SelectMany(root => AllActive(root.transform)).ToList();
             foreach (var byText in new[] { false, true })
-                foreach (var go in AllActive())
+                foreach (var go in topFirst)
                 {
                     var t = go.transform;
                     var matches = true;
@@ -106,16 +108,14 @@ namespace Host
             => go.GetComponent<TMPro.TMP_Text>()?.text == text || go.GetComponent<UnityEngine.UI.Text>()?.text == text;
 
         /// <summary>Active scene objects, depth first, children after their parent.</summary>
-        public static IEnumerable<GameObject> AllActive()
+        public static IEnumerable<GameObject> AllActive() => Player.RootObjects.SelectMany(root => AllActive(root.transform)).ToList();
+
+        static IEnumerable<GameObject> AllActive(Transform t)
         {
-            IEnumerable<GameObject> Walk(Transform t)
-            {
-                if (!t.gameObject.activeInHierarchy) yield break;
-                yield return t.gameObject;
-                foreach (Transform child in t)
-                    foreach (var go in Walk(child)) yield return go;
-            }
-            return Player.RootObjects.SelectMany(root => Walk(root.transform)).ToList();
+            if (!t.gameObject.activeInHierarchy) yield break;
+            yield return t.gameObject;
+            foreach (Transform child in t)
+                foreach (var go in AllActive(child)) yield return go;
         }
 
         GameObject Target(string name) => FindActive(name) ?? throw new HostException("no active object " + name);

@@ -53,6 +53,7 @@ namespace Host
                 ambience.GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Ambience");
                 s.Set(menu, "AmbientAudio", ambience);
                 s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
+                s.Child(canvas, "Trial Banner", "Image", "TrialModeBannerButton", "TrialModeBannerVisibility");
                 s.Root("Theme", "AudioSource", "ThemeAudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
             }),
             ("Credits", s =>
@@ -130,6 +131,21 @@ namespace Host
                 var dialog = p.Dialog("UnlockFullVersionDialog");
                 foreach (var (field, name) in new[] { ("purchaseButton", "Buy"), ("licenseButton", "Licence"), ("skipButton", "Skip"), ("exitButton", "Exit") })
                     p.Set(dialog, field, p.Child(dialog.gameObject, name, "Button").GetComponent<Button>());
+                p.Button(dialog, "Close", "Cancel");
+            },
+            ["Dialogs/Insert License Dialog"] = p =>
+            {
+                var dialog = p.Dialog("InsertLicenseDialog");
+                p.Set(dialog, "idInputField", p.Child(dialog.gameObject, "ID", "TMP_InputField").GetComponent<TMPro.TMP_InputField>());
+                p.Set(dialog, "keyInputField", p.Child(dialog.gameObject, "Key", "TMP_InputField").GetComponent<TMPro.TMP_InputField>());
+                p.Button(dialog, "OK", "Confirm");
+                p.Set(dialog, "cancelButton", p.Button(dialog, "Cancel", "Cancel"));
+                p.Set(dialog, "exitButton", p.Child(dialog.gameObject, "Exit", "Button").GetComponent<Button>());
+            },
+            ["Dialogs/Full Game Features Dialog"] = p =>
+            {
+                var dialog = p.Dialog("FullGameFeaturesDialog");
+                p.Button(dialog, "Unlock", "Confirm");
                 p.Button(dialog, "Close", "Cancel");
             },
         };
