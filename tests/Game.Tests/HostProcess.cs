@@ -17,6 +17,9 @@ namespace Game.Tests
 
         public string Home => Path.Combine(Root, "home");
 
+        /// <summary>The licence server's URL that the game is given (GAME_LICENSE_SERVER), if any.</summary>
+        public string LicenseServer;
+
         public HostProcess()
         {
             Directory.CreateDirectory(DataDir);
@@ -36,6 +39,7 @@ namespace Game.Tests
             start.Environment["GAME_DATA_DIR"] = DataDir;
             start.Environment["HOME"] = Home;
             start.Environment["GAME_SEED"] = "1";
+            if (LicenseServer != null) start.Environment["GAME_LICENSE_SERVER"] = LicenseServer;
             using var process = Process.Start(start);
             process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
             process.StandardInput.Close();
