@@ -14,7 +14,7 @@ public class DrumGameController : MonoBehaviour
     /// The pool is created with a factory that instantiates the prefab it is handed; InitializePool
     /// in Start supplies that prefab.
     /// </summary>
-    private readonly PoolManager<NoteContainer> noteContainerPool = new PoolManager<NoteContainer>(NoteContainerPrefab => Instantiate(NoteContainerPrefab), initialCapacity: 1);
+    private readonly PoolManager<NoteContainer> noteContainerPool = new PoolManager<NoteContainer>(NoteContainerPrefab => Instantiate(NoteContainerPrefab), capacity: 1);
 
     [Header("Prefabs")]
     [SerializeField] private SpriteRenderer FingerprintPrefab = null;
@@ -302,7 +302,7 @@ public class DrumGameController : MonoBehaviour
         // The arrow must arrive one beat early, when the metronome starts.
         HelperArrow.DOMoveX(helperArrowX, transitionDuration - beatLength).SetEase(Ease.InQuad);
 
-        notesPlayer.LoadSounds(measure.LastingEvents, playLeadIn: true);
+        notesPlayer.LoadSounds(measure.LastingEvents);
         notesPlayer.ResetSequencer(measure.TimeSignature);
         StartCoroutine("delayGameplay");
 
@@ -438,7 +438,7 @@ public class DrumGameController : MonoBehaviour
     {
         scoreController.AddIgnored();
         // Only notes leave a wrong-tap mark; ignored rests are scored without one.
-        if (gameplayLastingEvents.GetCurrentMeasure().LastingEvents[index].Type == LastingEvent.EventType.Note)
+        if (gameplayLastingEvents.GetCurrentMeasure().LastingEvents[index].Type == MusicEventType.Note)
         {
             instantiateFingerprint(FingerprintWrong, posX: currentNoteContainer.Figures[index].transform.position.x);
         }

@@ -36,4 +36,5 @@ public enum MedalType
     Silver = 2,
     Gold = 3,
     Platinum = 4,
+    None = 5,
 }

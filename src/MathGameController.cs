@@ -315,7 +315,7 @@ public class MathGameController : MonoBehaviour {
 
     this.CreateBuoys(this.shownSequences, this.buoyPositions);
 
-    this.notesPlayer.LoadSounds(measure.LastingEvents, loop: true);
+    this.notesPlayer.LoadSounds(measure.LastingEvents);
     this.notesPlayer.ResetSequencer(measure.TimeSignature);
 
     this.MetronomeController.ResetMetronome();

@@ -138,7 +138,7 @@ public class MetronomeController : MonoBehaviour
 
     public void DifficultyUp()
     {
-        if (currentDifficulty != Difficulty.Fast)
+        if (currentDifficulty != Difficulty.Hard)
         {
             currentDifficulty++;
             SaveAndSetDifficulty(currentDifficulty);
@@ -147,7 +147,7 @@ public class MetronomeController : MonoBehaviour
 
     public void DifficultyDown()
     {
-        if (currentDifficulty != Difficulty.Slow)
+        if (currentDifficulty != Difficulty.Easy)
         {
             currentDifficulty--;
             SaveAndSetDifficulty(currentDifficulty);
@@ -197,10 +197,10 @@ public class MetronomeController : MonoBehaviour
 
     private void UpdateButtons(Difficulty difficulty)
     {
-        speedUpButton.interactable = difficulty != Difficulty.Fast;
+        speedUpButton.interactable = difficulty != Difficulty.Hard;
         speedUpButton.targetGraphic.SetAlpha((speedUpButton.interactable) ? 1.0f : 0.6f);
 
-        speedDownButton.interactable = difficulty != Difficulty.Slow;
+        speedDownButton.interactable = difficulty != Difficulty.Easy;
         speedDownButton.targetGraphic.SetAlpha((speedDownButton.interactable) ? 1.0f : 0.6f);
     }
 

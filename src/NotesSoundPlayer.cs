@@ -221,7 +221,7 @@ public class NotesSoundPlayer : MonoBehaviour
         }
         else
         {
-            if (note.Type == LastingEventType.Note)
+            if (note.Type == MusicEventType.Note)
             {
                 soundPath = getNoteSoundPath(note);
             }

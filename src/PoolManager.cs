@@ -62,7 +62,7 @@ public class PoolManager<T>
 	/// <summary>
 	/// The cast to R throws if the pooled instance is not an R.
 	/// </summary>
-	public R GetFromPool <R> (T original, Action<T> onGet = null) where R : T {
+	public R GetFromPool <R> (R original, Action<T> onGet = null) where R : T {
 		T obj;
 		List<T> pool;
 		if (pools.TryGetValue(original, out pool) && pool.Count > 0) {

@@ -651,7 +651,7 @@ public class RhythmGameController : MonoBehaviour
 
 		var note = lastingEvents[index];
 		// Rests that are ignored are counted but get no feedback.
-		if (note.Type != NoteType.Note)
+		if (note.Type != MusicEventType.Note)
 		{
 			return;
 		}
@@ -661,7 +661,7 @@ public class RhythmGameController : MonoBehaviour
 
 		ShowThenHideFingerprint(FingerprintAbsent);
 
-		notesPlayer.PlayNoteFail(note, didSkipNote: true);
+		notesPlayer.PlayNoteFail(note, isPartOfBeatSequence: true);
 	}
 
 	#endregion

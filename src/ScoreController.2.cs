@@ -83,7 +83,7 @@ public class ScoreController : MonoBehaviour
 		isInfinite = Overlord.CurrentExercise.IsInfinite();
 
 		// Medals
-		MedalType[] medalTypes = (MedalType[])Enum.GetValues(typeof(MedalType));
+		MedalType[] medalTypes = Array.FindAll((MedalType[])Enum.GetValues(typeof(MedalType)), m => m != MedalType.None);
         // Medals are built in enum order, so index 0 is the lowest threshold here and the last
         // index the highest; the medal loops below rely on that order.
         Func<MedalType, Medal> toMedal = m => new Medal
@@ -117,7 +117,7 @@ public class ScoreController : MonoBehaviour
                     // Only trails longer than Rhythm_MinTrailDuration count toward platinum, each
                     // worth 10 raw points per second, e.g. 120 notes plus 40 trail seconds gives
                     // 1200 + 400 = 1600.
-                    rawPlatinumScore = (song.LastingEvents.Count * Rhythm.RawPointsPerNote) + (song.LastingEvents.Filter(ev => ev.Type == LastingEvent.LastingEventType.Trail && ev.Length.Value > Rhythm_MinTrailDuration).Sum(ev => Rhythm.RawPointsPerTrailSecond * ev.Length.Value));
+                    rawPlatinumScore = (song.LastingEvents.Count * Rhythm.RawPointsPerNote) + (song.LastingEvents.Filter(ev => ev.Type == MusicEventType.Note && ev.Length.Value > Rhythm_MinTrailDuration).Sum(ev => Rhythm.RawPointsPerTrailSecond * ev.Length.Value));
                     break;
                 }
 

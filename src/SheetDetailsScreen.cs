@@ -129,12 +129,12 @@ public class SheetDetailsScreen : MonoBehaviour
 		if(PreviousExerciseButton.interactable != canGoToPrevPiece)
 			PreviousExerciseButton.interactable = canGoToPrevPiece;
 
-		// Only Guided and Inverse load and draw the notes; the other types show the missing-sheet
-		// view with listening and style switching disabled.
+		// Only the played songs (drum and rhythm) load and draw the notes; the other types show the
+		// missing-sheet view with listening and style switching disabled.
 		switch (exerciseInfo.GameType)
 		{
-			case GameType.Guided:
-			case GameType.Inverse:
+			case GameType.Drum:
+			case GameType.Rhythm:
 				TimeSignature.SetActive(true);
 				MissingParent.gameObject.SetActive(false);
 				ListenButtonObject.GetComponent<Button>().interactable = true;
@@ -143,10 +143,10 @@ public class SheetDetailsScreen : MonoBehaviour
 				SheetScrollRect.verticalNormalizedPosition = 1;
 				break;
 
-			case GameType.Overwrite:
+			case GameType.Choice:
 			case GameType.Puzzle:
-			case GameType.Improvise:
-			case GameType.Completion:
+			case GameType.Math:
+			case GameType.Rain:
 				MissingParent.gameObject.SetActive(true);
 				TimeSignature.SetActive(false);
 				ListenButtonObject.GetComponent<Button>().interactable = false;
@@ -190,7 +190,7 @@ public class SheetDetailsScreen : MonoBehaviour
 		measures = Measure.CalculateMeasuresFrom(song.LastingEvents, song.TimeSignatures);
 
 		notesPlayer.SetBpm(UserProfile.Active.Difficulty.DefaultBpm());
-		notesPlayer.LoadSounds(song.LastingEvents, forSequencing:true);
+		notesPlayer.LoadSounds(song.LastingEvents);
 
 		// Only the first time signature is shown, even if the song changes meter.
 		timeSignatureUpper.text = song.TimeSignatures[0].BeatsPerMeasure + "";

@@ -61,7 +61,7 @@ public static class TransformUtils
     /// Copy actions run on this node first; children are matched by index and skipped entirely when
     /// child counts differ.
     /// </summary>
-    public static void CopyRecursively(Transform destination, Transform source, params Action<Transform, Transform>[] copyActions)
+    public static void CopyRecursively(this Transform destination, Transform source, params Action<Transform, Transform>[] copyActions)
     {
         foreach (Action<Transform, Transform> action in copyActions)
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class TransformExtensions
@@ -13,5 +14,33 @@ public static class TransformExtensions
 		var position = transform.localPosition;
 		position.y = y;
 		transform.localPosition = position;
+	}
+
+	/// <summary>
+	/// Sets the x scale and scales y and z by the same factor, so the object keeps its proportions.
+	/// </summary>
+	public static void SetLocalScaleXAndKeepAspect(this Transform transform, float x)
+	{
+		transform.localScale *= x / transform.localScale.x;
+	}
+
+	/// <summary>
+	/// Every object under this one, at any depth, each before its own children.
+	/// </summary>
+	public static IEnumerable<Transform> IterateChildrenRecursively(this Transform transform)
+	{
+		foreach (Transform child in transform)
+		{
+			yield return child;
+			foreach (var descendant in child.IterateChildrenRecursively())
+				yield return descendant;
+		}
+	}
+
+	public static void SetLayerRecursively(this Transform transform, int layer)
+	{
+		transform.gameObject.layer = layer;
+		foreach (var descendant in transform.IterateChildrenRecursively())
+			descendant.gameObject.layer = layer;
 	}
 }

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A drawn figure (a note or a rest) of a measure.
+/// A drawn figure (a note or a rest) of a measure, with the event it shows.
 /// </summary>
 public class LastingEventObject : MonoBehaviour
 {
+	public LastingEvent Event { get; set; }
 }

@@ -46,6 +46,9 @@ namespace UnityEngine
             foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.playing = false;
         }
 
+        /// <summary>Freezes the system and the systems under it.</summary>
+        public void Pause() => Stop();
+
         public void Emit(int count) { }
 
         public struct EmissionModule

@@ -168,6 +168,12 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>How long (seconds) the trail behind a moving object lasts; nothing is drawn.</summary>
+    public sealed class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+    }
+
     /// <summary>An orthographic camera over a 1920x1080 screen.</summary>
     public sealed class Camera : Behaviour
     {

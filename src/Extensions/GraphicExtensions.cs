@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class GraphicExtensions
+{
+	public static void SetAlpha(this Graphic graphic, float alpha)
+	{
+		var color = graphic.color;
+		color.a = alpha;
+		graphic.color = color;
+	}
+}
