@@ -66,7 +66,11 @@ namespace Host
                 s.Set(credits, "musicSource", music);
             }),
             // Level selection's own objects come with its controller; the story and the menu already lead here.
-            ("Level Selection", s => s.Canvas("Level Selection")),
+            ("Level Selection", s =>
+            {
+                s.Canvas("Level Selection");
+                s.Figures();
+            }),
             ("Story", s =>
             {
                 var canvas = s.Canvas("Story");
@@ -281,6 +285,11 @@ namespace Host
             Set(options, "fullGameInfo", fullGameInfo);
             return panel;
         }
+
+        /// <summary>The figure drawer of a scene that shows notes: FigureCreator with its pools and
+        /// union builder; its note, animated note and rest prefabs are the templates that the filling
+        /// rules make from their components (head, stem, flag, animators, effects).</summary>
+        public GameObject Figures() => Root("Figure Creator", "FigureCreator", "FigurePools", "UnionBuilder");
 
         public GameObject Inactive(GameObject go)
         {

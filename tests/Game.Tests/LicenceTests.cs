@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("In-process game")]
     public class LicenceTests
     {
         /// <summary>A first start in English, up to the unlock dialog.</summary>
