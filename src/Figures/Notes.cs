@@ -9,8 +9,8 @@ public static class Notes
 
 	public static bool IsAccidental(int semitone)
 	{
-		int tone = tones[semitone % 12];
-		return semitone % 12 > 0 && tones[semitone % 12 - 1] == tone;
+		int pitchClass = semitone % 12;
+		return pitchClass > 0 && tones[pitchClass - 1] == tones[pitchClass];
 	}
 
 	public static int SemitoneToTone(int semitone)

@@ -18,11 +18,12 @@ public class UnionBuilder : MonoBehaviour
 		foreach (var figure in figures)
 		{
 			var note = figure as NoteObject;
-			if (note == null || note.Event.Length.Type.ClosestNonTupletType() >= BeatLengthType.Quarter || group.Count > 0 && Beat(note) != Beat(group[0]))
+			bool beamable = note != null && note.Event.Length.Type.ClosestNonTupletType() < BeatLengthType.Quarter;
+			if (!beamable || group.Count > 0 && Beat(note) != Beat(group[0]))
 			{
 				CreateUnion(options);
 			}
-			if (note != null && note.Event.Length.Type.ClosestNonTupletType() < BeatLengthType.Quarter)
+			if (beamable)
 			{
 				group.Add(note);
 			}
