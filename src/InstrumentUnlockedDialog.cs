@@ -14,7 +14,7 @@ public class InstrumentUnlockedDialog : Dialog
     public static InstrumentUnlockedDialog Create(string instrument, System.Action onConfirm = null)
     {
         // The as cast yields null if the prefab lacks this component, and Setup then throws.
-        var dialog = Create("Dialogs/Instrument Unlocked Dialog", onConfirm) as InstrumentUnlockedDialog;
+        var dialog = Dialog.Create("Dialogs/Instrument Unlocked Dialog", onConfirm) as InstrumentUnlockedDialog;
         dialog.Setup(instrument);
         return dialog;
     }

@@ -176,7 +176,7 @@ public class SheetDetailsScreen : MonoBehaviour
 
 	private void SetupTitle(ExerciseInfo exerciseInfo)
 	{
-		levelText.text = string.Format("{0}: {1}", string.Format(Language.Get("totem-x"), RVUtils.ConvertToRomanNumeral(exerciseInfo.TotemNum)), Progress.GetExerciseName(exerciseInfo));
+		levelText.text = string.Format("{0}: {1}", string.Format(Language.Get("totem-x"), RVUtils.ConvertToRomanNumeral(exerciseInfo.TotemNum)), Progress.GetExerciseName(exerciseInfo, false));
 		gameTypeText.text = Language.Get("game-type-" + exerciseInfo.GameType);
 	}
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// The instrument was released; IsArtificial as in InstrumentPressEvent.
+/// </summary>
+public class InstrumentReleaseEvent
+{
+	public bool IsArtificial;
+}
