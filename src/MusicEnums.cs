@@ -62,6 +62,8 @@ public enum BeatSequenceType
     Quarter2Half1 = 25,
     Quarter4 = 26,
     None = 27,
+    UNKNOWN = 28,
+    QuarterNoteHalfNote = 29,
 }
 
 /// <summary>
