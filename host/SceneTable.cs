@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -54,7 +55,7 @@ namespace Host
                 s.Set(menu, "AmbientAudio", ambience);
                 s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
                 s.Child(canvas, "Trial Banner", "Image", "TrialModeBannerButton", "TrialModeBannerVisibility");
-                s.Root("Theme", "AudioSource", "ThemeAudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
+                Theme(s);
             }),
             ("Credits", s =>
             {
@@ -65,12 +66,69 @@ namespace Host
                 music.clip = AudioClip.Create("Credits Music", 60 * 44100, 1, 44100, false);
                 s.Set(credits, "musicSource", music);
             }),
-            // Level selection's own objects come with its controller; the story and the menu already lead here.
             ("Level Selection", s =>
             {
-                s.Canvas("Level Selection");
+                var canvas = s.Canvas("Level Selection");
+                var level = s.Add(canvas, "LevelSelectionSceneController");
+                s.Add(canvas, "ReloadSceneOnAppUnlocked");
+                var totems = s.Child(canvas, "Totems", "ScrollRect");
+                var totemParent = s.Child(totems, "Totem Parent");
+                totems.GetComponent<ScrollRect>().content = totemParent.GetComponent<RectTransform>();
+                s.Set(level, "TotemsScrollRect", totems.GetComponent<ScrollRect>());
+                s.Set(level, "TotemParent", totemParent.transform);
+                s.Set(level, "totemPrefab", s.Template("Totem", (t, totem) =>
+                    t.Set(t.Add(totem, "TotemObject"), "TotemButton", t.Child(totem, "Button", "Image", "Button").GetComponent<Button>())).GetComponent("TotemObject"));
+                s.Button(canvas, "Back", level, "OnBackButtonClick");
+                s.Set(level, "templeOfInstrumentsButton", s.Button(canvas, "Temple", level, "OnInstrumentButtonClick"));
+                s.Set(level, "figureLibraryButton", s.Button(canvas, "Figure Library", level, "OnFigureButtonClick"));
+
+                // A totem's details, and over them an exercise's sheet, are hidden until a totem is chosen.
+                var details = s.Inactive(s.Child(canvas, "Totem Details", "TotemDetailsScreen"));
+                var detailsScreen = details.GetComponent("TotemDetailsScreen");
+                s.Set(detailsScreen, "totemPiecePrefab", s.Template("Piece", (t, piece) =>
+                {
+                    t.Add(piece, "Image");
+                    t.Set(t.Add(piece, "TotemPiece"), "PieceButton", t.Add(piece, "Button"));
+                }).GetComponent("TotemPiece"));
+                s.Button(details, "Close Details", detailsScreen, "OnBackButtonClick");
+                var sheet = s.Inactive(s.Child(canvas, "Sheet", "SheetDetailsScreen"));
+                var sheetScreen = sheet.GetComponent("SheetDetailsScreen");
+                s.Set(sheetScreen, "ListenButtonObject", s.Button(sheet, "Listen", sheetScreen, "OnListenButtonClick").gameObject);
+                s.Set(sheetScreen, "StyleButtonObject", s.Button(sheet, "Style", sheetScreen, "OnStyleButtonClick").gameObject);
+                s.Set(sheetScreen, "PreviousExerciseButton", s.Button(sheet, "Previous Exercise", sheetScreen, "OnPreviousExerciseButtonClick"));
+                s.Set(sheetScreen, "NextExerciseButton", s.Button(sheet, "Next Exercise", sheetScreen, "OnNextExerciseButtonClick"));
+                s.Button(sheet, "Play", sheetScreen, "OnPlayButtonClick");
+                s.Button(sheet, "Sheet Totem", sheetScreen, "OnTotemClick");
+                s.Button(sheet, "Close Sheet", sheetScreen, "OnBackButtonClick");
+                // Each measure's space has a button that plays that measure.
+                s.Set(sheetScreen, "MeasureSpacePrefab", s.Template("Measure Space", (t, space) => t.Button(space, "Listen Measure", null, null)));
                 s.Figures();
+                Theme(s);
             }),
+            // The temple of instruments: the instrument is pressed (pointer down and up), changed with next and previous.
+            ("Instrument Tuning", s =>
+            {
+                var canvas = s.Canvas("Instrument Tuning");
+                s.Button(canvas, "Back", s.Add(canvas, "InstrumentTuningSceneController"), "OnBackButtonClick");
+                var instrument = s.Child(canvas, "Instrument", "InstrumentController");
+                var controller = instrument.GetComponent("InstrumentController");
+                var button = s.Child(instrument, "Instrument Button", "Image", "Button", "EventTrigger");
+                foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, "Press"), (EventTriggerType.PointerUp, "Release") })
+                {
+                    var entry = new EventTrigger.Entry { eventID = id };
+                    entry.callback.AddPersistentCall(controller, method);
+                    button.GetComponent<EventTrigger>().triggers.Add(entry);
+                }
+                s.Set(controller, "ButtonObject", button);
+                s.Set(controller, "NextInstrumentButton", s.Button(instrument, "Next", controller, "NextInstrument").gameObject);
+                s.Set(controller, "PreviousInstrumentButton", s.Button(instrument, "Previous", controller, "PreviousInstrument").gameObject);
+            }),
+            // The exercises' scenes: their contents come with the exercises.
+            ("Drum Game", s => s.Canvas("Drum Game")),
+            ("Rhythm Game", s => s.Canvas("Rhythm Game")),
+            ("Choice Game", s => s.Canvas("Choice Game")),
+            ("Math Game", s => s.Canvas("Math Game")),
+            ("Puzzle Game", s => s.Canvas("Puzzle Game")),
             ("Story", s =>
             {
                 var canvas = s.Canvas("Story");
@@ -81,12 +139,16 @@ namespace Host
             }),
         };
 
+        /// <summary>The menu music; each menu scene holds one, and a copy that outlives its scene keeps playing.</summary>
+        static void Theme(SceneBuilder s)
+            => s.Root("Theme", "AudioSource", "ThemeAudioSource").GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Theme");
+
         /// <summary>The prefabs that the scripts load with Resources.Load, by path.</summary>
         static readonly Dictionary<string, Action<SceneBuilder>> prefabs = new Dictionary<string, Action<SceneBuilder>>
         {
             ["Prefabs/[Event System]"] = p => p.Root("[Event System]", "EventSystem"),
-            ["Prefabs/[Application]"] = p => p.Root("[Application]"),
-            ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoader"),
+            ["Prefabs/[Application]"] = p => p.Root("[Application]", "ScreenManager"),
+            ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoaderWithLevelInfo"),
             ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog"), "OK", "Confirm"),
             ["Dialogs/Information Dialog Without Interaction"] = p => p.Dialog("InformationDialog_WithoutInteraction"),
             ["Dialogs/Confirmation Dialog"] = p =>
@@ -146,6 +208,10 @@ namespace Host
                 p.Set(dialog, "cancelButton", p.Button(dialog, "Cancel", "Cancel"));
                 p.Set(dialog, "exitButton", p.Child(dialog.gameObject, "Exit", "Button").GetComponent<Button>());
             },
+            ["Dialogs/Totem Unlocked Dialog"] = p => p.Button(p.Dialog("TotemUnlockedDialog"), "OK", "Confirm"),
+            ["Dialogs/Instrument Unlocked Dialog"] = p => p.Button(p.Dialog("InstrumentUnlockedDialog"), "OK", "Confirm"),
+            ["Dialogs/Inner Temple Unlocked Dialog"] = p => p.Button(p.Dialog("InnerTempleUnlockedDialog"), "OK", "Confirm"),
+            ["Dialogs/Figure Library Unlocked Dialog"] = p => p.Button(p.Dialog("FigureLibraryUnlockedDialog"), "OK", "Confirm"),
             ["Dialogs/Full Game Features Dialog"] = p =>
             {
                 var dialog = p.Dialog("FullGameFeaturesDialog");
@@ -290,6 +356,17 @@ namespace Host
         /// union builder; its note, animated note and rest prefabs are the templates that the filling
         /// rules make from their components (head, stem, flag, animators, effects).</summary>
         public GameObject Figures() => Root("Figure Creator", "FigureCreator", "FigurePools", "UnionBuilder");
+
+        /// <summary>A prefab that a field holds (its root a UI object), built like scene objects and
+        /// filled by the same rules; only Instantiate brings it to life.</summary>
+        public GameObject Template(string name, Action<SceneBuilder, GameObject> build) => Assets.Build(() =>
+        {
+            var builder = new SceneBuilder(host, what + ", template " + name);
+            var root = builder.Root(name, "RectTransform");
+            build(builder, root);
+            builder.Fill();
+            return root;
+        });
 
         public GameObject Inactive(GameObject go)
         {

@@ -17,6 +17,16 @@ public static class TransformExtensions
 	}
 
 	/// <summary>
+	/// Moves the object along x in world space.
+	/// </summary>
+	public static void AddToPositionX(this Transform transform, float x)
+	{
+		var position = transform.position;
+		position.x += x;
+		transform.position = position;
+	}
+
+	/// <summary>
 	/// Sets the x scale and scales y and z by the same factor, so the object keeps its proportions.
 	/// </summary>
 	public static void SetLocalScaleXAndKeepAspect(this Transform transform, float x)

@@ -58,7 +58,7 @@ public class TotemDetailsScreen : MonoBehaviour
 		foreach (var exercise in Progress.GetExercisesOfTotem(totemNum))
 		{
 			var piece = Instantiate(totemPiecePrefab, piecesParent, false);
-			piece.name = exercise.GetID();
+			piece.name = "Exercise " + exercise.ExerciseNum;
 			piece.ExerciseInfo = exercise;
 			piece.PieceButton.image.sprite = pieceSprites.Get(exercise.GameType + " " + GetMedal(exercise));
 			piece.NameText.text = Progress.GetExerciseName(exercise, true);

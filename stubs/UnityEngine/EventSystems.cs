@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: UIBehaviour, the EventSystem (its selection and its
-// raycasts over the enabled raycasters), the event data, the handler interfaces and ExecuteEvents.
+// raycasts over the enabled raycasters), the event data, the handler interfaces, ExecuteEvents and
+// EventTrigger (the calls a scene wires to pointer events).
 // No input module runs: pointer events come from the host through UnityEngine.StandIn.UIPointer.
 using System;
 using System.Collections.Generic;
@@ -208,6 +209,34 @@ namespace UnityEngine.EventSystems
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+
+    /// <summary>Runs the calls that the scene wires to each pointer event reaching its object.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Run(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var entry in triggers.Where(e => e.eventID == id).ToList()) entry.callback.Invoke(eventData);
+        }
+
+        public void OnPointerEnter(PointerEventData eventData) => Run(EventTriggerType.PointerEnter, eventData);
+        public void OnPointerExit(PointerEventData eventData) => Run(EventTriggerType.PointerExit, eventData);
+        public void OnPointerDown(PointerEventData eventData) => Run(EventTriggerType.PointerDown, eventData);
+        public void OnPointerUp(PointerEventData eventData) => Run(EventTriggerType.PointerUp, eventData);
+        public void OnPointerClick(PointerEventData eventData) => Run(EventTriggerType.PointerClick, eventData);
+    }
 
     /// <summary>Calls a handler interface on the enabled components of an object.</summary>
     public static class ExecuteEvents

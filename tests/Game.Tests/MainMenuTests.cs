@@ -8,7 +8,7 @@ namespace Game.Tests
     public class MainMenuTests
     {
         /// <summary>A first start in English up to the main menu, the intro skipped and the hint closed.</summary>
-        static readonly string[] ToMainMenu =
+        internal static readonly string[] ToMainMenu =
         {
             "wait 1", "click Toggle", "wait 0.5", "click Accept", "wait 1", "click English", "wait 1",
             "click Skip", "wait 1", "key Space", "wait 1", "click OK", "wait 1",
@@ -162,8 +162,8 @@ namespace Game.Tests
             Assert.Equal("scene loaded: Level Selection", output.Last(l => l.StartsWith("scene loaded")));
 
             output = host.Run("wait 1", "click Skip", "wait 1", "key Space", "wait 1", "click OK", "wait 1",
-                "click Start", "wait 1", "key Escape", "wait 1");
-            Assert.Equal(new[] { "scene loaded: Startup", "scene loaded: Main Menu", "scene loaded: Story", "scene loaded: Level Selection" },
+                "click Start", "wait 1");
+            Assert.Equal(new[] { "scene loaded: Startup", "scene loaded: Main Menu", "scene loaded: Level Selection" },
                 output.Where(l => l.StartsWith("scene loaded")));
         }
 
