@@ -62,6 +62,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnExpiredLicenceIsToldOnceAndKeepsThePaidTotemsLocked()
+        {
+            Userdata.License = new LicenseData("abc-123", "XYZ", new[] { AppFeatures.FullGame }, new DateTime(2020, 1, 31), null);
+            try
+            {
+                Open(3, 0);
+                Assert.Equal("Your licence expired on 2020/01/31.", Find("Text")?.GetComponent<TMPro.TMP_Text>().text);
+                Assert.True(Userdata.LicenseDynamicData.HasShownLicenseExpiredMessage);
+                Assert.True(Totem(3).interactable);
+
+                host.Execute("click OK");
+                Open(4, 0);
+                Assert.Null(Find("Text"));
+                Assert.False(Totem(4).interactable);
+            }
+            finally
+            {
+                Userdata.License = null;
+                Userdata.LicenseDynamicData.HasShownLicenseExpiredMessage = false;
+            }
+        }
+
+        [Fact]
         public void ATotemsExercisesShowTheirMedalsAndOpenUpToTheProfilesProgress()
         {
             Open(2, 2);
