@@ -100,6 +100,9 @@ namespace Host
                 s.Button(sheet, "Play", sheetScreen, "OnPlayButtonClick");
                 s.Button(sheet, "Sheet Totem", sheetScreen, "OnTotemClick");
                 s.Button(sheet, "Close Sheet", sheetScreen, "OnBackButtonClick");
+                var sheetBack = new UnityEngine.Events.UnityEvent();
+                sheetBack.AddPersistentCall(sheetScreen, "OnBackButtonClick");
+                s.Set(s.Child(sheet, "Input Context", "InputContextComponent").GetComponent("InputContextComponent"), "onBack", sheetBack);
                 // Each measure's space has a button that plays that measure.
                 s.Set(sheetScreen, "MeasureSpacePrefab", s.Template("Measure Space", (t, space) => t.Button(space, "Listen Measure", null, null)));
                 s.Figures();
