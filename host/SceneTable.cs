@@ -36,9 +36,7 @@ namespace Host
                 // The players menu starts in place; the controller's Start slides it away.
                 var players = s.Child(canvas, "Players Menu", "ScrollRect", "InputContextComponent", "PlayersMenuController");
                 s.Set(menu, "PlayersMenu", players.GetComponent<RectTransform>());
-                var onBack = new UnityEngine.Events.UnityEvent();
-                onBack.AddPersistentCall(menu, "CloseMenu");
-                s.Set(players.GetComponent("InputContextComponent"), "onBack", onBack);
+                s.OnBack(players.GetComponent("InputContextComponent"), menu, "CloseMenu");
                 s.Set(players.GetComponent("PlayersMenuController"), "SceneController", canvas);
                 s.Set(players.GetComponent("PlayersMenuController"), "PlayersParent", s.Child(players, "Players").transform);
                 s.Set(players.GetComponent("PlayersMenuController"), "AddPlayerButton", s.Button(players, "Add Player", null, null));
@@ -100,9 +98,7 @@ namespace Host
                 s.Button(sheet, "Play", sheetScreen, "OnPlayButtonClick");
                 s.Button(sheet, "Sheet Totem", sheetScreen, "OnTotemClick");
                 s.Button(sheet, "Close Sheet", sheetScreen, "OnBackButtonClick");
-                var sheetBack = new UnityEngine.Events.UnityEvent();
-                sheetBack.AddPersistentCall(sheetScreen, "OnBackButtonClick");
-                s.Set(s.Child(sheet, "Input Context", "InputContextComponent").GetComponent("InputContextComponent"), "onBack", sheetBack);
+                s.OnBack(s.Child(sheet, "Input Context", "InputContextComponent").GetComponent("InputContextComponent"), sheetScreen, "OnBackButtonClick");
                 // Each measure's space has a button that plays that measure.
                 s.Set(sheetScreen, "MeasureSpacePrefab", s.Template("Measure Space", (t, space) => t.Button(space, "Listen Measure", null, null)));
                 s.Figures();
@@ -297,6 +293,14 @@ namespace Host
         }
 
         public Button Button(Component dialog, string name, string method) => Button(dialog.gameObject, name, dialog, method);
+
+        /// <summary>Wires an input context's back key to the target's method, as in the scene.</summary>
+        public void OnBack(Component inputContext, Component target, string method)
+        {
+            var onBack = new UnityEngine.Events.UnityEvent();
+            onBack.AddPersistentCall(target, method);
+            Set(inputContext, "onBack", onBack);
+        }
 
         /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>
         public Component Dialog(string typeName) => Add(Canvas(typeName), typeName);

@@ -97,11 +97,8 @@ public class FigureLibraryTree : MonoBehaviour
 	private static List<LastingEvent> GetRowEvents(int count)
 	{
 		List<LastingEvent> events = new List<LastingEvent>(count);
-		for (int i = 0; i < count; i++)
-		{
-			BeatLength length = BeatLength.CreateFromPowerOfTwo(count);
-			events.Add(new NoteEvent(i * length.Value, length, 0, 0));
-		}
+		BeatLength length = BeatLength.CreateFromPowerOfTwo(count);
+		for (int i = 0; i < count; i++) events.Add(new NoteEvent(i * length.Value, length, 0, 0));
 		return events;
 	}
 }
