@@ -29,11 +29,10 @@ public static class Progress
     public static ExerciseInfo GetExerciseAfter(ExerciseInfo ex)
     {
         var currentTotem = AllExercises[ex.TotemNum - 1];
+        // The exercise's position in its totem: the extra totem's exercises are numbered from 1.
+        var index = currentTotem.FindIndex(e => e.ExerciseNum == ex.ExerciseNum);
         
-        // This compares an exercise number against a list index, so it assumes the exercise count
-        // and numbering of the totem line up. For example, with 4 exercises numbered 1 to 4,
-        // exercise 3 already counts as the last one.
-        if (ex.ExerciseNum >= currentTotem.Count - 1)
+        if (index >= currentTotem.Count - 1)
         {
             // Go to next totem
                 
@@ -55,9 +54,7 @@ public static class Progress
             }
         }
                 
-        // This picks by list position, not by exercise number. With numbering from 1, index
-        // ExerciseNum + 1 is two exercises ahead.
-        return currentTotem[ex.ExerciseNum + 1];
+        return currentTotem[index + 1];
     }
 
     public static ExerciseInfo GetExerciseInfo(int totemId, int exerciseNum, GameType gameType)

@@ -27,9 +27,9 @@ public class ScoreControllerLives : MonoBehaviour
     public void SetLives(int nLives)
     {
         const float fadedAmount = .3f;
-        // Slots from nLives up are faded; the rest are fully opaque. nLives above maxNLives would
-        // index past the list.
-        for (int i = maxNLives - 1; i >= nLives; i--)
+        // Slots from nLives up are faded; the rest are fully opaque. A life lost after the last one
+        // leaves all faded. nLives above maxNLives would index past the list.
+        for (int i = maxNLives - 1; i >= Mathf.Max(nLives, 0); i--)
         {
             lifeImages[i].SetAlpha(fadedAmount);
         }
