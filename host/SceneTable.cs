@@ -127,7 +127,43 @@ namespace Host
             ("Rhythm Game", s => s.Canvas("Rhythm Game")),
             ("Choice Game", s => s.Canvas("Choice Game")),
             ("Math Game", s => s.Canvas("Math Game")),
-            ("Puzzle Game", s => s.Canvas("Puzzle Game")),
+            // A picture cut into tiles (named 1 to 9 in their solved order) that a click selects and a second click swaps.
+            ("Puzzle Game", s =>
+            {
+                var canvas = s.Canvas("Puzzle Game");
+                var puzzle = s.Add(s.Root("Puzzle"), "SwapPuzzleController");
+                s.Set(puzzle, "PuzzlePiecePrefab", s.Template("Puzzle Piece", (t, piece) =>
+                {
+                    foreach (var component in new[] { "MeshRenderer", "BoxCollider", "SwapPuzzlePiece" }) t.Add(piece, component);
+                    piece.transform.localScale = new Vector3(2f, 2f, 1f);
+                }));
+                s.Set(puzzle, "MovingStoneSounds", new[] { (AudioClip)Assets.Placeholder(typeof(AudioClip), "Moving Stone") });
+                s.Set(puzzle, "scoreController", s.Add(s.Child(canvas, "Score"), "ScoreController"));
+                s.Set(puzzle, "MenuButton", s.PauseButton(canvas));
+            }),
+            // After a level-up: the figures that the new level unlocks, one by one.
+            ("New Figures", s =>
+            {
+                var canvas = s.Canvas("New Figures");
+                var controller = s.Add(canvas, "UnlockedSequenceController");
+                s.Add(canvas, "Image");
+                s.Inactive(s.Child(canvas, "Background"));
+                s.Set(controller, "SoundButton", s.Inactive(s.Button(canvas, "Sound", controller, "OnSoundButtonClick").gameObject).GetComponent<Button>());
+                s.Set(controller, "NextButton", s.Inactive(s.Button(canvas, "Next", controller, "OnNextButtonClick").gameObject).GetComponent<Button>());
+                s.Set(controller, "SequencesParent", s.Root("Sequences").transform);
+                s.Figures();
+            }),
+            // After the story's last totem: a slideshow that the skip key advances.
+            ("Ending", s =>
+            {
+                var canvas = s.Canvas("Ending");
+                var ending = s.Add(canvas, "EndingSceneController");
+                var sections = s.Child(canvas, "Sections");
+                for (var i = 1; i <= 3; i++) s.Child(sections, "Section " + i, "CanvasGroup");
+                s.Set(ending, "sectionsParent", sections.transform);
+                Theme(s);
+                s.Set(ending, "themeAudioSource", s.Objects.Last().GetComponent<AudioSource>());
+            }),
             ("Story", s =>
             {
                 var canvas = s.Canvas("Story");
@@ -190,6 +226,9 @@ namespace Host
                 var dialog = p.Dialog("OptionsMenuDialog");
                 p.Set(dialog, "optionsMenu", p.Options(dialog.gameObject, "Options").GetComponent("OptionsMenuController"));
                 p.Set(dialog, "BackButton", p.Button(dialog.gameObject, "Back", null, null));
+                // The restart warnings show only once a setting changes.
+                foreach (var field in new[] { "RestartDifficultyWarning", "RestartDelayWarning", "RestartMicrophoneWarining" })
+                    p.Set(dialog, field, p.Inactive(p.Child(dialog.gameObject, field)).GetComponent<RectTransform>());
             },
             ["Dialogs/Unlock Full Version Dialog"] = p =>
             {
@@ -211,6 +250,24 @@ namespace Host
             ["Dialogs/Instrument Unlocked Dialog"] = p => p.Button(p.Dialog("InstrumentUnlockedDialog"), "OK", "Confirm"),
             ["Dialogs/Inner Temple Unlocked Dialog"] = p => p.Button(p.Dialog("InnerTempleUnlockedDialog"), "OK", "Confirm"),
             ["Dialogs/Figure Library Unlocked Dialog"] = p => p.Button(p.Dialog("FigureLibraryUnlockedDialog"), "OK", "Confirm"),
+            ["Dialogs/Exercise Finished Dialog"] = p =>
+            {
+                var dialog = p.Dialog("ExerciseFinishedDialog");
+                p.Button(dialog, "Retry", "OnRetryButtonClick");
+                p.Set(dialog, "NextButton", p.Button(dialog, "Next", "OnNextButtonClick"));
+                p.Button(dialog, "Totems", "OnBackButtonClick");
+                // The rate prompt, shown over the dialog when it is time to ask.
+                p.Set(dialog, "rateMenuPrefab", p.Template("Rate Menu", (t, menu) =>
+                {
+                    var rate = t.Add(menu, "RateMenu");
+                    foreach (var (field, name, method) in new[] { ("ButtonYes", "Rate Yes", "OnYesClick"), ("ButtonNo", "Rate No", "OnNoClick"), ("ButtonAskLater", "Ask Later", "OnAskMeLaterClick") })
+                    {
+                        var button = t.Button(menu, name, rate, method);
+                        t.Child(button.gameObject, "Label", "TextMeshProUGUI");
+                        t.Set(rate, field, button);
+                    }
+                }).GetComponent("RateMenu"));
+            },
             ["Dialogs/Full Game Features Dialog"] = p =>
             {
                 var dialog = p.Dialog("FullGameFeaturesDialog");
@@ -300,6 +357,14 @@ namespace Host
             var onBack = new UnityEngine.Events.UnityEvent();
             onBack.AddPersistentCall(target, method);
             Set(inputContext, "onBack", onBack);
+        }
+
+        /// <summary>An exercise's pause control: a button whose click pauses the game and opens the options.</summary>
+        public GameObject PauseButton(GameObject parent)
+        {
+            var button = Button(parent, "Pause", null, null);
+            button.onClick.AddPersistentCall(Add(button.gameObject, "PauseMenuButton"), "OnClick");
+            return button.gameObject;
         }
 
         /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>

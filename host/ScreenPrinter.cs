@@ -1,5 +1,6 @@
 // The host's `screen` command: the loaded scenes' active objects as an indented tree, with what a
 // player would see on each.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -47,6 +48,8 @@ namespace Host
                     case Slider slider: seen.Add("[value " + slider.value.ToString(CultureInfo.InvariantCulture) + "]"); break;
                     case Image image when image.sprite != null: seen.Add("[sprite " + image.sprite.name + "]"); break;
                     case SpriteRenderer sprite when sprite.sprite != null: seen.Add("[sprite " + sprite.sprite.name + "]"); break;
+                    // A textured piece of the world (a puzzle tile): where it stands.
+                    case MeshRenderer mesh: seen.Add(FormattableString.Invariant($"[at {mesh.transform.position.x:0.##} {mesh.transform.position.y:0.##}]")); break;
                 }
                 if (c is Selectable s && !s.IsInteractable()) seen.Add("[not interactable]");
                 if (IsDialog(c.GetType())) seen.Add("[dialog " + c.GetType().Name + "]");

@@ -6,4 +6,30 @@ public static class ListExtensions
 	{
 		return list[list.Count - 1];
 	}
+
+	public static void Swap<T>(this List<T> list, int first, int second)
+	{
+		var item = list[first];
+		list[first] = list[second];
+		list[second] = item;
+	}
+
+	/// <summary>
+	/// Fisher-Yates with the game's random numbers, so a seeded run shuffles the same way.
+	/// </summary>
+	public static void Shuffle<T>(this IList<T> list)
+	{
+		for (var i = list.Count - 1; i > 0; i--)
+		{
+			var j = UnityEngine.Random.Range(0, i + 1);
+			var item = list[i];
+			list[i] = list[j];
+			list[j] = item;
+		}
+	}
+
+	public static T ChooseRandom<T>(this IList<T> list)
+	{
+		return list[UnityEngine.Random.Range(0, list.Count)];
+	}
 }

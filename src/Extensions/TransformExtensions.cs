@@ -16,6 +16,35 @@ public static class TransformExtensions
 		transform.localPosition = position;
 	}
 
+	public static void SetLocalPositionZ(this Transform transform, float z)
+	{
+		var position = transform.localPosition;
+		position.z = z;
+		transform.localPosition = position;
+	}
+
+	public static void AddToLocalPositionY(this Transform transform, float y)
+	{
+		transform.SetLocalPositionY(transform.localPosition.y + y);
+	}
+
+	/// <summary>
+	/// Sets x in world space.
+	/// </summary>
+	public static void SetPositionX(this Transform transform, float x)
+	{
+		var position = transform.position;
+		position.x = x;
+		transform.position = position;
+	}
+
+	public static void AddToLocalScaleY(this Transform transform, float y)
+	{
+		var scale = transform.localScale;
+		scale.y += y;
+		transform.localScale = scale;
+	}
+
 	/// <summary>
 	/// Moves the object along x in world space.
 	/// </summary>

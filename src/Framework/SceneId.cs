@@ -14,4 +14,6 @@ public enum SceneId
 	MathGame = 8,
 	RainGame = 9,
 	PuzzleGame = 10,
+	NewFigures = 11,
+	Ending = 12,
 }

@@ -15,6 +15,8 @@ public static class SceneIdExtensions
 			case SceneId.ChoiceAnswerGame: return "Choice Game";
 			case SceneId.MathGame: return "Math Game";
 			case SceneId.RainGame: return "Rain Game";
+			case SceneId.NewFigures: return "New Figures";
+			case SceneId.Ending: return "Ending";
 			default: return "Puzzle Game";
 		}
 	}
