@@ -9,4 +9,11 @@ public static class GraphicExtensions
 		color.a = alpha;
 		graphic.color = color;
 	}
+
+	public static void SetAlpha(this SpriteRenderer renderer, float alpha)
+	{
+		var color = renderer.color;
+		color.a = alpha;
+		renderer.color = color;
+	}
 }
