@@ -215,7 +215,7 @@ public class MathGameController : MonoBehaviour {
         BeatsPerMeasure = this.gameplayLastingEvents.GetStartingBeatsPerMeasure()
     });
 
-    Events.Raise(new GameTypeSelectEvent { GameType = GameType.Drum });
+    Events.Raise(new GameTypeSelectEvent { GameType = GameType.Math });
   }
 
   private void OnResetGame(ResetGameEvent ev) {
