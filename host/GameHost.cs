@@ -87,21 +87,28 @@ namespace Host
 
         /// <summary>The active object with that name, or whose path ends in "A/B"; failing that, a part
         /// of the path may be the text that an object shows (a profile's name in a list). The newest
-        /// root (a dialog over the scene) is searched first, as a player sees it on top.</summary>
+        /// root (a dialog over the scene) is searched first, as a player sees it on top. "NAME:N" is the
+        /// Nth of several objects of that name or path, counted in the order that `screen` lists them.</summary>
         public static GameObject FindActive(string name)
         {
+            var numbered = System.Text.RegularExpressions.Regex.Match(name, @"^(.+):(\d+)$");
+            if (numbered.Success)
+                return AllActive().Where(go => Matches(go, numbered.Groups[1].Value.Split('/'), false)).ElementAtOrDefault(int.Parse(numbered.Groups[2].Value) - 1);
             var path = name.Split('/');
             var topFirst = Player.RootObjects.Reverse().SelectMany(root => AllActive(root.transform)).ToList();
             foreach (var byText in new[] { false, true })
                 foreach (var go in topFirst)
-                {
-                    var t = go.transform;
-                    var matches = true;
-                    for (var i = path.Length - 1; i >= 0 && matches; i--, t = t?.parent)
-                        matches = t != null && (t.name == path[i] || byText && Shows(t.gameObject, path[i]));
-                    if (matches) return go;
-                }
+                    if (Matches(go, path, byText)) return go;
             return null;
+        }
+
+        static bool Matches(GameObject go, string[] path, bool byText)
+        {
+            var t = go.transform;
+            var matches = true;
+            for (var i = path.Length - 1; i >= 0 && matches; i--, t = t?.parent)
+                matches = t != null && (t.name == path[i] || byText && Shows(t.gameObject, path[i]));
+            return matches;
         }
 
         static bool Shows(GameObject go, string text)

@@ -126,7 +126,56 @@ namespace Host
             ("Drum Game", s => s.Canvas("Drum Game")),
             ("Rhythm Game", s => s.Canvas("Rhythm Game")),
             ("Choice Game", s => s.Canvas("Choice Game")),
-            ("Math Game", s => s.Canvas("Math Game")),
+            // Figure groups float on buoys; the player drags them into the canoe's slots (one a beat) in the order heard.
+            ("Math Game", s =>
+            {
+                var canvas = s.Canvas("Math Game");
+                var math = s.Add(s.Root("Math"), "MathGameController");
+                s.Set(math, "BuoyPrefab", s.Template("Buoy", (t, buoy) =>
+                {
+                    t.Add(buoy, "Buoy");
+                    t.Set(t.Slot(buoy, "Figure Slot").GetComponent("FigureSlot"), "IsBuoy", true);
+                }).GetComponent("Buoy"));
+                s.Set(math, "FigureGroupPrefab", s.Template("Figure Group", (t, group) =>
+                    t.Set(t.Add(group, "FigureGroup"), "DragArea", t.Child(group, "DragArea", "BoxCollider2D", "DragObjectBehaviour").GetComponent<BoxCollider2D>())).GetComponent("FigureGroup"));
+                var canoe = s.Root("Canoe", "Canoe");
+                var slots = s.Child(canoe, "Slots");
+                s.Set(canoe.GetComponent("Canoe"), "FigureSlotsParent", slots.transform);
+                for (var i = 0; i < 4; i++) s.Slot(slots, "Slot " + (i + 1)).transform.localPosition = new Vector3(-525 + 350 * i, 0, 0);
+                // The rows where the buoys are laid out: a position and a size (its scale).
+                foreach (var (field, y) in new[] { ("TopArea", 330), ("BottomArea", -350) })
+                {
+                    var area = s.Child(math.gameObject, field).transform;
+                    s.Set(math, field, area);
+                    area.position = new Vector3(0, y, 0);
+                    area.localScale = new Vector3(1800, 60, 1);
+                }
+                var camera = s.Root("Main Camera", "Camera").GetComponent<Camera>();
+                camera.transform.position = new Vector3(0, 0, -1000);
+                camera.orthographicSize = 540;
+                s.Set(math, "Camera", camera);
+                var xama = s.Root("Xama", "Animator", "AudioSource");
+                foreach (var state in new[] { "xama idle", "xama soprar" }) xama.GetComponent<Animator>().DefineState(state, 2f);
+                s.Set(math, "Xama", xama.GetComponent<Animator>());
+                var metronome = s.Child(canvas, "Metronome", "MetronomeController").GetComponent("MetronomeController");
+                var metronomeAnimator = s.Child(metronome.gameObject, "Metronome Animator", "Animator").GetComponent<Animator>();
+                metronomeAnimator.DefineState("tic tac", 1f);
+                s.Set(metronome, "MetronomeAnimator", metronomeAnimator);
+                s.Set(metronome, "MetronomeHeadSprites", new[] { "Easy", "Normal", "Hard" }.Select(d => (Sprite)Assets.Placeholder(typeof(Sprite), "Metronome Head " + d)).ToArray());
+                // The speed buttons show while the game is paused.
+                var speed = s.Inactive(s.Child(metronome.gameObject, "Speed Buttons"));
+                s.Set(metronome, "SpeedButtonsParent", speed.transform);
+                s.Set(metronome, "speedUpButton", s.Button(speed, "Speed Up", metronome, "DifficultyUp"));
+                s.Set(metronome, "speedDownButton", s.Button(speed, "Speed Down", metronome, "DifficultyDown"));
+                // The tutorial (no instrument here) wakes before the score, which cannot take the
+                // difficulty change that the tutorial's Awake makes until the game sets it up.
+                var tutorial = s.Add(s.Child(canvas, "Tutorial"), "TutorialController");
+                s.Set(tutorial, "InstrumentController", null);
+                s.Set(tutorial, "ViewCamera", camera);
+                s.Add(s.Child(canvas, "Score"), "ScoreController");
+                s.PauseButton(canvas);
+                s.Figures();
+            }),
             // A picture cut into tiles (named 1 to 9 in their solved order) that a click selects and a second click swaps.
             ("Puzzle Game", s =>
             {
@@ -305,6 +354,7 @@ namespace Host
         readonly GameHost host;
         readonly string what;
         readonly List<GameObject> objects = new List<GameObject>();
+        readonly HashSet<(object, string)> leftEmpty = new HashSet<(object, string)>();
 
         internal SceneBuilder(GameHost host, string what)
         {
@@ -365,6 +415,19 @@ namespace Host
             var button = Button(parent, "Pause", null, null);
             button.onClick.AddPersistentCall(Add(button.gameObject, "PauseMenuButton"), "OnClick");
             return button.gameObject;
+        }
+
+        /// <summary>A figure slot (of a buoy or of the canoe): its collider on the layer where the game
+        /// looks for the slot under a dragged figure group.</summary>
+        public GameObject Slot(GameObject parent, string name)
+        {
+            var slot = Child(parent, name, "FigureSlot");
+            var collider = Child(slot, "Collider", "BoxCollider2D");
+            if (!LayerMask.Layers.Contains("Figure Slots Detection")) LayerMask.Layers.Add("Figure Slots Detection");
+            collider.layer = LayerMask.NameToLayer("Figure Slots Detection");
+            collider.GetComponent<BoxCollider2D>().size = new Vector2(350, 256);
+            Set(slot.GetComponent("FigureSlot"), "Collider", collider.GetComponent<BoxCollider2D>());
+            return slot;
         }
 
         /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>
@@ -458,10 +521,12 @@ namespace Host
             return go.AddComponent(type);
         }
 
-        /// <summary>Sets a field or property of a component (or of a serializable object it holds), public or not.</summary>
+        /// <summary>Sets a field or property of a component (or of a serializable object it holds), public or
+        /// not; a field set to null is one that the scene leaves empty, and the filling rules leave it so.</summary>
         public void Set(object component, string member, object value)
         {
             if (component == null || component is Component c && c == null) return;
+            if (value == null) leftEmpty.Add((component, member));
             var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             for (var t = component.GetType(); t != null; t = t.BaseType)
             {
@@ -481,20 +546,23 @@ namespace Host
         public static Type TypeNamed(string name)
             => assemblies.Select(a => a.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name)).FirstOrDefault(t => t != null);
 
-        internal void Fill() => new Filler(objects).Run();
+        internal void Fill() => new Filler(objects, leftEmpty).Run();
     }
 
     /// <summary>The filling rules: a null serialized field of a game component type binds to the
     /// instance that this scene (or prefab) holds, else to a new child named after the field; an engine
     /// type gets a new child; a field whose name ends in "Prefab" gets a detached template; assets
-    /// get placeholders; null arrays, lists, strings and serializable classes become empty ones.</summary>
+    /// get placeholders; null arrays, lists, strings and serializable classes become empty ones. A field
+    /// that the table sets to null stays empty.</summary>
     sealed class Filler
     {
         readonly List<GameObject> objects;
         readonly Queue<Component> queue = new Queue<Component>();
+        readonly HashSet<(object, string)> leftEmpty;
 
-        internal Filler(List<GameObject> roots)
+        internal Filler(List<GameObject> roots, HashSet<(object, string)> leftEmpty = null)
         {
+            this.leftEmpty = leftEmpty ?? new HashSet<(object, string)>();
             objects = roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Distinct().ToList();
         }
 
@@ -514,6 +582,7 @@ namespace Host
                 {
                     if (field.IsNotSerialized || field.IsInitOnly) continue;
                     if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) continue;
+                    if (leftEmpty.Contains((c, field.Name))) continue;
                     var value = Value(c, field.Name, field.FieldType, field.GetValue(c));
                     if (value != null) field.SetValue(c, value);
                 }
