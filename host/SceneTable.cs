@@ -162,8 +162,8 @@ namespace Host
                 metronomeAnimator.DefineState("tic tac", 1f);
                 s.Set(metronome, "MetronomeAnimator", metronomeAnimator);
                 s.Set(metronome, "MetronomeHeadSprites", new[] { "Easy", "Normal", "Hard" }.Select(d => (Sprite)Assets.Placeholder(typeof(Sprite), "Metronome Head " + d)).ToArray());
-                // The speed buttons show while the game is paused.
-                var speed = s.Inactive(s.Child(metronome.gameObject, "Speed Buttons"));
+                // The speed buttons show while the game is paused, beside the metronome, which the pause hides.
+                var speed = s.Inactive(s.Child(canvas, "Speed Buttons"));
                 s.Set(metronome, "SpeedButtonsParent", speed.transform);
                 s.Set(metronome, "speedUpButton", s.Button(speed, "Speed Up", metronome, "DifficultyUp"));
                 s.Set(metronome, "speedDownButton", s.Button(speed, "Speed Down", metronome, "DifficultyDown"));
@@ -207,21 +207,24 @@ namespace Host
             {
                 var canvas = s.Canvas("Ending");
                 var ending = s.Add(canvas, "EndingSceneController");
-                var sections = s.Child(canvas, "Sections");
-                for (var i = 1; i <= 3; i++) s.Child(sections, "Section " + i, "CanvasGroup");
-                s.Set(ending, "sectionsParent", sections.transform);
+                s.Set(ending, "sectionsParent", Sections(s, canvas, 3));
                 Theme(s);
                 s.Set(ending, "themeAudioSource", s.Objects.Last().GetComponent<AudioSource>());
             }),
             ("Story", s =>
             {
                 var canvas = s.Canvas("Story");
-                var story = s.Add(canvas, "StorySceneController");
-                var sections = s.Child(canvas, "Sections");
-                for (var i = 1; i <= 5; i++) s.Child(sections, "Section " + i, "CanvasGroup");
-                s.Set(story, "sectionsParent", sections.transform);
+                s.Set(s.Add(canvas, "StorySceneController"), "sectionsParent", Sections(s, canvas, 5));
             }),
         };
+
+        /// <summary>A slideshow's sections, each faded in and out through its canvas group.</summary>
+        static Transform Sections(SceneBuilder s, GameObject canvas, int count)
+        {
+            var sections = s.Child(canvas, "Sections");
+            for (var i = 1; i <= count; i++) s.Child(sections, "Section " + i, "CanvasGroup");
+            return sections.transform;
+        }
 
         /// <summary>The menu music; each menu scene holds one, and a copy that outlives its scene keeps playing.</summary>
         static void Theme(SceneBuilder s)

@@ -146,6 +146,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRatePromptAsksAtTheSixthFinishAndAnAnswerEndsTheAsking()
+        {
+            var scores = Puzzle(5, 0);
+            Directory.CreateDirectory(Path.Combine(dataDir, "Internal"));
+            Directory.CreateDirectory(Path.Combine(dataDir, "Users/default"));
+            File.WriteAllText(Path.Combine(dataDir, "Users/default/ask_later"), "4");
+            ExerciseFinishedDialog.Create_Drum(Count(scores, 1, 1, 1, 0, 0));
+            Assert.Null(Find("Rate Yes"));
+            host.Execute("click Retry");
+
+            ExerciseFinishedDialog.Create_Drum(Count(scores, 1, 1, 1, 0, 0));
+            host.Wait(1);
+            host.Execute("click Rate No");
+            Assert.Equal("false", File.ReadAllText(Path.Combine(dataDir, "Internal/has_rated")));
+            host.Execute("click Rate No");
+            host.Wait(1);
+            Assert.Null(Find("Rate Yes"));
+            Assert.Equal("6", File.ReadAllText(Path.Combine(dataDir, "Users/default/ask_later")));
+        }
+
+        [Fact]
         public void ALevelUpShowsTheNewFiguresThenTheUnlockDialogs()
         {
             var scores = Puzzle(1, 4);
@@ -180,6 +201,12 @@ namespace Game.Tests
             host.Execute("click Totems");
             host.Wait(2);
             Assert.Equal("Ending", Scene);
+            for (var i = 0; i < 5 && Scene == "Ending"; i++)
+            {
+                host.Execute("key Space");
+                host.Wait(1);
+            }
+            Assert.Equal("Level Selection", Scene);
 
             // The extra totem is numbered from 1: its first exercise is followed by its second. Its
             // exercises have lives (a miss after the last one included) and no total; a free player's
