@@ -11,6 +11,8 @@ using UnityEngine.UI;
 /// </summary>
 public class ExerciseFinishedDialog : Dialog
 {
+	private static readonly TotemPiecesSpriteLoader pieceSprites = new TotemPiecesSpriteLoader();
+
 	[Header("Exercise Finished Dialog")]
 	public Image TotemPieceImage;
 	public TextMeshProUGUI ScoreText;
@@ -85,7 +87,7 @@ public class ExerciseFinishedDialog : Dialog
 	{
 		var gameType = Overlord.CurrentExercise.GameType;
 		var medal = scoreController.GetMedal();
-		TotemPieceImage.sprite = Resources.Load<Sprite>("Totem Pieces/" + gameType + " " + medal);
+		TotemPieceImage.sprite = pieceSprites.Get(gameType + " " + medal);
 		ScoreText.text = $"{score.Value}/{scoreController.GetPlatinumScore()} {Language.Get("score-points-shorthand")}";
 		ScoreText.color = medal.GetColor();
 		NewRecord.SetActive(score.Value > 0f && (oldBest == null || score.Value > oldBest.Value));
@@ -126,8 +128,7 @@ public class ExerciseFinishedDialog : Dialog
 		Close(false);
 		// A totem that the free version doesn't play is left to the level selection, which offers the
 		// full game.
-		var locked = !Userdata.HasFeature(AppFeatures.FullGame) && nextExercise.TotemNum > ProtectedData.GetLastFreeTotem();
-		if (leveledUp || locked)
+		if (leveledUp || !IsPlayable(nextExercise.TotemNum))
 			LeaveExercise();
 		else
 			Progress.EnterExercise(nextExercise);
@@ -156,9 +157,14 @@ public class ExerciseFinishedDialog : Dialog
 		var level = UserProfile.Active.Level;
 		if (leveledUp && level == Progress.NumberOfStoryTotems + 1)
 			SceneLoader.LoadScene(SceneId.Ending, false, 0.15f, 0.4f);
-		else if (leveledUp && level <= Progress.NumberOfStoryTotems && (Userdata.HasFeature(AppFeatures.FullGame) || level <= ProtectedData.GetLastFreeTotem()))
+		else if (leveledUp && level <= Progress.NumberOfStoryTotems && IsPlayable(level))
 			SceneLoader.LoadScene(SceneId.NewFigures, false, 0.15f, 0.4f);
 		else
 			SceneLoader.LoadScene(SceneId.LevelSelection, false, 0.15f, 0.4f);
+	}
+
+	private static bool IsPlayable(int totemNum)
+	{
+		return Userdata.HasFeature(AppFeatures.FullGame) || totemNum <= ProtectedData.GetLastFreeTotem();
 	}
 }

@@ -7,7 +7,7 @@ public static class ListExtensions
 		return list[list.Count - 1];
 	}
 
-	public static void Swap<T>(this List<T> list, int first, int second)
+	public static void Swap<T>(this IList<T> list, int first, int second)
 	{
 		var item = list[first];
 		list[first] = list[second];
@@ -21,10 +21,7 @@ public static class ListExtensions
 	{
 		for (var i = list.Count - 1; i > 0; i--)
 		{
-			var j = UnityEngine.Random.Range(0, i + 1);
-			var item = list[i];
-			list[i] = list[j];
-			list[j] = item;
+			list.Swap(i, UnityEngine.Random.Range(0, i + 1));
 		}
 	}
 
