@@ -200,12 +200,14 @@ namespace Host
             }
         }
 
-        /// <summary>The key goes down this frame and up the next.</summary>
-        void Key(string name)
+        /// <summary>The key goes down this frame and up the next, or after it is held for S seconds.</summary>
+        void Key(string args)
         {
-            if (!Enum.TryParse<KeyCode>(name, true, out var key)) throw new HostException("no key " + name);
+            var parts = args.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || !Enum.TryParse<KeyCode>(parts[0], true, out var key)) throw new HostException("no key " + args);
             Input.Press(key);
             Frame();
+            if (parts.Length > 1) Wait(float.Parse(parts[1], CultureInfo.InvariantCulture));
             Input.Release(key);
             Frame();
         }

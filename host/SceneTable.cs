@@ -109,22 +109,36 @@ namespace Host
             {
                 var canvas = s.Canvas("Instrument Tuning");
                 s.Button(canvas, "Back", s.Add(canvas, "InstrumentTuningSceneController"), "OnBackButtonClick");
-                var instrument = s.Child(canvas, "Instrument", "InstrumentController");
-                var controller = instrument.GetComponent("InstrumentController");
-                var button = s.Child(instrument, "Instrument Button", "Image", "Button", "EventTrigger");
-                foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, "Press"), (EventTriggerType.PointerUp, "Release") })
-                {
-                    var entry = new EventTrigger.Entry { eventID = id };
-                    entry.callback.AddPersistentCall(controller, method);
-                    button.GetComponent<EventTrigger>().triggers.Add(entry);
-                }
-                s.Set(controller, "ButtonObject", button);
-                s.Set(controller, "NextInstrumentButton", s.Button(instrument, "Next", controller, "NextInstrument").gameObject);
-                s.Set(controller, "PreviousInstrumentButton", s.Button(instrument, "Previous", controller, "PreviousInstrument").gameObject);
+                Instrument(s, canvas);
             }),
-            // The exercises' scenes: their contents come with the exercises.
-            ("Drum Game", s => s.Canvas("Drum Game")),
-            ("Rhythm Game", s => s.Canvas("Rhythm Game")),
+            // Call and response: a measure slides in and its voices play it while the helper arrow comes
+            // up to it, then the player taps it back on the instrument as the arrow sweeps across it.
+            ("Drum Game", s =>
+            {
+                // The exercise's parts start before the game, which plays the metronome as soon as it starts.
+                var (canvas, camera) = GameCanvas(s, "Drum Game");
+                Exercise(s, canvas, camera);
+                var drum = s.Add(s.Root("Drum"), "DrumGameController");
+                foreach (var (field, x) in new[] { ("FiguresStartLocation", 20f), ("MeasureStartLocation", -4f), ("MeasureEndLocation", 4f), ("FiguresEndLocation", -20f) })
+                {
+                    var location = s.Child(drum.gameObject, field).transform;
+                    location.position = new Vector3(x, 0, 0);
+                    s.Set(drum, field, location);
+                }
+                var arrow = s.Root("Helper Arrow", "SpriteRenderer", "HelperArrowController").transform;
+                arrow.position = new Vector3(-12, 2, 0);
+                s.Set(drum, "HelperArrow", arrow);
+            }),
+            // The measures scroll towards the target; a note is tapped as it reaches it, a long one held.
+            ("Rhythm Game", s =>
+            {
+                var (canvas, camera) = GameCanvas(s, "Rhythm Game");
+                Exercise(s, canvas, camera);
+                var rhythm = s.Add(s.Root("Rhythm"), "RhythmGameController");
+                var target = s.Child(rhythm.gameObject, "TargetObject").transform;
+                target.position = new Vector3(-6, 0, 0);
+                s.Set(rhythm, "TargetObject", target);
+            }),
             ("Choice Game", s => s.Canvas("Choice Game")),
             // Figure groups float on buoys; the player drags them into the canoe's slots (one a beat) in the order heard.
             ("Math Game", s =>
@@ -157,18 +171,7 @@ namespace Host
                 var xama = s.Root("Xama", "Animator", "AudioSource");
                 foreach (var state in new[] { "xama idle", "xama soprar" }) xama.GetComponent<Animator>().DefineState(state, 2f);
                 s.Set(math, "Xama", xama.GetComponent<Animator>());
-                var metronome = s.Child(canvas, "Metronome", "MetronomeController").GetComponent("MetronomeController");
-                var metronomeAnimator = s.Child(metronome.gameObject, "Metronome Animator", "Animator").GetComponent<Animator>();
-                metronomeAnimator.DefineState("tic tac", 1f);
-                s.Set(metronome, "MetronomeAnimator", metronomeAnimator);
-                s.Set(metronome, "MetronomeHeadSprites", new[] { "Easy", "Normal", "Hard" }.Select(d => (Sprite)Assets.Placeholder(typeof(Sprite), "Metronome Head " + d)).ToArray());
-                // The speed buttons show while the game is paused, beside the metronome, which the pause hides.
-                var speed = s.Inactive(s.Child(canvas, "Speed Buttons"));
-                s.Set(metronome, "SpeedButtonsParent", speed.transform);
-                s.Set(metronome, "speedUpButton", s.Button(speed, "Speed Up", metronome, "DifficultyUp"));
-                s.Set(metronome, "speedDownButton", s.Button(speed, "Speed Down", metronome, "DifficultyDown"));
-                // The tutorial (no instrument here) wakes before the score, which cannot take the
-                // difficulty change that the tutorial's Awake makes until the game sets it up.
+                Metronome(s, canvas);
                 var tutorial = s.Add(s.Child(canvas, "Tutorial"), "TutorialController");
                 s.Set(tutorial, "InstrumentController", null);
                 s.Set(tutorial, "ViewCamera", camera);
@@ -217,6 +220,103 @@ namespace Host
                 s.Set(s.Add(canvas, "StorySceneController"), "sectionsParent", Sections(s, canvas, 5));
             }),
         };
+
+        /// <summary>A game scene's camera, and its canvas drawn through it, over the figures (in world units).</summary>
+        static (GameObject canvas, Camera camera) GameCanvas(SceneBuilder s, string name)
+        {
+            var camera = s.Root("Main Camera", "Camera").GetComponent<Camera>();
+            camera.transform.position = new Vector3(0, 0, -10);
+            camera.orthographicSize = 5.4f;
+            var canvas = s.Canvas(name);
+            canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.GetComponent<Canvas>().worldCamera = camera;
+            return (canvas, camera);
+        }
+
+        /// <summary>What the drum and rhythm exercises share: the instrument, the metronome, the tutorial, the
+        /// score with its widgets, the pause and the figures.</summary>
+        static void Exercise(SceneBuilder s, GameObject canvas, Camera camera)
+        {
+            var instrument = Instrument(s, canvas);
+            Metronome(s, canvas);
+            var pause = s.PauseButton(canvas);
+            s.Add(s.Child(canvas, "Score"), "ScoreController");
+            // The backing track plays when the game starts it, not when the scene wakes.
+            var backing = s.Child(canvas, "Backing Track", "AudioSource", "BackingTrackPlayer");
+            backing.GetComponent<AudioSource>().playOnAwake = false;
+            s.Set(backing.GetComponent<BackingTrackPlayer>(), "AudioSource", backing.GetComponent<AudioSource>());
+            var tutorial = s.Add(s.Child(canvas, "Tutorial", "Animator"), "TutorialController");
+            // The tutorial's clip, after which its check mark shows.
+            tutorial.GetComponent<Animator>().DefineState("tutorial", 4f);
+            s.Set(tutorial, "Animator", tutorial.GetComponent<Animator>());
+            s.Set(tutorial, "ViewCamera", camera);
+            s.Set(tutorial, "ObjectsToDisable", new[] { pause });
+            // The tutorial, and its click blocker over the game, cover the screen.
+            var blocker = s.Child(tutorial.gameObject, "Click Blocker", "Image");
+            foreach (var rect in new[] { tutorial.GetComponent<RectTransform>(), blocker.GetComponent<RectTransform>() })
+            {
+                rect.anchorMin = Vector2.zero;
+                rect.anchorMax = Vector2.one;
+                rect.sizeDelta = Vector2.zero;
+            }
+            s.Set(tutorial, "ClickBlocker", blocker);
+            // The pointer stands over the instrument; its animation would tap there, so here the player
+            // taps the pointer: its down and up are the animation's events.
+            var pointer = s.Child(tutorial.gameObject, "Pointer", "AnimationEventsHelper", "EventTrigger");
+            pointer.GetComponent<RectTransform>().anchoredPosition = instrument.GetComponent<RectTransform>().anchoredPosition;
+            Trigger(pointer, pointer.GetComponent("AnimationEventsHelper"), "SimulatePointerDown", "SimulatePointerUp");
+            s.Set(tutorial, "Pointer", pointer.GetComponent<RectTransform>());
+            s.Button(tutorial.gameObject, "Skip", tutorial, "OnSkipButtonClick");
+            s.Button(tutorial.gameObject, "Retry", tutorial, "OnRetryButtonClick");
+            s.Figures();
+        }
+
+        /// <summary>The instrument: a tap on its button (or its key, Space) is a press and a release;
+        /// next and previous change the instrument.</summary>
+        static InstrumentController Instrument(SceneBuilder s, GameObject canvas)
+        {
+            var instrument = s.Child(canvas, "Instrument", "InstrumentController");
+            instrument.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -350);
+            var controller = instrument.GetComponent<InstrumentController>();
+            var button = s.Child(instrument, "Instrument Button", "Image", "Button", "EventTrigger", "ButtonAddons");
+            button.GetComponent<ButtonAddons>().Key = KeyCode.Space;
+            Trigger(button, controller, "Press", "Release");
+            s.Set(controller, "ButtonObject", button);
+            foreach (var (field, name, method, x) in new[] { ("NextInstrumentButton", "Next", "NextInstrument", 200), ("PreviousInstrumentButton", "Previous", "PreviousInstrument", -200) })
+            {
+                var change = s.Button(instrument, name, controller, method);
+                change.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, 0);
+                s.Set(controller, field, change.gameObject);
+            }
+            return controller;
+        }
+
+        /// <summary>Wires an object's pointer down and up to the target's methods, as the scene's event trigger does.</summary>
+        static void Trigger(GameObject go, Component target, string down, string up)
+        {
+            foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up) })
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                entry.callback.AddPersistentCall(target, method);
+                go.GetComponent<EventTrigger>().triggers.Add(entry);
+            }
+        }
+
+        /// <summary>The metronome: its animation ticks at the end of each beat (one cycle a beat at its speed);
+        /// the speed buttons show beside it while the game is paused, which hides the metronome.</summary>
+        static void Metronome(SceneBuilder s, GameObject canvas)
+        {
+            var metronome = s.Child(canvas, "Metronome", "Animator", "MetronomeController").GetComponent("MetronomeController");
+            var animator = metronome.GetComponent<Animator>();
+            animator.DefineState("tic tac", 1f);
+            animator.DefineEvent("tic tac", 1f, "AnimationTicTac");
+            s.Set(metronome, "MetronomeAnimator", animator);
+            s.Set(metronome, "MetronomeHeadSprites", new[] { "Easy", "Normal", "Hard" }.Select(d => (Sprite)Assets.Placeholder(typeof(Sprite), "Metronome Head " + d)).ToArray());
+            var speed = s.Inactive(s.Child(canvas, "Speed Buttons"));
+            s.Set(metronome, "SpeedButtonsParent", speed.transform);
+            s.Set(metronome, "speedUpButton", s.Button(speed, "Speed Up", metronome, "DifficultyUp"));
+            s.Set(metronome, "speedDownButton", s.Button(speed, "Speed Down", metronome, "DifficultyDown"));
+        }
 
         /// <summary>A slideshow's sections, each faded in and out through its canvas group.</summary>
         static Transform Sections(SceneBuilder s, GameObject canvas, int count)

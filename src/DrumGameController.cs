@@ -178,9 +178,9 @@ public class DrumGameController : MonoBehaviour
 
         // Presses are accepted only while the marker runs, and not before the timing window of the
         // measure's first beat opens.
-        if (isPlaying && !isInTransition && currentTime > -allowedTimeOffset)
+        Measure measure = gameplayLastingEvents.GetCurrentMeasure();
+        if (isPlaying && !isInTransition && currentTime > measure.Time - allowedTimeOffset)
         {
-            Measure measure = gameplayLastingEvents.GetCurrentMeasure();
             gameplayModule.Press(measure.LastingEvents, currentTime, ev.IsArtificial);
         }
     }
@@ -582,3 +582,5 @@ public class DrumGameController : MonoBehaviour
 
     #endregion
 }
+
+namespace Cyrolia.ProgressConsts { }

@@ -6,8 +6,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Controls the tutorial of the current exercise.
+/// Controls the tutorial of the current exercise. It wakes before the scene's other scripts, so the
+/// difficulty that its Awake sets is read by the game when it starts, not raised into it before.
 /// </summary>
+[DefaultExecutionOrder(-100)]
 public class TutorialController : MonoBehaviour
 {
     public MetronomeController MetronomeController;

@@ -1,9 +1,10 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Extras for the button on the same object: while EnableKeyMapping is on, pressing its key
-/// clicks the button.
+/// Extras for the button on the same object: while EnableKeyMapping is on, its key presses the
+/// button as a pointer would (down with the key, up and click on release), so a held key holds it.
 /// </summary>
 public class ButtonAddons : MonoBehaviour
 {
@@ -12,8 +13,16 @@ public class ButtonAddons : MonoBehaviour
 
 	private void Update()
 	{
-		var button = GetComponent<Button>();
-		if (EnableKeyMapping && Input.GetKeyDown(Key) && button.IsInteractable())
-			button.onClick.Invoke();
+		if (!EnableKeyMapping || !GetComponent<Button>().IsInteractable())
+			return;
+
+		var pointer = new PointerEventData(EventSystem.current);
+		if (Input.GetKeyDown(Key))
+			ExecuteEvents.Execute(gameObject, pointer, ExecuteEvents.pointerDownHandler);
+		if (Input.GetKeyUp(Key))
+		{
+			ExecuteEvents.Execute(gameObject, pointer, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(gameObject, pointer, ExecuteEvents.pointerClickHandler);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator and legacy Animation: states played by name whose normalized time
-// advances with game time and speed; parameters kept. No clips exist, so no animation events fire.
+// advances with game time and speed; parameters kept. No clips exist: the host may give a state the
+// animation events that its clip would hold.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,6 +41,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        readonly List<(string state, float normalizedTime, string function)> events = new List<(string, float, string)>();
         string defaultState = "Default";
         [NonSerialized] string current;
         [NonSerialized] float currentTime;
@@ -52,6 +54,11 @@ namespace UnityEngine
             states[stateName] = new AnimationClip { name = stateName, length = length };
             if (isDefault || states.Count == 1) defaultState = stateName;
         }
+
+        /// <summary>The host's side: an animation event of a looping state's clip, which calls the function
+        /// on the animator's object each time the state's time passes that point of a cycle.</summary>
+        public void DefineEvent(string stateName, float normalizedTime, string function)
+            => events.Add((stateName, normalizedTime, function));
 
         /// <summary>The name of the playing state.</summary>
         public string CurrentStateName => current ?? defaultState;
@@ -110,7 +117,18 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = Clip(CurrentStateName) } };
 
         /// <summary>Advances the playing state by deltaTime seconds times speed.</summary>
-        public void Update(float deltaTime) => currentTime += deltaTime * speed;
+        public void Update(float deltaTime)
+        {
+            var state = CurrentStateName;
+            var from = currentTime;
+            currentTime += deltaTime * speed;
+            var length = Clip(state).length;
+            foreach (var (_, at, function) in events.Where(e => e.state == state).ToList())
+            {
+                var passes = (int)(Math.Floor(currentTime / length - at) - Math.Floor(from / length - at));
+                for (var i = 0; i < passes && CurrentStateName == state; i++) gameObject.SendMessage(function);
+            }
+        }
 
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;

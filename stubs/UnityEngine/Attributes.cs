@@ -9,6 +9,15 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
+    /// <summary>The script's place in the execution order: a scene's Awake calls run lowest first.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order) => this.order = order;
+
+        public int order { get; }
+    }
+
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class PropertyAttribute : Attribute { }
 

@@ -131,10 +131,12 @@ namespace UnityEngine
             }
         }
 
+        public bool playOnAwake { get; set; } = true;
+
         /// <summary>Plays on awake, as a source does by default.</summary>
         void OnEnable()
         {
-            if (sourceClip != null) Play();
+            if (sourceClip != null && playOnAwake) Play();
         }
 
         void OnDisable() => Stop();

@@ -43,7 +43,8 @@ namespace UnityEngine.StandIn
         public static void EndLoad()
         {
             if (--loading > 0) return;
-            var batch = pendingAwake.ToList();
+            // In the scripts' execution order, then in creation order.
+            var batch = pendingAwake.OrderBy(c => (Attribute.GetCustomAttribute(c.GetType(), typeof(DefaultExecutionOrder)) as DefaultExecutionOrder)?.order ?? 0).ToList();
             pendingAwake.Clear();
             foreach (var c in batch)
                 if (!c.destroyed && !c.gameObject.isAsset && c.gameObject.activeInHierarchy)
