@@ -119,12 +119,14 @@ namespace UnityEngine
         /// <summary>Advances the playing state by deltaTime seconds times speed.</summary>
         public void Update(float deltaTime)
         {
-            var state = CurrentStateName;
             var from = currentTime;
             currentTime += deltaTime * speed;
+            if (events.Count == 0) return;
+            var state = CurrentStateName;
             var length = Clip(state).length;
-            foreach (var (_, at, function) in events.Where(e => e.state == state).ToList())
+            foreach (var (eventState, at, function) in events)
             {
+                if (eventState != state) continue;
                 var passes = (int)(Math.Floor(currentTime / length - at) - Math.Floor(from / length - at));
                 for (var i = 0; i < passes && CurrentStateName == state; i++) gameObject.SendMessage(function);
             }
