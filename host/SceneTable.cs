@@ -139,7 +139,31 @@ namespace Host
                 target.position = new Vector3(-6, 0, 0);
                 s.Set(rhythm, "TargetObject", target);
             }),
-            ("Choice Game", s => s.Canvas("Choice Game")),
+            // Three carts drive in, one carrying the measure heard; the player picks it with its button, Listen replays it.
+            ("Choice Game", s =>
+            {
+                var (canvas, camera) = GameCanvas(s, "Choice Game");
+                Metronome(s, canvas);
+                var pause = s.PauseButton(canvas);
+                s.Add(s.Child(canvas, "Score"), "ScoreController");
+                var choice = s.Add(s.Root("Choice"), "ChoiceGameController");
+                // A button beside each cart: its click chooses it, and in the tutorial the pointer's release does.
+                var buttons = s.Child(canvas, "Choice Buttons");
+                for (var i = 0; i < 3; i++)
+                {
+                    var button = s.Child(buttons, "Choice " + (i + 1), "Image", "Button", "EventTrigger");
+                    button.GetComponent<RectTransform>().anchoredPosition = new Vector2(700, 350 - 400 * i);
+                    button.GetComponent<Button>().onClick.AddPersistentCall(choice, "Choice", i);
+                    var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
+                    up.callback.AddPersistentCall(choice, "ChoiceUp", i);
+                    button.GetComponent<EventTrigger>().triggers.Add(up);
+                }
+                s.Set(choice, "ChoiceButtons", buttons);
+                s.Set(choice, "ListenButton", s.Button(canvas, "Listen", choice, "OnListenButtonClick").gameObject);
+                // The tutorial's first answer is the second cart.
+                Tutorial(s, canvas, camera, pause, null, buttons.transform.GetChild(1).GetComponent<RectTransform>().anchoredPosition);
+                s.Figures();
+            }),
             // Figure groups float on buoys; the player drags them into the canoe's slots (one a beat) in the order heard.
             ("Math Game", s =>
             {
@@ -245,10 +269,19 @@ namespace Host
             var backing = s.Child(canvas, "Backing Track", "AudioSource", "BackingTrackPlayer");
             backing.GetComponent<AudioSource>().playOnAwake = false;
             s.Set(backing.GetComponent<BackingTrackPlayer>(), "AudioSource", backing.GetComponent<AudioSource>());
+            Tutorial(s, canvas, camera, pause, instrument, instrument.GetComponent<RectTransform>().anchoredPosition);
+            s.Figures();
+        }
+
+        /// <summary>An exercise's tutorial over the game: its click blocker, Skip and Retry, and its pointer standing over
+        /// the control that it shows (the player taps the pointer to press there).</summary>
+        static void Tutorial(SceneBuilder s, GameObject canvas, Camera camera, GameObject pause, InstrumentController instrument, Vector2 pointAt)
+        {
             var tutorial = s.Add(s.Child(canvas, "Tutorial", "Animator"), "TutorialController");
             // The tutorial's clip, after which its check mark shows.
             tutorial.GetComponent<Animator>().DefineState("tutorial", 4f);
             s.Set(tutorial, "Animator", tutorial.GetComponent<Animator>());
+            s.Set(tutorial, "InstrumentController", instrument);
             s.Set(tutorial, "ViewCamera", camera);
             s.Set(tutorial, "ObjectsToDisable", new[] { pause });
             // The tutorial, and its click blocker over the game, cover the screen.
@@ -260,15 +293,13 @@ namespace Host
                 rect.sizeDelta = Vector2.zero;
             }
             s.Set(tutorial, "ClickBlocker", blocker);
-            // The pointer stands over the instrument; its animation would tap there, so here the player
-            // taps the pointer: its down and up are the animation's events.
+            // Its animation would tap there, so here the player taps the pointer: its down and up are the animation's events.
             var pointer = s.Child(tutorial.gameObject, "Pointer", "AnimationEventsHelper", "EventTrigger");
-            pointer.GetComponent<RectTransform>().anchoredPosition = instrument.GetComponent<RectTransform>().anchoredPosition;
+            pointer.GetComponent<RectTransform>().anchoredPosition = pointAt;
             Trigger(pointer, pointer.GetComponent("AnimationEventsHelper"), "SimulatePointerDown", "SimulatePointerUp");
             s.Set(tutorial, "Pointer", pointer.GetComponent<RectTransform>());
             s.Button(tutorial.gameObject, "Skip", tutorial, "OnSkipButtonClick");
             s.Button(tutorial.gameObject, "Retry", tutorial, "OnRetryButtonClick");
-            s.Figures();
         }
 
         /// <summary>The instrument: a tap on its button (or its key, Space) is a press and a release;

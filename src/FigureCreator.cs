@@ -227,9 +227,8 @@ public class FigureCreator : MonoBehaviour {
                 pounds += GetEventLength(events.Last(), options);
             }
             // Scales the x positions so the span equals maxSize times noteDistanceMultiplier,
-            // keeping initialPosition.x fixed; a span of zero, such as a single event, divides by
-            // zero.
-            var lpToKgRatio = options.maxSize / pounds;
+            // keeping initialPosition.x fixed; a single event with no span stays at initialPosition.
+            var lpToKgRatio = pounds > 0f ? options.maxSize / pounds : 0f;
             var reduction = options.initialPosition.x * lpToKgRatio * options.noteDistanceMultiplier - options.initialPosition.x;
             for(var i = 0; i < results.Count; i++) {
                 var position = results[i];

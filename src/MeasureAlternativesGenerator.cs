@@ -92,9 +92,9 @@ public class MeasureAlternativesGenerator {
         var count = 0;
         while (altered.Count < nAlternatives) {
             var sequences = GenerateMainGameAlternativeTo(measure);
-            // Unlike the random path, sequences is never null here, but a duplicate still costs
-            // one of the 50 tries.
-            if (altered.All(alt => !SequenceListsAreEqual(sequences, alt) && !SequenceListsHaveEquivalentRests(sequences, alt))) {
+            // As in the random path, a measure with no candidate gives null, and a null or a
+            // duplicate costs one of the 50 tries.
+            if (sequences != null && altered.All(alt => !SequenceListsAreEqual(sequences, alt) && !SequenceListsHaveEquivalentRests(sequences, alt))) {
                 altered.Add(sequences);
             }
             if (++count > 50) {
@@ -161,9 +161,8 @@ public class MeasureAlternativesGenerator {
                 if (rest == 0f) {
                     startTime = time;
                     firstRestIndex = i;
+                    restCount = 0;
                 }
-                // restCount is never reset between runs, so later runs are compared over the total
-                // count so far; AreRestsTheSame stops at the end of list2.
                 restCount++;
                 rest += type.GetLengthValue();
             }
@@ -248,6 +247,11 @@ public class MeasureAlternativesGenerator {
             { RandomMethod.SameDuration, AlternativesUsingReplaceWithSameDuration(sequences) },
         };
 
+        // Neither a swap nor a replacement: no alternative to this measure at this level.
+        if (alternatives.Values.All(list => list.Count == 0)) {
+            return null;
+        }
+
         // Only methods with at least one candidate get a weight, so the chosen list below is never
         // empty.
         var chosen = ChooseRandomMethod(alternatives);
@@ -266,7 +270,7 @@ public class MeasureAlternativesGenerator {
 
     /// <summary>
     /// Weights are 50 for a swap and 30 for a replacement, about 62.5% against 37.5% when both are
-    /// possible. With neither, chances is empty and the result depends on WeightedRandom.Choose.
+    /// possible.
     /// </summary>
     private static RandomMethod ChooseRandomMethod(Dictionary<RandomMethod, List<Alternative>> alternatives) {
         var chances = new List<RandomMethodChance>();

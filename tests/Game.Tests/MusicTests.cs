@@ -66,6 +66,34 @@ namespace Game.Tests
             }
         }
 
+        static Measure MeasureOf(int beats, params BeatSequenceType[] types)
+        {
+            var measure = new Measure(0, new TimeSignatureEvent(0, beats, new BeatLength(BeatLengthType.Quarter)));
+            foreach (var type in types)
+                foreach (var e in type.GetLastingEvents()) measure.AddForced(e);
+            return measure;
+        }
+
+        [Fact]
+        public void TheAlternativesGeneratorEndsInItsOwnErrorWithoutCandidatesAndComparesEachRunOfRestsAlone()
+        {
+            Play(new ExerciseInfo { TotemNum = 1, ExerciseNum = 3, GameType = GameType.Choice });
+            var generator = new MeasureAlternativesGenerator();
+            var q = BeatSequenceType.Quarter1;
+            var rest = BeatSequenceType.QuarterRest1;
+
+            // At level 1 four quarters can neither be swapped nor replaced.
+            var error = Assert.Throws<Exception>(() => generator.GenerateAlternativesForMainGame(MeasureOf(4, q, q, q, q), 2));
+            Assert.Contains("Quarter1, Quarter1, Quarter1, Quarter1", error.Message);
+
+            // Its alternatives: the first two groups swapped, the second and third, or the half made two
+            // quarters. After the first, the last keeps its rest where the first has one, and is not
+            // turned away for the figures that follow that rest.
+            var measure = MeasureOf(5, rest, q, rest, BeatSequenceType.Half1);
+            var pairs = Enumerable.Range(0, 100).Select(_ => string.Join(" | ", generator.GenerateAlternativesForMainGame(measure, 2).Select(m => string.Join(" ", Figures(m))))).ToList();
+            Assert.Contains("Quarter1 QuarterRest1 QuarterRest1 Half1 | QuarterRest1 Quarter1 QuarterRest1 Quarter1 Quarter1", pairs);
+        }
+
         [Fact]
         public void ASongIsCutIntoMeasuresByItsTimeSignaturesAndItsRestsStayWithinABeat()
         {
@@ -134,6 +162,13 @@ namespace Game.Tests
             Assert.Equal("3 Large", notes[4].UnionParent.Find("Tuplet Number").GetComponent<UnityEngine.SpriteRenderer>().sprite.name);
             Assert.Null(notes[1].UnionParent.Find("Tuplet Number"));
             Assert.Equal("Rest Quarter Large", ((RestObject)figures.Last()).Body.sprite.name);
+
+            // A measure of one figure, laid out to a width, stays at the start.
+            var whole = new List<LastingEventObject>();
+            var options = FigurizerOptions.GetDefaultOptions();
+            options.maxSize = 22;
+            FigureCreator.Create(whole, MeasureOf(4, BeatSequenceType.Whole1).LastingEvents, options);
+            Assert.Equal(0f, whole[0].transform.localPosition.x);
 
             var union = notes[4].UnionParent;
             FigureCreator.DestroyAll(figures);

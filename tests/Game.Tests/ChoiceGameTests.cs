@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("In-process game")]
+    public class ChoiceGameTests : IDisposable
+    {
+        readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        readonly List<string> output = new List<string>();
+        readonly Host.GameHost host;
+        int heardUpTo;
+
+        public ChoiceGameTests()
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+            host = new Host.GameHost(output.Add);
+            host.Start();
+        }
+
+        public void Dispose() => Directory.Delete(dataDir, true);
+
+        /// <summary>The sounds played since the last call.</summary>
+        List<string> Heard()
+        {
+            var heard = output.Skip(heardUpTo).Where(l => l.StartsWith("sound: ")).Select(l => l.Substring(7)).ToList();
+            heardUpTo = output.Count;
+            return heard;
+        }
+
+        /// <summary>The figures' voices, in order, of the sounds played since the last call.</summary>
+        List<string> Voices() => Heard().Where(s => s.Contains("_v")).Select(s => s.Substring(0, s.IndexOf("_v"))).ToList();
+
+        void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 60 * 20 && !condition(); i++) host.Frame();
+            Assert.True(condition());
+        }
+
+        /// <summary>The cart (1 to 3) whose figures are the voices heard.</summary>
+        static int CartOf(List<string> voices) => Host.GameHost.AllActive().Select(go => go.GetComponent<BuffaloCart>()).Where(c => c != null)
+            .Select(c => c.Figures.Select(f => f.Event.Length.Type + (f.Event.Type == MusicEventType.Rest ? "_Rest" : "")))
+            .ToList().FindIndex(figures => figures.SequenceEqual(voices)) + 1;
+
+        [Fact]
+        public void TheRightCartScoresAWrongOneCountsListenReplaysAndTheEndShowsTheDialog()
+        {
+            UserProfile.Active = UserProfile.GetDefault();
+            UserProfile.Active.IsFirstTimeChoice = false;
+            UserProfile.Active.SubLevel = 4;
+            Directory.CreateDirectory(Path.Combine(dataDir, "Users/default"));
+            Progress.EnterExercise(Progress.GetExercisesOfTotem(1)[3]);
+            host.Wait(1);
+            var score = () => UnityEngine.Object.FindObjectOfType<ScoreController>();
+
+            for (var measure = 1; measure <= 4; measure++)
+            {
+                // The buttons hide until the carts stop and the measure starts playing (four beats of 0.75 s).
+                WaitFor(() => Host.GameHost.FindActive("Choice 1") == null);
+                WaitFor(() => Host.GameHost.FindActive("Choice 1") != null);
+                host.Wait(3);
+                var voices = Voices();
+                var right = CartOf(voices);
+                Assert.NotEqual(0, right);
+                Assert.All(Host.GameHost.AllActive().Where(go => go.GetComponent<BuffaloCart>() != null), go => Assert.StartsWith($"Cart (measure {measure - 1})", go.name));
+                if (measure == 1)
+                {
+                    host.Execute("click Listen");
+                    host.Wait(3);
+                    Assert.Equal(voices, Voices());
+                }
+                var choice = measure == 2 ? right % 3 + 1 : right;
+                host.Execute($"click Choice {choice}");
+                Assert.Contains(measure == 2 ? "FailSound" : "WinSound", Heard());
+            }
+
+            WaitFor(() => Host.GameHost.FindActive("ExerciseFinishedDialog(Clone)") != null);
+            Assert.Equal(3, score().GetCorrect());
+            Assert.Equal(1, score().GetIncorrect());
+            Assert.DoesNotContain(output, l => l.Contains("Exception"));
+        }
+    }
+}
