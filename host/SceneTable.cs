@@ -160,8 +160,11 @@ namespace Host
                 }
                 s.Set(choice, "ChoiceButtons", buttons);
                 s.Set(choice, "ListenButton", s.Button(canvas, "Listen", choice, "OnListenButtonClick").gameObject);
-                // The tutorial's first answer is the second cart.
-                Tutorial(s, canvas, camera, pause, null, buttons.transform.GetChild(1).GetComponent<RectTransform>().anchoredPosition);
+                // The tutorial's clip: its pointer taps the second cart's button (the tutorial's first answer) as the
+                // first measure ends, then the first cart's at the next two.
+                var (second, first) = (new Vector2(700, -50), new Vector2(700, 350));
+                PointerClip(Tutorial(s, canvas, camera, pause, null, second), (5.5f, second, "SimulatePointerDown"), (5.6f, second, "SimulatePointerUp"),
+                    (7f, first, null), (11.1f, first, "SimulatePointerDown"), (11.2f, first, "SimulatePointerUp"), (16.7f, first, "SimulatePointerDown"), (16.8f, first, "SimulatePointerUp"));
                 s.Figures();
             }),
             // Figure groups float on buoys; the player drags them into the canoe's slots (one a beat) in the order heard.
@@ -188,19 +191,27 @@ namespace Host
                     area.position = new Vector3(0, y, 0);
                     area.localScale = new Vector3(1800, 60, 1);
                 }
-                var camera = s.Root("Main Camera", "Camera").GetComponent<Camera>();
+                // The camera's world units are the canvas's pixels; its raycaster finds the figure groups' drag areas, not the
+                // slots' colliders, which the game's own raycasts look for.
+                var camera = s.Root("Main Camera", "Camera", "Physics2DRaycaster").GetComponent<Camera>();
+                camera.GetComponent<Physics2DRaycaster>().eventMask = ~LayerMask.GetMask("Figure Slots Detection");
                 camera.transform.position = new Vector3(0, 0, -1000);
                 camera.orthographicSize = 540;
+                canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+                canvas.GetComponent<Canvas>().worldCamera = camera;
                 s.Set(math, "Camera", camera);
                 var xama = s.Root("Xama", "Animator", "AudioSource");
                 foreach (var state in new[] { "xama idle", "xama soprar" }) xama.GetComponent<Animator>().DefineState(state, 2f);
                 s.Set(math, "Xama", xama.GetComponent<Animator>());
                 Metronome(s, canvas);
-                var tutorial = s.Add(s.Child(canvas, "Tutorial"), "TutorialController");
-                s.Set(tutorial, "InstrumentController", null);
-                s.Set(tutorial, "ViewCamera", camera);
                 s.Add(s.Child(canvas, "Score"), "ScoreController");
-                s.PauseButton(canvas);
+                var pause = s.PauseButton(canvas);
+                // The tutorial's clip: once a measure is heard, its pointer drags the measure's groups in order from their
+                // buoys (where the tutorial puts them) into the canoe's slots, one a beat.
+                var slot = Enumerable.Range(0, 4).Select(i => new Vector2(-525 + 350 * i, 0)).ToArray();
+                PointerClip(Tutorial(s, canvas, camera, pause, null, Vector2.zero), Drags(5.5f,
+                    (new Vector2(-323, 309), slot[0]), (new Vector2(-357, -325), slot[1]), (new Vector2(521, 307), slot[2]), (new Vector2(431, -374), slot[3]))
+                    .Concat(Drags(18.3f, (new Vector2(51, 302), slot[0]), (new Vector2(550, 317), slot[1]), (new Vector2(571, -324), slot[2]), (new Vector2(36, -344), slot[3]))).ToArray());
                 s.Figures();
             }),
             // A picture cut into tiles (named 1 to 9 in their solved order) that a click selects and a second click swaps.
@@ -274,8 +285,8 @@ namespace Host
         }
 
         /// <summary>An exercise's tutorial over the game: its click blocker, Skip and Retry, and its pointer standing over
-        /// the control that it shows (the player taps the pointer to press there).</summary>
-        static void Tutorial(SceneBuilder s, GameObject canvas, Camera camera, GameObject pause, InstrumentController instrument, Vector2 pointAt)
+        /// the control that it shows (the player taps the pointer to press there, unless the pointer has its own clip).</summary>
+        static GameObject Tutorial(SceneBuilder s, GameObject canvas, Camera camera, GameObject pause, InstrumentController instrument, Vector2 pointAt)
         {
             var tutorial = s.Add(s.Child(canvas, "Tutorial", "Animator"), "TutorialController");
             // The tutorial's clip, after which its check mark shows.
@@ -300,6 +311,26 @@ namespace Host
             s.Set(tutorial, "Pointer", pointer.GetComponent<RectTransform>());
             s.Button(tutorial.gameObject, "Skip", tutorial, "OnSkipButtonClick");
             s.Button(tutorial.gameObject, "Retry", tutorial, "OnRetryButtonClick");
+            return pointer;
+        }
+
+        /// <summary>A pointer clip's drags, from the start time, one every 1.5 s: down at a point, up at its target.</summary>
+        static (float, Vector2, string)[] Drags(float start, params (Vector2 from, Vector2 to)[] drags)
+            => drags.SelectMany((drag, i) => new[] { (start + 1.5f * i, drag.from, "SimulatePointerDown"), (start + 1.5f * i + 0.8f, drag.to, "SimulatePointerUp") }).ToArray();
+
+        /// <summary>The pointer's own clip, for a tutorial that it plays by itself: at each key's time (in seconds from
+        /// the scene's start) the pointer stands at the key's point, having moved there in a straight line from the
+        /// key before, and the key's event (its down or up) fires.</summary>
+        static void PointerClip(GameObject pointer, params (float time, Vector2 at, string function)[] keys)
+        {
+            const float length = 600f;
+            var animator = pointer.AddComponent<Animator>();
+            animator.DefineState("pointer", length);
+            foreach (var (time, at, function) in keys)
+            {
+                animator.DefineKey("pointer", time, at);
+                if (function != null) animator.DefineEvent("pointer", time / length, function);
+            }
         }
 
         /// <summary>The instrument: a tap on its button (or its key, Space) is a press and a release;
@@ -338,6 +369,8 @@ namespace Host
         static void Metronome(SceneBuilder s, GameObject canvas)
         {
             var metronome = s.Child(canvas, "Metronome", "Animator", "MetronomeController").GetComponent("MetronomeController");
+            // In the top left corner, out of the game's way.
+            metronome.GetComponent<RectTransform>().anchoredPosition = new Vector2(-800, 400);
             var animator = metronome.GetComponent<Animator>();
             animator.DefineState("tic tac", 1f);
             animator.DefineEvent("tic tac", 1f, "AnimationTicTac");

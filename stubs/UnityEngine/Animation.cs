@@ -42,6 +42,7 @@ namespace UnityEngine
         readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly List<(string state, float normalizedTime, string function)> events = new List<(string, float, string)>();
+        readonly List<(string state, float time, Vector2 position)> keys = new List<(string, float, Vector2)>();
         string defaultState = "Default";
         [NonSerialized] string current;
         [NonSerialized] float currentTime;
@@ -59,6 +60,11 @@ namespace UnityEngine
         /// on the animator's object each time the state's time passes that point of a cycle.</summary>
         public void DefineEvent(string stateName, float normalizedTime, string function)
             => events.Add((stateName, normalizedTime, function));
+
+        /// <summary>The host's side: a key of a state's clip that puts the animator's RectTransform at that anchored
+        /// position that many seconds into a cycle (keys in time order); between keys it moves in a straight line.</summary>
+        public void DefineKey(string stateName, float time, Vector2 anchoredPosition)
+            => keys.Add((stateName, time, anchoredPosition));
 
         /// <summary>The name of the playing state.</summary>
         public string CurrentStateName => current ?? defaultState;
@@ -121,9 +127,14 @@ namespace UnityEngine
         {
             var from = currentTime;
             currentTime += deltaTime * speed;
-            if (events.Count == 0) return;
+            if (events.Count == 0 && keys.Count == 0) return;
             var state = CurrentStateName;
             var length = Clip(state).length;
+            var time = currentTime % length;
+            var previous = keys.LastOrDefault(k => k.state == state && k.time <= time);
+            var next = keys.FirstOrDefault(k => k.state == state && k.time > time);
+            if (previous.state != null && transform is RectTransform rect)
+                rect.anchoredPosition = next.state == null ? previous.position : Vector2.Lerp(previous.position, next.position, (time - previous.time) / (next.time - previous.time));
             foreach (var (eventState, at, function) in events)
             {
                 if (eventState != state) continue;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: UIBehaviour, the EventSystem (its selection and its
-// raycasts over the enabled raycasters), the event data, the handler interfaces, ExecuteEvents and
-// EventTrigger (the calls a scene wires to pointer events).
+// raycasts over the enabled raycasters), a camera's raycaster for 2D colliders, the event data, the
+// handler interfaces, ExecuteEvents and EventTrigger (the calls a scene wires to pointer events).
 // No input module runs: pointer events come from the host through UnityEngine.StandIn.UIPointer.
 using System;
 using System.Collections.Generic;
@@ -192,6 +192,25 @@ namespace UnityEngine.EventSystems
         {
             all.Remove(this);
             base.OnDisable();
+        }
+    }
+
+    /// <summary>A camera's raycaster for 2D colliders: those of its event mask's layers under the screen point, nearest
+    /// the camera first.</summary>
+    public class Physics2DRaycaster : BaseRaycaster
+    {
+        public override Camera eventCamera => GetComponent<Camera>();
+
+        public LayerMask eventMask { get; set; } = -1;
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var camera = eventCamera;
+            if (camera == null) return;
+            var hits = new RaycastHit2D[64];
+            var count = Physics2D.RaycastNonAlloc(camera.ScreenToWorldPoint(eventData.position), Vector2.zero, hits, float.PositiveInfinity, eventMask);
+            foreach (var hit in hits.Take(count).OrderBy(h => h.transform.position.z))
+                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, module = this, distance = hit.transform.position.z - camera.transform.position.z, screenPosition = eventData.position, index = resultAppendList.Count });
         }
     }
 

@@ -36,7 +36,7 @@ namespace Game.Tests
 
         void WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 60 * 20 && !condition(); i++) host.Frame();
+            for (var i = 0; i < 60 * 40 && !condition(); i++) host.Frame();
             Assert.True(condition());
         }
 
@@ -45,16 +45,23 @@ namespace Game.Tests
             .Select(c => c.Figures.Select(f => f.Event.Length.Type + (f.Event.Type == MusicEventType.Rest ? "_Rest" : "")))
             .ToList().FindIndex(figures => figures.SequenceEqual(voices)) + 1;
 
+        static ScoreController Score => UnityEngine.Object.FindObjectOfType<ScoreController>();
+
+        /// <summary>Exercise 3 (choice) or 4 (math) of the first totem, entered as the sheet's Play does.</summary>
+        void Enter(int exercise, bool firstTime)
+        {
+            UserProfile.Active = UserProfile.GetDefault();
+            UserProfile.Active.IsFirstTimeChoice = UserProfile.Active.IsFirstTimeMath = firstTime;
+            UserProfile.Active.SubLevel = 5;
+            Directory.CreateDirectory(Path.Combine(dataDir, "Users/default"));
+            Progress.EnterExercise(Progress.GetExercisesOfTotem(1)[exercise]);
+            host.Wait(1);
+        }
+
         [Fact]
         public void TheRightCartScoresAWrongOneCountsListenReplaysAndTheEndShowsTheDialog()
         {
-            UserProfile.Active = UserProfile.GetDefault();
-            UserProfile.Active.IsFirstTimeChoice = false;
-            UserProfile.Active.SubLevel = 4;
-            Directory.CreateDirectory(Path.Combine(dataDir, "Users/default"));
-            Progress.EnterExercise(Progress.GetExercisesOfTotem(1)[3]);
-            host.Wait(1);
-            var score = () => UnityEngine.Object.FindObjectOfType<ScoreController>();
+            Enter(3, false);
 
             for (var measure = 1; measure <= 4; measure++)
             {
@@ -78,8 +85,28 @@ namespace Game.Tests
             }
 
             WaitFor(() => Host.GameHost.FindActive("ExerciseFinishedDialog(Clone)") != null);
-            Assert.Equal(3, score().GetCorrect());
-            Assert.Equal(1, score().GetIncorrect());
+            Assert.Equal(3, Score.GetCorrect());
+            Assert.Equal(1, Score.GetIncorrect());
+            Assert.DoesNotContain(output, l => l.Contains("Exception"));
+        }
+
+        /// <summary>The choice tutorial's pointer taps the right carts' buttons, the math tutorial's drags the groups into
+        /// the canoe; its end shows the completion message, whose OK starts the exercise.</summary>
+        [Theory]
+        [InlineData(3, 3, "IsFirstTimeChoice")]
+        [InlineData(4, 2, "IsFirstTimeMath")]
+        public void TheChoiceAndMathTutorialsPlayThemselvesIntoTheirExercise(int exercise, int measures, string flag)
+        {
+            Enter(exercise, true);
+            WaitFor(() => Host.GameHost.FindActive("InformationDialog(Clone)") != null);
+            Assert.Equal(measures, Score.GetCorrect());
+
+            host.Wait(1);
+            host.Execute("click OK");
+            host.Wait(2);
+            Assert.False(Overlord.IsTutorial);
+            Assert.Null(Host.GameHost.FindActive("Tutorial"));
+            Assert.Contains($"\"{flag}\": false", File.ReadAllText(Path.Combine(dataDir, "Users/default/profile.json")));
             Assert.DoesNotContain(output, l => l.Contains("Exception"));
         }
     }
