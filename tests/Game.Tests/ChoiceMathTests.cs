@@ -7,14 +7,14 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("In-process game")]
-    public class ChoiceGameTests : IDisposable
+    public class ChoiceMathTests : IDisposable
     {
         readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         readonly List<string> output = new List<string>();
         readonly Host.GameHost host;
         int heardUpTo;
 
-        public ChoiceGameTests()
+        public ChoiceMathTests()
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             host = new Host.GameHost(output.Add);
@@ -56,6 +56,33 @@ namespace Game.Tests
             Directory.CreateDirectory(Path.Combine(dataDir, "Users/default"));
             Progress.EnterExercise(Progress.GetExercisesOfTotem(1)[exercise]);
             host.Wait(1);
+        }
+
+        /// <summary>Drags the first group of that type still on a buoy into the canoe's slot.</summary>
+        void Drop(BeatSequenceType type, int slot)
+        {
+            var areas = Host.GameHost.AllActive().Where(go => go.name == "DragArea").ToList();
+            var n = areas.FindIndex(a => a.GetComponentInParent<FigureSlot>().IsBuoy && a.GetComponentInParent<FigureGroup>().Sequence.Type == type) + 1;
+            host.Execute($"drag DragArea:{n} Slot {slot}");
+            host.Wait(0.5f);
+        }
+
+        [Fact]
+        public void TheMathExercisesFirstMeasureIsCompletedByDraggingTheHeardGroupsIntoTheCanoe()
+        {
+            Enter(4, false);
+            host.Wait(6);
+            Assert.Equal(new[] { "Quarter", "Half", "Quarter" }, Voices());
+
+            // A half does not fit in the last slot: it goes back to its buoy.
+            Drop(BeatSequenceType.Half1, 4);
+            Assert.All(UnityEngine.Object.FindObjectsOfType<FigureGroup>().Where(g => g.Sequence?.Type == BeatSequenceType.Half1), g => Assert.True(g.GetComponentInParent<FigureSlot>().IsBuoy));
+            Drop(BeatSequenceType.Quarter1, 1);
+            Drop(BeatSequenceType.Half1, 2);
+            Assert.Equal(0, Score.GetCorrect());
+            Drop(BeatSequenceType.Quarter1, 4);
+            Assert.Equal(1, Score.GetCorrect());
+            Assert.DoesNotContain(output, l => l.Contains("Exception") || l.Contains("rror"));
         }
 
         [Fact]
