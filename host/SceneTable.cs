@@ -149,10 +149,11 @@ namespace Host
                 var choice = s.Add(s.Root("Choice"), "ChoiceGameController");
                 // A button beside each cart: its click chooses it, and in the tutorial the pointer's release does.
                 var buttons = s.Child(canvas, "Choice Buttons");
+                var at = Enumerable.Range(0, 3).Select(i => new Vector2(700, 350 - 400 * i)).ToArray();
                 for (var i = 0; i < 3; i++)
                 {
                     var button = s.Child(buttons, "Choice " + (i + 1), "Image", "Button", "EventTrigger");
-                    button.GetComponent<RectTransform>().anchoredPosition = new Vector2(700, 350 - 400 * i);
+                    button.GetComponent<RectTransform>().anchoredPosition = at[i];
                     button.GetComponent<Button>().onClick.AddPersistentCall(choice, "Choice", i);
                     var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
                     up.callback.AddPersistentCall(choice, "ChoiceUp", i);
@@ -162,7 +163,7 @@ namespace Host
                 s.Set(choice, "ListenButton", s.Button(canvas, "Listen", choice, "OnListenButtonClick").gameObject);
                 // The tutorial's clip: its pointer taps the second cart's button (the tutorial's first answer) as the
                 // first measure ends, then the first cart's at the next two.
-                var (second, first) = (new Vector2(700, -50), new Vector2(700, 350));
+                var (first, second) = (at[0], at[1]);
                 PointerClip(Tutorial(s, canvas, camera, pause, null, second), (5.5f, second, "SimulatePointerDown"), (5.6f, second, "SimulatePointerUp"),
                     (7f, first, null), (11.1f, first, "SimulatePointerDown"), (11.2f, first, "SimulatePointerUp"), (16.7f, first, "SimulatePointerDown"), (16.8f, first, "SimulatePointerUp"));
                 s.Figures();
@@ -182,7 +183,8 @@ namespace Host
                 var canoe = s.Root("Canoe", "Canoe");
                 var slots = s.Child(canoe, "Slots");
                 s.Set(canoe.GetComponent("Canoe"), "FigureSlotsParent", slots.transform);
-                for (var i = 0; i < 4; i++) s.Slot(slots, "Slot " + (i + 1)).transform.localPosition = new Vector3(-525 + 350 * i, 0, 0);
+                var slot = Enumerable.Range(0, 4).Select(i => new Vector2(-525 + 350 * i, 0)).ToArray();
+                for (var i = 0; i < 4; i++) s.Slot(slots, "Slot " + (i + 1)).transform.localPosition = slot[i];
                 // The rows where the buoys are laid out: a position and a size (its scale).
                 foreach (var (field, y) in new[] { ("TopArea", 330), ("BottomArea", -350) })
                 {
@@ -207,8 +209,7 @@ namespace Host
                 s.Add(s.Child(canvas, "Score"), "ScoreController");
                 var pause = s.PauseButton(canvas);
                 // The tutorial's clip: once a measure is heard, its pointer drags the measure's groups in order from their
-                // buoys (where the tutorial puts them) into the canoe's slots, one a beat.
-                var slot = Enumerable.Range(0, 4).Select(i => new Vector2(-525 + 350 * i, 0)).ToArray();
+                // buoys (where the tutorial puts them) into the canoe's slots (where the canoe stops), one a beat.
                 PointerClip(Tutorial(s, canvas, camera, pause, null, Vector2.zero), Drags(5.5f,
                     (new Vector2(-323, 309), slot[0]), (new Vector2(-357, -325), slot[1]), (new Vector2(521, 307), slot[2]), (new Vector2(431, -374), slot[3]))
                     .Concat(Drags(18.3f, (new Vector2(51, 302), slot[0]), (new Vector2(550, 317), slot[1]), (new Vector2(571, -324), slot[2]), (new Vector2(36, -344), slot[3]))).ToArray());
@@ -304,7 +305,8 @@ namespace Host
                 rect.sizeDelta = Vector2.zero;
             }
             s.Set(tutorial, "ClickBlocker", blocker);
-            // Its animation would tap there, so here the player taps the pointer: its down and up are the animation's events.
+            // The pointer stands at its point; its animation would tap there, so here the player taps the pointer: its down
+            // and up are the animation's events.
             var pointer = s.Child(tutorial.gameObject, "Pointer", "AnimationEventsHelper", "EventTrigger");
             pointer.GetComponent<RectTransform>().anchoredPosition = pointAt;
             Trigger(pointer, pointer.GetComponent("AnimationEventsHelper"), "SimulatePointerDown", "SimulatePointerUp");
