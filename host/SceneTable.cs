@@ -228,6 +228,7 @@ namespace Host
                 s.Set(puzzle, "MovingStoneSounds", new[] { (AudioClip)Assets.Placeholder(typeof(AudioClip), "Moving Stone") });
                 s.Set(puzzle, "scoreController", s.Add(s.Child(canvas, "Score"), "ScoreController"));
                 s.Set(puzzle, "MenuButton", s.PauseButton(canvas));
+                s.Figures();
             }),
             // After a level-up: the figures that the new level unlocks, one by one.
             ("New Figures", s =>
@@ -256,6 +257,30 @@ namespace Host
                 s.Set(s.Add(canvas, "StorySceneController"), "sectionsParent", Sections(s, canvas, 5));
             }),
         };
+
+        /// <summary>A figure library page of that type: its canvas with its raycaster, its contents, and its buttons
+        /// ("field Name") in the area that only the shown page keeps on.</summary>
+        static (Component page, GameObject contents, GameObject buttons) LibraryPage(SceneBuilder p, GameObject parent, string name, string type, params string[] buttons)
+        {
+            var go = p.Child(parent, name, "Canvas", "GraphicRaycaster");
+            var page = p.Add(go, type);
+            p.Set(page, "canvas", go.GetComponent<Canvas>());
+            var contents = p.Child(go, name + " Contents");
+            p.Set(page, "contents", contents);
+            var area = p.Child(go, name + " Buttons");
+            p.Set(page, "anchoringArea", area);
+            foreach (var button in buttons) p.Set(page, button.Split(' ')[0], p.Button(area, button.Substring(button.IndexOf(' ') + 1), null, null));
+            return (page, contents, area);
+        }
+
+        /// <summary>A figure slot of that type that is its own button: a click plays or opens its figure.</summary>
+        static Component FigureSlot(SceneBuilder p, GameObject slot, string type)
+        {
+            p.Add(slot, "Image");
+            var figure = p.Add(slot, type);
+            p.Set(figure, "Button", p.Add(slot, "Button"));
+            return figure;
+        }
 
         /// <summary>A game scene's camera, and its canvas drawn through it, over the figures (in world units).</summary>
         static (GameObject canvas, Camera camera) GameCanvas(SceneBuilder s, string name)
@@ -468,6 +493,42 @@ namespace Host
             ["Dialogs/Instrument Unlocked Dialog"] = p => p.Button(p.Dialog("InstrumentUnlockedDialog"), "OK", "Confirm"),
             ["Dialogs/Inner Temple Unlocked Dialog"] = p => p.Button(p.Dialog("InnerTempleUnlockedDialog"), "OK", "Confirm"),
             ["Dialogs/Figure Library Unlocked Dialog"] = p => p.Button(p.Dialog("FigureLibraryUnlockedDialog"), "OK", "Confirm"),
+            // Three pages that slide in turn: the grid of figures, a figure's page and the note values' tree. Each page
+            // has its own canvas, its contents, and its buttons in an area that only the shown page keeps on.
+            ["Dialogs/Figure Library Dialog"] = p =>
+            {
+                var dialog = p.Dialog("FigureLibraryDialog");
+                var frame = p.Child(dialog.gameObject, "Frame");
+                p.Set(dialog, "DialogTransform", frame.GetComponent<RectTransform>());
+                var (grid, gridContents, gridButtons) = LibraryPage(p, frame, "Grid", "FigureLibraryGrid", "backButton Close", "toggleFacesButton Faces");
+                // See all and hide all take turns in one place, which the grid's buttons area turns on and off whole.
+                var seeAll = p.Child(gridButtons, "See All Toggle");
+                p.Set(grid, "showAllNotesButton", p.Button(seeAll, "See All", null, null));
+                p.Set(grid, "hideAllNotesButton", p.Button(seeAll, "Hide All", null, null));
+                var figures = p.Child(gridContents, "Figures", "ScrollRect");
+                p.Set(grid, "scrollRect", figures.GetComponent<ScrollRect>());
+                p.Set(grid, "animatedFiguresParent", p.Child(figures, "Animated Figures").GetComponent<RectTransform>());
+                p.Set(grid, "staticFiguresParent", p.Child(figures, "Static Figures").GetComponent<RectTransform>());
+                p.Set(grid, "figurePrefab", p.Template("Figure Slot", (t, slot) => FigureSlot(t, slot, "LibraryFigureSlotButton")).GetComponent("LibraryFigureSlotButton"));
+                var (details, figurePage, _) = LibraryPage(p, frame, "Details", "FigureLibraryDetails", "backButton Back", "forwardButton Done", "toggleFacesButton Faces", "treeButton Tree", "nextFigureButton Next Figure", "previousFigureButton Previous Figure");
+                p.Set(details, "figure", FigureSlot(p, p.Child(figurePage, "Figure"), "LibraryFigureSlotButton"));
+                p.Set(details, "restFigure", FigureSlot(p, p.Child(figurePage, "Rest Figure"), "LibraryFigureSlotRestButton"));
+                foreach (var field in new[] { "title", "smallTitle" }) p.Set(details, field, p.Child(figurePage, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+                var scroll = p.Child(figurePage, "Description", "ScrollRect");
+                p.Set(details, "descriptionScrollRect", scroll.GetComponent<ScrollRect>());
+                p.Set(details, "description", p.Child(scroll, "description", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+                // The signature picker stands right of the figure; its marker waits at its left.
+                var signature = p.Child(figurePage, "Time Signature");
+                signature.transform.localPosition = new Vector3(500, 0, 0);
+                var picker = p.Add(signature, "FigureLibraryTimeSignature");
+                p.Button(signature, "Next Time Signature", picker, "OnNextTimeSignatureButtonClick");
+                p.Button(signature, "Previous Time Signature", picker, "OnPreviousTimeSignatureButtonClick");
+                var marker = p.Child(figurePage, "Metronome Marker");
+                marker.transform.localPosition = new Vector3(-400, 200, 0);
+                p.Set(picker, "metronomeMarker", marker.transform);
+                var (tree, rows, _) = LibraryPage(p, frame, "Tree", "FigureLibraryTree", "backButton Tree Back", "toggleFacesButton Faces");
+                p.Set(tree, "rows", Enumerable.Range(1, 5).Select(i => p.Child(rows, "Row " + i).transform).ToArray());
+            },
             ["Dialogs/Exercise Finished Dialog"] = p =>
             {
                 var dialog = p.Dialog("ExerciseFinishedDialog");

@@ -29,22 +29,23 @@ namespace Game.Tests
 
         static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-        /// <summary>The puzzle of totem 1 entered from the sheet by a player at that progress.</summary>
-        ScoreController Puzzle(int level, int subLevel)
+        /// <summary>The puzzle of a totem (the first unless told) entered from the sheet by a player at that progress.</summary>
+        ScoreController Puzzle(int level, int subLevel, int totem = 1)
         {
             UserProfile.Active = UserProfile.GetDefault();
             UserProfile.Active.Level = level;
             UserProfile.Active.SubLevel = subLevel;
             UserProfile.Active.JustLeveledUp = false;
-            Progress.EnterExercise(Progress.GetExercisesOfTotem(1)[0]);
+            Progress.EnterExercise(Progress.GetExercisesOfTotem(totem)[0]);
             host.Wait(2);
             return UnityEngine.Object.FindObjectOfType<ScoreController>();
         }
 
-        /// <summary>Clicks each misplaced tile and then the tile standing where it belongs.</summary>
-        void Solve()
+        /// <summary>Clicks each misplaced tile and then the tile standing where it belongs (tile i in slot i, or in
+        /// the slot that slotOf gives).</summary>
+        void Solve(Func<int, int> slotOf = null)
         {
-            Vector3 Slot(int i) => new Vector3(-2 + 2 * (i % 3), 2 - 2 * (i / 3));
+            Vector3 Slot(int i) => new Vector3(-2 + 2 * ((slotOf?.Invoke(i) ?? i) % 3), 2 - 2 * ((slotOf?.Invoke(i) ?? i) / 3));
             var tiles = Find("PuzzlePiecesParent").transform.Cast<Transform>().ToList();
             for (var i = 0; i < 9; i++)
             {
@@ -91,6 +92,26 @@ namespace Game.Tests
             host.Wait(2);
             Assert.Equal("Level Selection", Scene);
             Assert.NotNull(Find("Totem Details"));
+        }
+
+        [Fact]
+        public void AtTheFrontierTheSolvedPuzzleFirstShowsTheLevelsNewFiguresAndTotemTwosLikeTilesMayStaySwapped()
+        {
+            Puzzle(2, 0, totem: 2);
+            Solve(i => i == 0 ? 3 : i == 3 ? 0 : i);
+
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ExerciseFinishedDialog>());
+            Assert.Equal("Two quavers", Text("title"));
+            Assert.Contains(output, l => l.StartsWith("sound: Eighth_v"));
+            Assert.Null(Find("Done"));
+            host.Execute("click Next Figure");
+            host.Wait(1);
+            Assert.Equal("Quaver", Text("title"));
+            host.Execute("click Done");
+            host.Wait(2);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FigureLibraryDialog>());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ExerciseFinishedDialog>());
+            Assert.Equal((2, 1), (UserProfile.Active.Level, UserProfile.Active.SubLevel));
         }
 
         [Fact]
