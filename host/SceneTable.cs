@@ -259,8 +259,8 @@ namespace Host
         };
 
         /// <summary>A figure library page of that type: its canvas with its raycaster, its contents, and its buttons
-        /// ("field Name") in the area that only the shown page keeps on.</summary>
-        static (Component page, GameObject contents, GameObject buttons) LibraryPage(SceneBuilder p, GameObject parent, string name, string type, params string[] buttons)
+        /// (each the field that holds it, and the button's name) in the area that only the shown page keeps on.</summary>
+        static (Component page, GameObject contents, GameObject buttons) LibraryPage(SceneBuilder p, GameObject parent, string name, string type, params (string field, string button)[] buttons)
         {
             var go = p.Child(parent, name, "Canvas", "GraphicRaycaster");
             var page = p.Add(go, type);
@@ -269,7 +269,7 @@ namespace Host
             p.Set(page, "contents", contents);
             var area = p.Child(go, name + " Buttons");
             p.Set(page, "anchoringArea", area);
-            foreach (var button in buttons) p.Set(page, button.Split(' ')[0], p.Button(area, button.Substring(button.IndexOf(' ') + 1), null, null));
+            foreach (var (field, button) in buttons) p.Set(page, field, p.Button(area, button, null, null));
             return (page, contents, area);
         }
 
@@ -500,7 +500,7 @@ namespace Host
                 var dialog = p.Dialog("FigureLibraryDialog");
                 var frame = p.Child(dialog.gameObject, "Frame");
                 p.Set(dialog, "DialogTransform", frame.GetComponent<RectTransform>());
-                var (grid, gridContents, gridButtons) = LibraryPage(p, frame, "Grid", "FigureLibraryGrid", "backButton Close", "toggleFacesButton Faces");
+                var (grid, gridContents, gridButtons) = LibraryPage(p, frame, "Grid", "FigureLibraryGrid", ("backButton", "Close"), ("toggleFacesButton", "Faces"));
                 // See all and hide all take turns in one place, which the grid's buttons area turns on and off whole.
                 var seeAll = p.Child(gridButtons, "See All Toggle");
                 p.Set(grid, "showAllNotesButton", p.Button(seeAll, "See All", null, null));
@@ -510,7 +510,7 @@ namespace Host
                 p.Set(grid, "animatedFiguresParent", p.Child(figures, "Animated Figures").GetComponent<RectTransform>());
                 p.Set(grid, "staticFiguresParent", p.Child(figures, "Static Figures").GetComponent<RectTransform>());
                 p.Set(grid, "figurePrefab", p.Template("Figure Slot", (t, slot) => FigureSlot(t, slot, "LibraryFigureSlotButton")).GetComponent("LibraryFigureSlotButton"));
-                var (details, figurePage, _) = LibraryPage(p, frame, "Details", "FigureLibraryDetails", "backButton Back", "forwardButton Done", "toggleFacesButton Faces", "treeButton Tree", "nextFigureButton Next Figure", "previousFigureButton Previous Figure");
+                var (details, figurePage, _) = LibraryPage(p, frame, "Details", "FigureLibraryDetails", ("backButton", "Back"), ("forwardButton", "Done"), ("toggleFacesButton", "Faces"), ("treeButton", "Tree"), ("nextFigureButton", "Next Figure"), ("previousFigureButton", "Previous Figure"));
                 p.Set(details, "figure", FigureSlot(p, p.Child(figurePage, "Figure"), "LibraryFigureSlotButton"));
                 p.Set(details, "restFigure", FigureSlot(p, p.Child(figurePage, "Rest Figure"), "LibraryFigureSlotRestButton"));
                 foreach (var field in new[] { "title", "smallTitle" }) p.Set(details, field, p.Child(figurePage, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
@@ -526,7 +526,7 @@ namespace Host
                 var marker = p.Child(figurePage, "Metronome Marker");
                 marker.transform.localPosition = new Vector3(-400, 200, 0);
                 p.Set(picker, "metronomeMarker", marker.transform);
-                var (tree, rows, _) = LibraryPage(p, frame, "Tree", "FigureLibraryTree", "backButton Tree Back", "toggleFacesButton Faces");
+                var (tree, rows, _) = LibraryPage(p, frame, "Tree", "FigureLibraryTree", ("backButton", "Tree Back"), ("toggleFacesButton", "Faces"));
                 p.Set(tree, "rows", Enumerable.Range(1, 5).Select(i => p.Child(rows, "Row " + i).transform).ToArray());
             },
             ["Dialogs/Exercise Finished Dialog"] = p =>

@@ -45,7 +45,11 @@ namespace Game.Tests
         /// the slot that slotOf gives).</summary>
         void Solve(Func<int, int> slotOf = null)
         {
-            Vector3 Slot(int i) => new Vector3(-2 + 2 * ((slotOf?.Invoke(i) ?? i) % 3), 2 - 2 * ((slotOf?.Invoke(i) ?? i) / 3));
+            Vector3 Slot(int i)
+            {
+                var slot = slotOf?.Invoke(i) ?? i;
+                return new Vector3(-2 + 2 * (slot % 3), 2 - 2 * (slot / 3));
+            }
             var tiles = Find("PuzzlePiecesParent").transform.Cast<Transform>().ToList();
             for (var i = 0; i < 9; i++)
             {
