@@ -175,6 +175,122 @@ namespace Game.Tests
             host.Wait(1);
             Assert.Equal("Level Selection", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
+
+        /// <summary>The level selection's figure library opened on its grid.</summary>
+        FigureLibraryGrid FigureLibrary(int level, int subLevel)
+        {
+            Open(level, subLevel);
+            host.Execute("click Figure Library");
+            host.Wait(1);
+            return UnityEngine.Object.FindObjectOfType<FigureLibraryGrid>();
+        }
+
+        static string Text(string name) => Find(name)?.GetComponent<TMPro.TMP_Text>().text;
+
+        /// <summary>The sounds played since the output's line <paramref name="line"/>, without their take.</summary>
+        List<string> SoundsSince(int line) => output.Skip(line).Where(l => l.StartsWith("sound: "))
+            .Select(l => System.Text.RegularExpressions.Regex.Replace(l.Substring(7), @"_v\d+_\d+$", "")).ToList();
+
+        [Fact]
+        public void TheFigureLibraryLocksTheFiguresOfLevelsNotPlayedYetAndOnlyTheFiguratorFeatureShowsThemAllAfterItsWarning()
+        {
+            var grid = FigureLibrary(2, 0);
+            IEnumerable<string> Open() => grid.Figures.Where(f => f.Button.interactable).Select(f => f.SequenceType.ToString());
+            Assert.Equal(new[] { "Quarter1", "Half1" }, Open());
+            Assert.Equal(12, grid.Figures.Count);
+            Assert.Null(Find("See All"));
+            host.Execute("click Figure Slot(Clone):2");
+            host.Wait(1);
+            Assert.Equal("Minim", Text("title"));
+            host.Execute("click Next Figure");
+            Assert.Equal("Crotchet", Text("title"));
+            host.Execute("click Close");
+            host.Wait(1);
+
+            grid = FigureLibrary(2, 1);
+            Assert.Equal(new[] { "Quarter1", "Half1", "Eighth2", "Eighth1" }, Open());
+            host.Execute("click Close");
+            host.Wait(1);
+
+            Userdata.License = new LicenseData("abc-123", "XYZ", new[] { AppFeatures.Figurator }, DateTime.Now.AddDays(30), null);
+            try
+            {
+                grid = FigureLibrary(2, 1);
+                host.Execute("click See All");
+                host.Wait(1);
+                Assert.Equal(Language.Get("figures-library-see-all-warning"), Text("Text"));
+                Assert.Equal(4, Open().Count());
+                host.Execute("click Yes");
+                host.Wait(1);
+                Assert.Equal(12, Open().Count());
+                host.Execute("click Hide All");
+                Assert.Equal(4, Open().Count());
+            }
+            finally
+            {
+                Userdata.License = null;
+            }
+        }
+
+        [Fact]
+        public void AFigurePlaysWithOneMeasureOfTheChosenSignatureAndOneLongerThanThatMeasureGetsTheFailSound()
+        {
+            FigureLibrary(8, 1);
+            host.Execute("click Figure Slot(Clone):10");
+            host.Wait(1);
+            Assert.Equal("Semibreve", Text("title"));
+            var start = output.Count;
+            host.Execute("click Figure");
+            host.Wait(4);
+            Assert.Equal(new[] { "Metronome Tac", "Whole", "Metronome Tic", "Metronome Tic", "Metronome Tic" }, SoundsSince(start));
+
+            host.Execute("click Next Time Signature");
+            Assert.Equal("3", Text("beatsPerMeasureText"));
+            start = output.Count;
+            host.Execute("click Figure");
+            host.Execute("click Rest Figure");
+            host.Wait(1);
+            Assert.Equal(new[] { "Fail", "Fail" }, SoundsSince(start).Select(s => s.Substring(0, 4)));
+
+            host.Execute("click Next Figure");
+            start = output.Count;
+            host.Execute("click Rest Figure");
+            host.Wait(3);
+            Assert.Equal(new[] { "Metronome Tac", "Half_Rest", "Metronome Tic", "Metronome Tic" }, SoundsSince(start));
+        }
+
+        [Fact]
+        public void TheTreePageDrawsTheNoteValuesInBothStylesAndBackAndCloseReturnToTheLevelSelection()
+        {
+            FigureLibrary(2, 1);
+            var theme = Find("Theme").GetComponent<AudioSource>();
+            Assert.Equal(0.1f, theme.volume, 2);
+            host.Execute("click Figure Slot(Clone):1");
+            host.Wait(1);
+            host.Execute("click Tree");
+            host.Wait(1);
+
+            int[] Rows<T>() where T : Component => Enumerable.Range(1, 5).Select(i => Find("Row " + i).GetComponentsInChildren<T>().Length).ToArray();
+            Assert.Equal(new[] { 1, 2, 4, 8, 16 }, Rows<LastingEventObject>());
+            Assert.Equal(new[] { 1, 2, 4, 8, 16 }, Rows<AnimatedNoteObject>());
+            Assert.Null(Find("Details Contents"));
+            host.Execute("click Faces");
+            host.Wait(1);
+            Assert.Equal(new[] { 1, 2, 4, 8, 16 }, Rows<LastingEventObject>());
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Rows<AnimatedNoteObject>());
+
+            host.Execute("click Tree Back");
+            host.Wait(1);
+            Assert.Null(Find("Tree Contents"));
+            Assert.Equal("Crotchet", Text("title"));
+            host.Execute("click Back");
+            host.Wait(1);
+            Assert.NotNull(Find("Static Figures"));
+            host.Execute("click Close");
+            host.Wait(1);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FigureLibraryDialog>());
+            Assert.Equal(0.7f, theme.volume, 2);
+        }
     }
 }
 
