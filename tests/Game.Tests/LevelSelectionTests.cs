@@ -39,6 +39,8 @@ namespace Game.Tests
 
         static GameObject Find(string name) => Host.GameHost.FindActive(name);
 
+        static string Text(string name) => Find(name)?.GetComponent<TMPro.TMP_Text>().text;
+
         static Button Totem(int i) => Find($"Totem {i}/Button").GetComponent<Button>();
 
         static string Dialog() => Find("OK")?.transform.parent.GetComponent<global::Dialog>().GetType().Name;
@@ -68,7 +70,7 @@ namespace Game.Tests
             try
             {
                 Open(3, 0);
-                Assert.Equal("Your licence expired on 2020/01/31.", Find("Text")?.GetComponent<TMPro.TMP_Text>().text);
+                Assert.Equal("Your licence expired on 2020/01/31.", Text("Text"));
                 Assert.True(Userdata.LicenseDynamicData.HasShownLicenseExpiredMessage);
                 Assert.True(Totem(3).interactable);
 
@@ -101,16 +103,16 @@ namespace Game.Tests
 
             pieces[1].PieceButton.onClick.Invoke();
             var sheet = Find("Sheet").GetComponent<SheetDetailsScreen>();
-            Assert.Equal("Totem II: Level 1", Find("Sheet/levelText").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("Totem II: Level 1", Text("Sheet/levelText"));
             Assert.Equal(4, sheet.MovingParent.childCount);
             Assert.True(sheet.PreviousExerciseButton.interactable);
 
             sheet.OnNextExerciseButtonClick();
-            Assert.Equal("Totem II: Level 2", Find("Sheet/levelText").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("Totem II: Level 2", Text("Sheet/levelText"));
             Assert.False(sheet.NextExerciseButton.interactable);
             sheet.OnPreviousExerciseButtonClick();
             sheet.OnPreviousExerciseButtonClick();
-            Assert.Equal("Totem II: Puzzle", Find("Sheet/levelText").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("Totem II: Puzzle", Text("Sheet/levelText"));
             Assert.False(sheet.PreviousExerciseButton.interactable);
             Assert.False(sheet.ListenButtonObject.GetComponent<Button>().interactable);
         }
@@ -184,8 +186,6 @@ namespace Game.Tests
             host.Wait(1);
             return UnityEngine.Object.FindObjectOfType<FigureLibraryGrid>();
         }
-
-        static string Text(string name) => Find(name)?.GetComponent<TMPro.TMP_Text>().text;
 
         /// <summary>The sounds played since the output's line <paramref name="line"/>, without their take.</summary>
         List<string> SoundsSince(int line) => output.Skip(line).Where(l => l.StartsWith("sound: "))
