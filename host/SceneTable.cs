@@ -307,6 +307,11 @@ namespace Host
             backing.GetComponent<AudioSource>().playOnAwake = false;
             s.Set(backing.GetComponent<BackingTrackPlayer>(), "AudioSource", backing.GetComponent<AudioSource>());
             Tutorial(s, canvas, camera, pause, instrument, instrument.GetComponent<RectTransform>().anchoredPosition);
+            // With the microphone option on, the beat detector's analyzer hears the microphone that plays through its
+            // source, and turns the beats into taps on the instrument; the recorder (key C) saves what it heard.
+            var microphone = s.Child(canvas, "Microphone", "AudioSource", "MicrophoneManager", "MicrophoneTestRecorder");
+            microphone.GetComponent<AudioSource>().playOnAwake = false;
+            s.Child(canvas, "Beat Detector", "SpectrogramAnalyzer_Final", "GameBeatDetector");
             s.Figures();
         }
 
