@@ -62,9 +62,7 @@ public class BeatDetector
         var localEnergyAverage = 0f;
         for (var i = 0; i < localEnergyBuffer.Length; ++i)
         {
-            // Squares the stored energies, so the average is taken over squared values while
-            // HasBeat compares it with the plain energy.
-            localEnergyAverage += localEnergyBuffer[i] * localEnergyBuffer[i];
+            localEnergyAverage += localEnergyBuffer[i];
         }
 
         return localEnergyAverage / localEnergyBuffer.Length;

@@ -55,9 +55,8 @@ public class MicrophoneTestRecorder : MonoBehaviour
                 samplesTotal = samplesForFile.ToArray();
             }
 
-            // Length is samplesForFile.Count read outside the lock, which can exceed the snapshot
-            // if the audio thread added samples after the copy.
-            AudioClip clip = AudioClip.Create(fileName + " - sound.wav", samplesForFile.Count, audioChannels, AudioSettings.outputSampleRate, false);
+            // The clip's length counts samples per channel, and the snapshot holds them interleaved.
+            AudioClip clip = AudioClip.Create(fileName + " - sound.wav", samplesTotal.Length / audioChannels, audioChannels, AudioSettings.outputSampleRate, false);
             clip.SetData(samplesTotal, 0);
 
             SavWav.Save(fileName + " - sound.wav", clip, false);
