@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using NAudio.Wave;
 using Xunit;
 
 namespace Game.Tests
@@ -24,7 +25,11 @@ namespace Game.Tests
             host.Start();
         }
 
-        public void Dispose() => Directory.Delete(dataDir, true);
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_MICROPHONE_WAV", null);
+            Directory.Delete(dataDir, true);
+        }
 
         string Saved => File.ReadAllText(Path.Combine(dataDir, "Users/default/profile.json"));
 
@@ -209,6 +214,139 @@ namespace Game.Tests
             Assert.False(Overlord.IsTutorial);
             Assert.Equal(Difficulty.Normal, UserProfile.Active.Difficulty);
             Assert.NotNull(Host.GameHost.FindActive("Pause"));
+        }
+
+        /// <summary>Frames until the exercise's scene has loaded; the time then.</summary>
+        float SceneLoaded()
+        {
+            var from = output.Count;
+            while (!output.Skip(from).Contains("scene loaded: Drum Game")) Step();
+            return now;
+        }
+
+        /// <summary>What the stand-in microphone hears: quiet noise, and a clap (loud noise dying away in 30 ms) at each
+        /// of the times.</summary>
+        string Recording(IEnumerable<float> claps, float seconds)
+        {
+            const int rate = 44100;
+            var random = new Random(1);
+            var samples = new float[(int)(seconds * rate)];
+            for (var i = 0; i < samples.Length; i++) samples[i] = 0.002f * (float)(random.NextDouble() - 0.5);
+            foreach (var clap in claps)
+                for (int i = 0, at = (int)(clap * rate); i < 0.03f * rate && at + i < samples.Length; i++)
+                    samples[at + i] += 0.8f * (float)(random.NextDouble() - 0.5) * (1 - i / (0.03f * rate));
+            var path = Path.Combine(dataDir, "microphone.wav");
+            using (var writer = new WaveFileWriter(path, new WaveFormat(rate, 16, 1)))
+                writer.WriteSamples(samples, 0, samples.Length);
+            return path;
+        }
+
+        /// <summary>The drum exercise entered with the microphone option on, hearing the recording.</summary>
+        float EnterWithMicrophone(string recording, bool useMicrophone = true)
+        {
+            Environment.SetEnvironmentVariable("GAME_MICROPHONE_WAV", recording);
+            Enter(1);
+            UserProfile.Active.UseMicrophone = useMicrophone;
+            return SceneLoaded();
+        }
+
+        [Fact]
+        public void ClapsThatTheMicrophoneHearsOnTheNotesScoreAsTaps()
+        {
+            // Played by ear first, noting when each tap came after the scene loaded; then the claps at those times.
+            Enter(1);
+            var loaded = SceneLoaded();
+            var taps = new List<float>();
+            Action<InstrumentPressEvent> noted = ev => taps.Add(now - loaded);
+            Events.AddListener(noted);
+            PlayDrum("key Space", 4);
+            Events.RemoveListener(noted);
+            var pressed = new List<bool>();
+            Action<InstrumentPressEvent> artificial = ev => pressed.Add(ev.IsArtificial);
+            Events.AddListener(artificial);
+            loaded = EnterWithMicrophone(Recording(taps, taps.Last() + 1));
+            WaitUntil(loaded + taps.Last() + 3);
+            Events.RemoveListener(artificial);
+
+            var scores = UnityEngine.Object.FindObjectOfType<ScoreController>();
+            Assert.Equal((12, 0, 0), (scores.GetCorrect(), scores.GetIncorrect(), scores.GetIgnored()));
+            Assert.Equal(Enumerable.Repeat(true, taps.Count), pressed);
+            Assert.Contains("sound: Microphone", output);
+            Assert.DoesNotContain(output, l => l.Contains("Exception"));
+        }
+
+        [Fact]
+        public void TheMicrophoneHearsNoBeatInQuietNoiseStaysOffWithoutTheOptionAndTellsWhenItCannotStart()
+        {
+            var pressed = 0;
+            Action<InstrumentPressEvent> counted = ev => pressed++;
+            Events.AddListener(counted);
+            var loaded = EnterWithMicrophone(Recording(new float[0], 12));
+            WaitUntil(loaded + 10);
+            Assert.True(UnityEngine.Microphone.IsRecording(null));
+            Assert.Equal(0, pressed);
+
+            EnterWithMicrophone(Recording(new[] { 4f, 5f }, 12), useMicrophone: false);
+            Step(600);
+            Events.RemoveListener(counted);
+            Assert.False(UnityEngine.Microphone.IsRecording(null));
+            Assert.Equal(0, pressed);
+
+            // A device chosen on another machine.
+            Environment.SetEnvironmentVariable("GAME_MICROPHONE_WAV", null);
+            Enter(1);
+            UserProfile.Active.UseMicrophone = true;
+            UserProfile.Active.SelectedMicrophone = "USB Microphone";
+            SceneLoaded();
+            Step(60);
+            Assert.False(UnityEngine.Microphone.IsRecording(null));
+            Assert.Equal("The microphone could not be started. You can't play this game without a microphone.", Text("InformationDialog(Clone)/Text"));
+        }
+
+        [Fact]
+        public void TheRecorderSavesWhatTheMicrophoneHeardAndItsSpectraOnKeyC()
+        {
+            var loaded = EnterWithMicrophone(Recording(new[] { 2f, 3f }, 5));
+            WaitUntil(loaded + 4);
+            host.Execute("key C");
+
+            using (var wav = new WaveFileReader(Path.Combine(dataDir, "mic record test - sound.wav")))
+            {
+                Assert.Equal((1, 44100), (wav.WaveFormat.Channels, wav.WaveFormat.SampleRate));
+                Assert.InRange(wav.TotalTime.TotalSeconds, 3.9, 4.1);
+                var samples = new float[wav.SampleCount];
+                wav.ToSampleProvider().Read(samples.AsSpan());
+                // The claps stand out of the noise two and three seconds into the recording.
+                var loud = samples.Select((sample, i) => (sample, i)).Where(s => Math.Abs(s.sample) > 0.1f).Select(s => s.i / 44100f).ToList();
+                Assert.InRange(loud.First(), 2, 2.06);
+                Assert.InRange(loud.Last(), 3, 3.03);
+                Assert.DoesNotContain(loud, t => t > 2.1f && t < 3);
+            }
+            using (var file = File.OpenRead(Path.Combine(dataDir, "mic record test - spectrum.dat")))
+            {
+                var spectra = (float[][])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(file);
+                // One spectrum a frame since the scene started, each as long as GetSpectrumData was asked for.
+                Assert.InRange(spectra.Length, 4 * 60, 4 * 60 + 3);
+                Assert.All(spectra, spectrum => Assert.Equal(1024, spectrum.Length));
+            }
+        }
+
+        [Fact]
+        public void AStereoRecordingIsSavedAsLongAsItPlayed()
+        {
+            var recorder = new UnityEngine.GameObject("Recorder");
+            var source = recorder.AddComponent<UnityEngine.AudioSource>();
+            source.clip = UnityEngine.AudioClip.Create("Stereo", 2 * 44100, 2, 44100, false);
+            recorder.AddComponent<MicrophoneTestRecorder>();
+            source.Play();
+            host.Wait(1);
+            host.Execute("key C");
+
+            using (var wav = new WaveFileReader(Path.Combine(dataDir, "mic record test - sound.wav")))
+            {
+                Assert.Equal(2, wav.WaveFormat.Channels);
+                Assert.InRange(wav.TotalTime.TotalSeconds, 0.95, 1.05);
+            }
         }
     }
 }
