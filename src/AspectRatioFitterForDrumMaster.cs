@@ -17,3 +17,6 @@ public class AspectRatioFitterForDrumMaster : AspectRatioFitterByOrthographicSiz
         base.Setup();
     }
 }
+
+namespace Draravik.Common.EnumExtension { }
+namespace Draravik.Common.Extensions { }
