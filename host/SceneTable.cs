@@ -53,6 +53,16 @@ namespace Host
                 s.Set(menu, "AmbientAudio", ambience);
                 s.Set(menu, "Blocker", s.Inactive(s.Child(canvas, "Blocker")));
                 s.Child(canvas, "Trial Banner", "Image", "TrialModeBannerButton", "TrialModeBannerVisibility");
+                // The Rhythmiacs take turns at their animation, in random order: its clip's end reports to the manager.
+                var rhythmiacs = s.Child(canvas, "Rhythmiacs", "AnimationManager");
+                s.Set(rhythmiacs.GetComponent("AnimationManager"), "animators", Enumerable.Range(1, 3).Select(i =>
+                {
+                    var animator = s.Child(rhythmiacs, "Rhythmiac " + i, "Animator", "RandomAnimatorEventHelper").GetComponent<Animator>();
+                    animator.DefineState("idle", 1f);
+                    animator.DefineState("animation", 2f);
+                    animator.DefineEvent("animation", 1f, "EndEvent");
+                    return animator;
+                }).ToArray());
                 Theme(s);
             }),
             ("Credits", s =>
@@ -117,6 +127,7 @@ namespace Host
             {
                 // The exercise's parts start before the game, which plays the metronome as soon as it starts.
                 var (canvas, camera) = GameCanvas(s, "Drum Game");
+                s.Add(camera.gameObject, "AspectRatioFitterForDrumMaster");
                 Exercise(s, canvas, camera);
                 var drum = s.Add(s.Root("Drum"), "DrumGameController");
                 foreach (var (field, x) in new[] { ("FiguresStartLocation", 20f), ("MeasureStartLocation", -4f), ("MeasureEndLocation", 4f), ("FiguresEndLocation", -20f) })
@@ -430,7 +441,13 @@ namespace Host
         static readonly Dictionary<string, Action<SceneBuilder>> prefabs = new Dictionary<string, Action<SceneBuilder>>
         {
             ["Prefabs/[Event System]"] = p => p.Root("[Event System]", "EventSystem"),
-            ["Prefabs/[Application]"] = p => p.Root("[Application]", "ScreenManager"),
+            // Kept across scenes: the screen's size watch, and a black border over what lies outside the aspect
+            // ratios that the game is made for, where the limit is on.
+            ["Prefabs/[Application]"] = p =>
+            {
+                var limiter = p.Child(p.Root("[Application]", "ScreenManager"), "Aspect Ratio Limiter", "AspectRatioLimiterEnabler");
+                p.Child(limiter, "Black Border", "SpriteRenderer", "BlacknessAspectRatioFitter").GetComponent<SpriteRenderer>().sprite = (Sprite)Assets.Placeholder(typeof(Sprite), "Black Border");
+            },
             ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoaderWithLevelInfo"),
             ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog"), "OK", "Confirm"),
             ["Dialogs/Information Dialog Without Interaction"] = p => p.Dialog("InformationDialog_WithoutInteraction"),

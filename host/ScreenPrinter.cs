@@ -31,7 +31,7 @@ namespace Host
 
         static string Quote(string text) => "\"" + (text ?? "").Replace("\n", "\\n") + "\"";
 
-        /// <summary>Text, toggle state, slider value, sprite, interactable and dialog of an object.</summary>
+        /// <summary>Text, toggle state, slider value, sprite (and its scale), camera size, animation, interactable and dialog of an object.</summary>
         static List<string> Seen(GameObject go)
         {
             var seen = new List<string>();
@@ -47,7 +47,14 @@ namespace Host
                     case Toggle toggle: seen.Add(toggle.isOn ? "[on]" : "[off]"); break;
                     case Slider slider: seen.Add("[value " + slider.value.ToString(CultureInfo.InvariantCulture) + "]"); break;
                     case Image image when image.sprite != null: seen.Add("[sprite " + image.sprite.name + "]"); break;
-                    case SpriteRenderer sprite when sprite.sprite != null: seen.Add("[sprite " + sprite.sprite.name + "]"); break;
+                    case SpriteRenderer sprite when sprite.sprite != null:
+                        seen.Add("[sprite " + sprite.sprite.name + "]");
+                        // A sprite stretched to fit the screen (the black border): its size.
+                        if (sprite.transform.localScale != Vector3.one) seen.Add(FormattableString.Invariant($"[scale {sprite.transform.localScale.x:0.##} {sprite.transform.localScale.y:0.##}]"));
+                        break;
+                    // How far the camera sees (its orthographic size), and the animation that an animator plays.
+                    case Camera camera: seen.Add(FormattableString.Invariant($"[size {camera.orthographicSize:0.##}]")); break;
+                    case Animator animator: seen.Add("[playing " + animator.CurrentStateName + "]"); break;
                     // A textured piece of the world (a puzzle tile): where it stands.
                     case MeshRenderer mesh: seen.Add(FormattableString.Invariant($"[at {mesh.transform.position.x:0.##} {mesh.transform.position.y:0.##}]")); break;
                 }

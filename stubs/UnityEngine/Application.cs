@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application and Screen: data folder from the setting GAME_DATA_DIR,
-// URLs logged, Quit ends the host; a fixed 1920x1080 screen.
+// URLs logged, Quit ends the host; a 1920x1080 screen, which SetResolution resizes.
 using System;
 using System.IO;
 using UnityEngine.StandIn;
@@ -71,8 +71,11 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080 },
         };
 
+        /// <summary>The screen takes the size given; ScreenManager sees the change on its next Update.</summary>
         public static void SetResolution(int width, int height, bool fullscreen)
         {
+            Screen.width = width;
+            Screen.height = height;
             fullScreen = fullscreen;
         }
     }
