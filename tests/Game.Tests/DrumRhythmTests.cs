@@ -348,5 +348,29 @@ namespace Game.Tests
                 Assert.InRange(wav.TotalTime.TotalSeconds, 0.95, 1.05);
             }
         }
+    
+
+        /// <summary>The drum camera keeps its size on the 16:9 screen; when the window turns 4:3, it sees as wide as
+        /// before, and the black border grows over the screen's height.</summary>
+        [Fact]
+        public void TheDrumCameraFitsItsViewToTheScreensAspectRatio()
+        {
+            Enter(1);
+            host.Wait(1);
+            try
+            {
+                host.Execute("screen");
+                UnityEngine.Screen.SetResolution(1440, 1080, false);
+                host.Wait(0.1f);
+                host.Execute("screen");
+            }
+            finally
+            {
+                UnityEngine.Screen.SetResolution(1920, 1080, true);
+            }
+
+            Assert.Equal(new[] { "Main Camera  [size 5.4]", "Main Camera  [size 7.2]" }, output.Where(l => l.StartsWith("Main Camera")));
+            Assert.Equal(new[] { "[scale 1920 1080]", "[scale 1920 1440]" }, output.Where(l => l.Contains("Black Border")).Select(l => l.Substring(l.IndexOf("[scale"))));
+        }
     }
 }
