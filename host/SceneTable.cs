@@ -37,6 +37,7 @@ namespace Host
                 var players = s.Child(canvas, "Players Menu", "ScrollRect", "InputContextComponent", "PlayersMenuController");
                 s.Set(menu, "PlayersMenu", players.GetComponent<RectTransform>());
                 s.OnBack(players.GetComponent("InputContextComponent"), menu, "CloseMenu");
+                s.Set(players.GetComponent("PlayersMenuController"), "InputContext", players.GetComponent("InputContextComponent"));
                 s.Set(players.GetComponent("PlayersMenuController"), "SceneController", canvas);
                 s.Set(players.GetComponent("PlayersMenuController"), "PlayersParent", s.Child(players, "Players").transform);
                 s.Set(players.GetComponent("PlayersMenuController"), "AddPlayerButton", s.Button(players, "Add Player", null, null));
@@ -46,8 +47,11 @@ namespace Host
                 s.Set(menu, "WWWMenu", links.GetComponent<RectTransform>());
                 foreach (var (name, method) in new[] { ("Cornelius Composer", "CorneliusComposerClick"), ("Flute Master", "FluteMasterClick"), ("Visit", "OnVisitClick"), ("Website", "OnBrarolorClick") })
                     s.Button(links, name, links.GetComponent("WWWMenuController"), method);
-                // Shown when the intro ends.
-                s.Set(menu, "ExitButton", s.Inactive(s.Button(canvas, "Exit", menu, "OnExitClick").gameObject));
+                // Shown when the intro ends, and with it the menu's input context: its back key closes the open menu, or
+                // with none open submits Exit.
+                var exit = s.Inactive(s.Button(canvas, "Exit", menu, "OnExitClick").gameObject);
+                s.Set(menu, "ExitButton", exit);
+                s.OnBack(s.Add(exit, "InputContextComponent"), menu, "CloseMenuOrExit");
                 var ambience = s.Inactive(s.Child(canvas, "Ambience", "AudioSource", "AmbienceAudioSource"));
                 ambience.GetComponent<AudioSource>().clip = (AudioClip)Assets.Placeholder(typeof(AudioClip), "Main Menu Ambience");
                 s.Set(menu, "AmbientAudio", ambience);
@@ -432,8 +436,8 @@ namespace Host
             ["Prefabs/[Event System]"] = p => p.Root("[Event System]", "EventSystem"),
             ["Prefabs/[Application]"] = p => p.Root("[Application]", "ScreenManager"),
             ["Prefabs/Scene Loader"] = p => p.Root("Scene Loader", "SceneLoaderWithLevelInfo"),
-            ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog"), "OK", "Confirm"),
-            ["Dialogs/Information Dialog Without Interaction"] = p => p.Dialog("InformationDialog_WithoutInteraction"),
+            ["Dialogs/Information Dialog"] = p => p.Button(p.Dialog("InformationDialog", "Confirm"), "OK", "Confirm"),
+            ["Dialogs/Information Dialog Without Interaction"] = p => p.Dialog("InformationDialog_WithoutInteraction", null),
             ["Dialogs/Confirmation Dialog"] = p =>
             {
                 var dialog = p.Dialog("ConfirmationDialog");
@@ -442,12 +446,12 @@ namespace Host
             },
             ["Dialogs/Privacy Policy Dialog"] = p =>
             {
-                var dialog = p.Dialog("PrivacyPolicyDialog");
+                var dialog = p.Dialog("PrivacyPolicyDialog", null);
                 var accept = p.Button(dialog, "Accept", "Confirm");
                 p.Set(dialog, "ConfirmButton", accept);
                 p.Set(dialog, "ConfirmText", p.Child(accept.gameObject, "Label", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
             },
-            ["Dialogs/Language Chooser Dialog"] = p => p.Dialog("LanguageChooserDialog"),
+            ["Dialogs/Language Chooser Dialog"] = p => p.Dialog("LanguageChooserDialog", null),
             ["Main Menu/Prefabs/Player Item"] = p =>
             {
                 // The item shows the profile's name, so a player can tell the items apart ("NAME/Delete").
@@ -665,8 +669,15 @@ namespace Host
             return slot;
         }
 
-        /// <summary>A dialog prefab: its own canvas holding the dialog component of that type.</summary>
-        public Component Dialog(string typeName) => Add(Canvas(typeName), typeName);
+        /// <summary>A dialog prefab: its own canvas holding the dialog component of that type, and the input context
+        /// whose back key runs the dialog's method (Cancel unless another is given; none where it must be answered).</summary>
+        public Component Dialog(string typeName, string back = "Cancel")
+        {
+            var dialog = Add(Canvas(typeName), typeName);
+            var context = Add(dialog.gameObject, "InputContextComponent");
+            if (back != null) OnBack(context, dialog, back);
+            return dialog;
+        }
 
         /// <summary>A toggle whose change calls the target's method with the new state, wired as in the scene.</summary>
         public Toggle Toggle(GameObject parent, string name, Component target, string method)

@@ -3,7 +3,8 @@ using UnityEngine.Events;
 
 /// <summary>
 /// A panel's input context: while it is the topmost enabled one, the back key (Escape) runs its
-/// onBack.
+/// onBack. It is enabled while its object is active (a dialog's context while the dialog is open),
+/// and a panel's controller may enable and disable it as it shows and hides the panel.
 /// </summary>
 public class InputContextComponent : MonoBehaviour
 {
@@ -17,6 +18,16 @@ public class InputContextComponent : MonoBehaviour
 	public void Disable()
 	{
 		InputContextManager.Remove(this);
+	}
+
+	private void OnEnable()
+	{
+		Enable();
+	}
+
+	private void OnDisable()
+	{
+		Disable();
 	}
 
 	private void OnDestroy()
