@@ -136,18 +136,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ExitAsksFirstThenQuitsAndBackWithNothingOpenAsksToo()
+        public void TheBackKeyClosesTheTopmostMenuOrDialogAndWithNothingOpenAsksToExit()
         {
             using var host = new HostProcess();
             var output = Run(host, "click Exit", "wait 1", "click No", "wait 1",
-                "click Options", "wait 1", "send MainMenuSceneController.CloseMenuOrExit", "wait 1", "screen",
-                "send MainMenuSceneController.CloseMenuOrExit", "wait 1", "screen", "click Yes", "wait 1", "screen");
+                "click Profiles", "wait 1", "key Escape", "wait 1", "screen",
+                "click Options", "wait 1", "key Escape", "wait 1", "screen",
+                "key Escape", "wait 1", "screen", "key Escape", "wait 1", "screen",
+                "key Escape", "wait 1", "click Yes", "wait 1", "screen");
 
             var screens = Screens(output);
-            Assert.DoesNotContain(screens[0], l => l.Contains("[dialog ConfirmationDialog]") || l == "  Options Menu");
-            Assert.Contains("  Text  \"Do you really want to leave Totem Rhythms?\"", screens[1]);
-            Assert.Equal(2, screens.Count);  // the game quit before the last screen
+            foreach (var i in new[] { 0, 1, 3 })
+                Assert.DoesNotContain(screens[i], l => l.Contains("[dialog") || l == "  Players Menu" || l == "  Options Menu");
+            Assert.Contains("ConfirmationDialog(Clone)  [dialog ConfirmationDialog]", screens[2]);
+            Assert.Contains("  Text  \"Do you really want to leave Totem Rhythms?\"", screens[2]);
+            Assert.Equal(4, screens.Count);  // the game quit before the last screen
             Assert.Equal("quit", output.Last());
+
+            // Escape is the intro's skip key too: it skips the intro without asking, and then closes the hint.
+            screens = Screens(host.Run("wait 1", "click Skip", "wait 1", "key Escape", "wait 1", "screen", "key Escape", "wait 1", "screen"));
+            Assert.Equal(new[] { "InformationDialog(Clone)  [dialog InformationDialog]" }, screens[0].Where(l => l.Contains("[dialog")));
+            Assert.DoesNotContain(screens[1], l => l.Contains("[dialog"));
         }
 
         [Fact]
