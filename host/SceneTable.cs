@@ -397,7 +397,7 @@ namespace Host
         }
 
         /// <summary>The metronome: its animation ticks at the end of each beat (one cycle a beat at its speed);
-        /// the speed buttons show beside it while the game is paused, which hides the metronome.</summary>
+        /// its speed buttons show while the game is paused.</summary>
         static void Metronome(SceneBuilder s, GameObject canvas)
         {
             var metronome = s.Child(canvas, "Metronome", "Animator", "MetronomeController").GetComponent("MetronomeController");
@@ -408,7 +408,7 @@ namespace Host
             animator.DefineEvent("tic tac", 1f, "AnimationTicTac");
             s.Set(metronome, "MetronomeAnimator", animator);
             s.Set(metronome, "MetronomeHeadSprites", new[] { "Easy", "Normal", "Hard" }.Select(d => (Sprite)Assets.Placeholder(typeof(Sprite), "Metronome Head " + d)).ToArray());
-            var speed = s.Inactive(s.Child(canvas, "Speed Buttons"));
+            var speed = s.Inactive(s.Child(metronome.gameObject, "Speed Buttons"));
             s.Set(metronome, "SpeedButtonsParent", speed.transform);
             s.Set(metronome, "speedUpButton", s.Button(speed, "Speed Up", metronome, "DifficultyUp"));
             s.Set(metronome, "speedDownButton", s.Button(speed, "Speed Down", metronome, "DifficultyDown"));

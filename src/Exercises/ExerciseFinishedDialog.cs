@@ -116,7 +116,6 @@ public class ExerciseFinishedDialog : Dialog
 			return;
 
 		Close(false);
-		Events.Raise(new SetActiveObjectsEvent { Active = true });
 		Events.Raise(new ResetGameEvent());
 	}
 
