@@ -177,21 +177,60 @@ namespace Game.Tests
             Assert.InRange(scores.GetScore(), 1, 99);
         }
 
+        /// <summary>The times of the next metronome ticks, frame by frame until there are that many.</summary>
+        List<float> Ticks(int count)
+        {
+            heardUpTo = output.Count;
+            var ticks = new List<float>();
+            while (ticks.Count < count)
+                if (Step().Any(s => s.StartsWith("Metronome"))) ticks.Add(now);
+            return ticks;
+        }
+
         [Fact]
-        public void TheSpeedChangedWhilePausedIsSavedAndSetsTheTempo()
+        public void APauseShowsTheMetronomeAndItsTicksStayOnTheBeats()
+        {
+            Enter(1);
+            var before = Ticks(2);
+            Step(20);
+            Tap("click Pause");
+            Assert.Equal("Normal", Text("speedLabel"));
+            Assert.NotNull(Host.GameHost.FindActive("Speed Up"));
+            Step(120);
+            Tap("click Back");
+            // The beats fall 0.75 s apart in playing time; the pause held for the 120 frames and one frame of each click.
+            var paused = 122 * Frame;
+            var after = Ticks(3);
+            for (var i = 0; i < after.Count; i++)
+                Assert.InRange(after[i] - paused - before[1] - (i + 1) * 0.75f, -1.5f * Frame, 1.5f * Frame);
+        }
+
+        [Fact]
+        public void TheSpeedPickedWhilePausedInTheOptionsOrOnTheMetronomeIsSavedAndSetsTheTempo()
         {
             Enter(1);
             host.Wait(3);
             host.Execute("click Pause");
             host.Wait(1);
-            host.Execute("click Speed Up");
-            Assert.Equal(Difficulty.Hard, UserProfile.Active.Difficulty);
-            Assert.False(Host.GameHost.FindActive("Speed Up").GetComponent<UnityEngine.UI.Button>().interactable);
+            host.Execute("send OptionsMenuController.OnChangeDifficulty 2");
             host.Execute("click Back");
-            host.Wait(6);
+            // The exercise restarts with the metronome at Hard: 100 bpm, a beat each 0.6 s.
             Assert.Equal("Hard", Text("speedLabel"));
+            var ticks = Ticks(3);
+            Assert.InRange(ticks[2] - ticks[0], 1.2f - Frame, 1.2f + Frame);
             Assert.Contains("sound: Totem 1 Backing Track 100bpm", output);
             Assert.Contains("\"Difficulty\": \"Hard\"", Saved);
+
+            host.Execute("click Pause");
+            host.Wait(1);
+            host.Execute("click Speed Down");
+            host.Execute("click Speed Down");
+            Assert.Equal((Difficulty.Easy, "Easy"), (UserProfile.Active.Difficulty, Text("speedLabel")));
+            Assert.False(Host.GameHost.FindActive("Speed Down").GetComponent<UnityEngine.UI.Button>().interactable);
+            host.Execute("click Back");
+            host.Wait(6);
+            Assert.Contains("sound: Totem 1 Backing Track 60bpm", output);
+            Assert.Contains("\"Difficulty\": \"Easy\"", Saved);
         }
 
         [Fact]
