@@ -707,6 +707,14 @@ namespace Host
             })
                 Set(options, field, Slider(panel, label, min, max, options, method));
             Set(options, "MicrophoneToggle", Toggle(panel, "Microphone", options, "OnMicrophoneClick"));
+            // The device list (a pick is a set of its value: `send TMP_Dropdown.set_value 1`); it and the sensitivity
+            // slider with its value show only while the microphone is on.
+            var devices = Child(panel, "Microphone Device", "TMP_Dropdown").GetComponent<TMPro.TMP_Dropdown>();
+            devices.onValueChanged.AddPersistentCall(options, "OnMicrophoneDropdownValueChange");
+            Set(options, "microphoneDropdown", devices);
+            var sensitivity = panel.transform.Find("Microphone Sensitivity").gameObject;
+            Set(options, "microphoneSensitivityValue", Child(sensitivity, "Sensitivity Value", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+            Set(options, "ObjectsToEnableWhenUsingMic", new List<GameObject> { sensitivity, devices.gameObject });
             Set(options, "RestsHaveVoicesToggle", Toggle(panel, "Rests Have Voices", options, "OnRestsHaveVoicesToggleClick"));
             Set(options, "fullscreenToggle", Child(panel, "Fullscreen", "Image", "Toggle").GetComponent<Toggle>());
             Set(options, "LanguageImage", Button(panel, "Language", options, "OnLanguageClick"));
