@@ -202,9 +202,15 @@ namespace Host
                 canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
                 canvas.GetComponent<Canvas>().worldCamera = camera;
                 s.Set(math, "Camera", camera);
-                var xama = s.Root("Xama", "Animator", "AudioSource");
-                foreach (var state in new[] { "xama idle", "xama soprar" }) xama.GetComponent<Animator>().DefineState(state, 2f);
+                // The shaman blows once the first measure is heard; its blowing clip's event plays its sound. The stand-in's
+                // states loop, so the blowing one lasts long enough to blow once in an exercise, its sound half a second in.
+                var xama = s.Root("Xama", "Animator", "AudioSource", "ShamanSounds");
+                xama.GetComponent<Animator>().DefineState("xama idle", 2f);
+                xama.GetComponent<Animator>().DefineState("xama soprar", 600f);
+                xama.GetComponent<Animator>().DefineEvent("xama soprar", 0.5f / 600f, "onShamanSound");
+                s.Set(xama.GetComponent("ShamanSounds"), "ShamanSound", Assets.Placeholder(typeof(AudioClip), "Shaman Sound"));
                 s.Set(math, "Xama", xama.GetComponent<Animator>());
+                s.Button(canvas, "Listen", math, "OnSoundButtonClick");
                 Metronome(s, canvas);
                 s.Add(s.Child(canvas, "Score"), "ScoreController");
                 var pause = s.PauseButton(canvas);

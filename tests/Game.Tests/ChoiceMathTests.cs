@@ -68,10 +68,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMathExercisesFirstMeasureIsCompletedByDraggingTheHeardGroupsIntoTheCanoe()
+        public void TheMathExercisesFirstMeasureCanBeHeardAgainAndIsCompletedByDraggingTheHeardGroupsIntoTheCanoe()
         {
             Enter(4, false);
             host.Wait(6);
+            Assert.Equal(new[] { "Quarter", "Half", "Quarter" }, Voices());
+            // Listen plays the measure again, and the exercise goes on.
+            host.Execute("click Listen");
+            host.Wait(3);
             Assert.Equal(new[] { "Quarter", "Half", "Quarter" }, Voices());
 
             // A half does not fit in the last slot: it goes back to its buoy.
