@@ -20,8 +20,11 @@ namespace Host
             {
                 var canvas = s.Canvas("Main Menu");
                 var menu = s.Add(canvas, "MainMenuSceneController");
-                var intro = s.Child(canvas, "Intro", "Animator");
+                // The intro covers the menu; a press on it skips it (on the pointer's down, as the skip keys see a press, so
+                // that the one click does not skip twice).
+                var intro = s.Child(canvas, "Intro", "Animator", "Image", "EventTrigger");
                 intro.GetComponent<Animator>().DefineState("intro", 7f, true);
+                Trigger(intro, menu, (EventTriggerType.PointerDown, "OnSkipClick"));
                 s.Set(menu, "Animated", intro);
                 s.Button(canvas, "Start", menu, "OnStartClick");
                 s.Set(menu, "SignOptions", s.Button(canvas, "Options", menu, "OnOptionsClick").gameObject);
@@ -30,7 +33,10 @@ namespace Host
                 var area = s.Child(canvas, "Player Area", "PlayerArea");
                 s.Set(menu, "PlayerArea", area);
                 s.Set(area.GetComponent("PlayerArea"), "label", s.Child(area, "Player Name", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
-                s.Set(menu, "PlayerAreaButton", s.Button(area, "Profiles", menu, "OnProfileClick").gameObject);
+                // The pointer over the profiles button brings the player's badge forward, and leaving it sends it back.
+                var profiles = s.Button(area, "Profiles", menu, "OnProfileClick").gameObject;
+                Trigger(s.Add(profiles, "EventTrigger").gameObject, area.GetComponent("PlayerArea"), (EventTriggerType.PointerEnter, "OnPlayerButtonPointerEnter"), (EventTriggerType.PointerExit, "OnPlayerButtonPointerExit"));
+                s.Set(menu, "PlayerAreaButton", profiles);
                 s.Set(menu, "PlayerAreaBackButton", s.Inactive(s.Button(area, "Profiles Back", menu, "CloseMenu").gameObject));
 
                 // The players menu starts in place; the controller's Start slides it away.
@@ -393,8 +399,12 @@ namespace Host
 
         /// <summary>Wires an object's pointer down and up to the target's methods, as the scene's event trigger does.</summary>
         static void Trigger(GameObject go, Component target, string down, string up)
+            => Trigger(go, target, (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up));
+
+        /// <summary>Wires an object's pointer events to the target's methods, as the scene's event trigger does.</summary>
+        static void Trigger(GameObject go, Component target, params (EventTriggerType id, string method)[] entries)
         {
-            foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up) })
+            foreach (var (id, method) in entries)
             {
                 var entry = new EventTrigger.Entry { eventID = id };
                 entry.callback.AddPersistentCall(target, method);
