@@ -102,6 +102,11 @@ namespace Host
                 s.Set(sheetScreen, "PreviousExerciseButton", s.Button(sheet, "Previous Exercise", sheetScreen, "OnPreviousExerciseButtonClick"));
                 s.Set(sheetScreen, "NextExerciseButton", s.Button(sheet, "Next Exercise", sheetScreen, "OnNextExerciseButtonClick"));
                 s.Button(sheet, "Play", sheetScreen, "OnPlayButtonClick");
+                // The time signature's numbers, which hide with it for the games that have none.
+                var signature = s.Child(sheet, "Time Signature");
+                s.Set(sheetScreen, "TimeSignature", signature);
+                foreach (var field in new[] { "timeSignatureUpper", "timeSignatureLower" })
+                    s.Set(sheetScreen, field, s.Child(signature, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
                 s.Button(sheet, "Sheet Totem", sheetScreen, "OnTotemClick");
                 s.Button(sheet, "Close Sheet", sheetScreen, "OnBackButtonClick");
                 s.OnBack(s.Child(sheet, "Input Context", "InputContextComponent").GetComponent("InputContextComponent"), sheetScreen, "OnBackButtonClick");
@@ -252,6 +257,12 @@ namespace Host
                 s.Set(controller, "SoundButton", s.Inactive(s.Button(canvas, "Sound", controller, "OnSoundButtonClick").gameObject).GetComponent<Button>());
                 s.Set(controller, "NextButton", s.Inactive(s.Button(canvas, "Next", controller, "OnNextButtonClick").gameObject).GetComponent<Button>());
                 s.Set(controller, "SequencesParent", s.Root("Sequences").transform);
+                // The figure's name, other name and length (with its half-beat fraction), hidden between figures.
+                var description = s.Child(canvas, "Figure Description");
+                s.Set(controller, "FigureDescriptionParent", description);
+                foreach (var field in new[] { "figureName", "figureOtherName", "figureTime" })
+                    s.Set(controller, field, s.Child(description, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+                s.Set(controller, "NoteTimeFraction", s.Child(description, "NoteTimeFraction"));
                 s.Figures();
             }),
             // After the story's last totem: a slideshow that the skip key advances.
