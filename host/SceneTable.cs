@@ -20,8 +20,11 @@ namespace Host
             {
                 var canvas = s.Canvas("Main Menu");
                 var menu = s.Add(canvas, "MainMenuSceneController");
-                var intro = s.Child(canvas, "Intro", "Animator");
+                // The intro covers the menu; a press on it skips it (on the pointer's down, as the skip keys see a press, so
+                // that the one click does not skip twice).
+                var intro = s.Child(canvas, "Intro", "Animator", "Image", "EventTrigger");
                 intro.GetComponent<Animator>().DefineState("intro", 7f, true);
+                Trigger(intro, menu, (EventTriggerType.PointerDown, "OnSkipClick"));
                 s.Set(menu, "Animated", intro);
                 s.Button(canvas, "Start", menu, "OnStartClick");
                 s.Set(menu, "SignOptions", s.Button(canvas, "Options", menu, "OnOptionsClick").gameObject);
@@ -30,7 +33,10 @@ namespace Host
                 var area = s.Child(canvas, "Player Area", "PlayerArea");
                 s.Set(menu, "PlayerArea", area);
                 s.Set(area.GetComponent("PlayerArea"), "label", s.Child(area, "Player Name", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
-                s.Set(menu, "PlayerAreaButton", s.Button(area, "Profiles", menu, "OnProfileClick").gameObject);
+                // The pointer over the profiles button brings the player's badge forward, and leaving it sends it back.
+                var profiles = s.Button(area, "Profiles", menu, "OnProfileClick").gameObject;
+                Trigger(s.Add(profiles, "EventTrigger").gameObject, area.GetComponent("PlayerArea"), (EventTriggerType.PointerEnter, "OnPlayerButtonPointerEnter"), (EventTriggerType.PointerExit, "OnPlayerButtonPointerExit"));
+                s.Set(menu, "PlayerAreaButton", profiles);
                 s.Set(menu, "PlayerAreaBackButton", s.Inactive(s.Button(area, "Profiles Back", menu, "CloseMenu").gameObject));
 
                 // The players menu starts in place; the controller's Start slides it away.
@@ -110,6 +116,11 @@ namespace Host
                 s.Set(sheetScreen, "PreviousExerciseButton", s.Button(sheet, "Previous Exercise", sheetScreen, "OnPreviousExerciseButtonClick"));
                 s.Set(sheetScreen, "NextExerciseButton", s.Button(sheet, "Next Exercise", sheetScreen, "OnNextExerciseButtonClick"));
                 s.Button(sheet, "Play", sheetScreen, "OnPlayButtonClick");
+                // The time signature's numbers, which hide with it for the games that have none.
+                var signature = s.Child(sheet, "Time Signature");
+                s.Set(sheetScreen, "TimeSignature", signature);
+                foreach (var field in new[] { "timeSignatureUpper", "timeSignatureLower" })
+                    s.Set(sheetScreen, field, s.Child(signature, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
                 s.Button(sheet, "Sheet Totem", sheetScreen, "OnTotemClick");
                 s.Button(sheet, "Close Sheet", sheetScreen, "OnBackButtonClick");
                 s.OnBack(s.Child(sheet, "Input Context", "InputContextComponent").GetComponent("InputContextComponent"), sheetScreen, "OnBackButtonClick");
@@ -217,9 +228,15 @@ namespace Host
                 canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
                 canvas.GetComponent<Canvas>().worldCamera = camera;
                 s.Set(math, "Camera", camera);
-                var xama = s.Root("Xama", "Animator", "AudioSource");
-                foreach (var state in new[] { "xama idle", "xama soprar" }) xama.GetComponent<Animator>().DefineState(state, 2f);
+                // The shaman blows once the first measure is heard; its blowing clip's event plays its sound. The stand-in's
+                // states loop, so the blowing one lasts long enough to blow once in an exercise, its sound half a second in.
+                var xama = s.Root("Xama", "Animator", "AudioSource", "ShamanSounds");
+                xama.GetComponent<Animator>().DefineState("xama idle", 2f);
+                xama.GetComponent<Animator>().DefineState("xama soprar", 600f);
+                xama.GetComponent<Animator>().DefineEvent("xama soprar", 0.5f / 600f, "onShamanSound");
+                s.Set(xama.GetComponent("ShamanSounds"), "ShamanSound", Assets.Placeholder(typeof(AudioClip), "Shaman Sound"));
                 s.Set(math, "Xama", xama.GetComponent<Animator>());
+                s.Button(canvas, "Listen", math, "OnSoundButtonClick");
                 Metronome(s, canvas);
                 s.Add(s.Child(canvas, "Score"), "ScoreController");
                 var pause = s.PauseButton(canvas);
@@ -255,6 +272,12 @@ namespace Host
                 s.Set(controller, "SoundButton", s.Inactive(s.Button(canvas, "Sound", controller, "OnSoundButtonClick").gameObject).GetComponent<Button>());
                 s.Set(controller, "NextButton", s.Inactive(s.Button(canvas, "Next", controller, "OnNextButtonClick").gameObject).GetComponent<Button>());
                 s.Set(controller, "SequencesParent", s.Root("Sequences").transform);
+                // The figure's name, other name and length (with its half-beat fraction), hidden between figures.
+                var description = s.Child(canvas, "Figure Description");
+                s.Set(controller, "FigureDescriptionParent", description);
+                foreach (var field in new[] { "figureName", "figureOtherName", "figureTime" })
+                    s.Set(controller, field, s.Child(description, field, "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+                s.Set(controller, "NoteTimeFraction", s.Child(description, "NoteTimeFraction"));
                 s.Figures();
             }),
             // After the story's last totem: a slideshow that the skip key advances.
@@ -402,8 +425,12 @@ namespace Host
 
         /// <summary>Wires an object's pointer down and up to the target's methods, as the scene's event trigger does.</summary>
         static void Trigger(GameObject go, Component target, string down, string up)
+            => Trigger(go, target, (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up));
+
+        /// <summary>Wires an object's pointer events to the target's methods, as the scene's event trigger does.</summary>
+        static void Trigger(GameObject go, Component target, params (EventTriggerType id, string method)[] entries)
         {
-            foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up) })
+            foreach (var (id, method) in entries)
             {
                 var entry = new EventTrigger.Entry { eventID = id };
                 entry.callback.AddPersistentCall(target, method);
@@ -735,6 +762,14 @@ namespace Host
             })
                 Set(options, field, Slider(panel, label, min, max, options, method));
             Set(options, "MicrophoneToggle", Toggle(panel, "Microphone", options, "OnMicrophoneClick"));
+            // The device list (a pick is a set of its value: `send TMP_Dropdown.set_value 1`); it and the sensitivity
+            // slider with its value show only while the microphone is on.
+            var devices = Child(panel, "Microphone Device", "TMP_Dropdown").GetComponent<TMPro.TMP_Dropdown>();
+            devices.onValueChanged.AddPersistentCall(options, "OnMicrophoneDropdownValueChange");
+            Set(options, "microphoneDropdown", devices);
+            var sensitivity = panel.transform.Find("Microphone Sensitivity").gameObject;
+            Set(options, "microphoneSensitivityValue", Child(sensitivity, "Sensitivity Value", "TextMeshProUGUI").GetComponent<TMPro.TextMeshProUGUI>());
+            Set(options, "ObjectsToEnableWhenUsingMic", new List<GameObject> { sensitivity, devices.gameObject });
             Set(options, "RestsHaveVoicesToggle", Toggle(panel, "Rests Have Voices", options, "OnRestsHaveVoicesToggleClick"));
             Set(options, "fullscreenToggle", Child(panel, "Fullscreen", "Image", "Toggle").GetComponent<Toggle>());
             Set(options, "LanguageImage", Button(panel, "Language", options, "OnLanguageClick"));
