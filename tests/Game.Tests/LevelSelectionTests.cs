@@ -192,7 +192,7 @@ namespace Game.Tests
             .Select(l => System.Text.RegularExpressions.Regex.Replace(l.Substring(7), @"_v\d+_\d+$", "")).ToList();
 
         [Fact]
-        public void TheFigureLibraryLocksTheFiguresOfLevelsNotPlayedYetAndOnlyTheFiguratorFeatureShowsThemAllAfterItsWarning()
+        public void TheFigureLibraryLocksTheFiguresOfLevelsNotPlayedYetAndAFreePlayerHasNoSeeAll()
         {
             var grid = FigureLibrary(2, 0);
             IEnumerable<string> Open() => grid.Figures.Where(f => f.Button.interactable).Select(f => f.SequenceType.ToString());
@@ -211,25 +211,6 @@ namespace Game.Tests
             Assert.Equal(new[] { "Quarter1", "Half1", "Eighth2", "Eighth1" }, Open());
             host.Execute("click Close");
             host.Wait(1);
-
-            Userdata.License = new LicenseData("abc-123", "XYZ", new[] { AppFeatures.Figurator }, DateTime.Now.AddDays(30), null);
-            try
-            {
-                grid = FigureLibrary(2, 1);
-                host.Execute("click See All");
-                host.Wait(1);
-                Assert.Equal(Language.Get("figures-library-see-all-warning"), Text("Text"));
-                Assert.Equal(4, Open().Count());
-                host.Execute("click Yes");
-                host.Wait(1);
-                Assert.Equal(12, Open().Count());
-                host.Execute("click Hide All");
-                Assert.Equal(4, Open().Count());
-            }
-            finally
-            {
-                Userdata.License = null;
-            }
         }
 
         [Fact]

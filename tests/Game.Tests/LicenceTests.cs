@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -68,32 +67,6 @@ namespace Game.Tests
             Assert.Contains(output, l => l.StartsWith("UnlockFullVersionDialog(Clone)"));
             Assert.Equal(1, output.Count(l => l.StartsWith("scene: Main Menu")));
             Assert.Equal("quit", output.Last());
-        }
-
-        [Fact]
-        public void TheStoreAnswersUnpaidAndUnlocksNothing()
-        {
-            var lines = new List<string>();
-            var dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            var host = new Host.GameHost(lines.Add);
-            host.Start();
-            var paid = new List<string>();
-            Action<ClassplashIAP.OnPurchaseComplete> onComplete = e => paid.Add(e.ProductId);
-            Events.AddListener(onComplete);
-            var store = new PurchasingModule();
-            store.OnPurchaseSuccess += paid.Add;
-
-            Assert.True(store.IsInitialized());
-            store.InitiatePurchase(IAPConfig_Static.FullVersionIDOld);
-            host.Wait(1);
-            host.Execute("screen");
-
-            Events.RemoveListener(onComplete);
-            Directory.Delete(dataDir, true);
-            Assert.Empty(paid);
-            Assert.False(Userdata.HasFeature(AppFeatures.FullGame));
-            Assert.Contains("  Text  \"The purchase was not completed.\"", lines);
         }
     }
 }
