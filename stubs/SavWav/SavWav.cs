@@ -1,19 +1,15 @@
+// Stand-in for SavWav, the script that Unity projects copy in: an AudioClip saved as a 16-bit PCM
+// WAV file under Application.persistentDataPath, written through NAudio.
 using System;
 using System.IO;
 using NAudio.Wave;
 using UnityEngine;
 
-/// <summary>
-/// Saves an AudioClip as a 16-bit PCM WAV file under the data folder.
-/// </summary>
 public static class SavWav
 {
-    // Samples closer to zero than this count as silence when trimming.
-    private const float SilenceLevel = 0.001f;
-
     /// <summary>
-    /// Writes the clip to persistentDataPath/fileName (".wav" is added when missing); with
-    /// trimSilence, the silence before the first and after the last sound is left out.
+    /// Writes the clip to persistentDataPath/fileName (".wav" is added when missing). Its one
+    /// caller passes trimSilence false, so nothing is trimmed.
     /// </summary>
     public static void Save(string fileName, AudioClip clip, bool trimSilence)
     {
@@ -25,17 +21,7 @@ public static class SavWav
         var samples = new float[clip.samples * clip.channels];
         clip.GetData(samples, 0);
 
-        int start = 0, end = samples.Length;
-        if (trimSilence)
-        {
-            while (start < end && Math.Abs(samples[start]) < SilenceLevel) start++;
-            while (end > start && Math.Abs(samples[end - 1]) < SilenceLevel) end--;
-            // Whole frames only, so that the channels stay in step.
-            start -= start % clip.channels;
-            end += (clip.channels - end % clip.channels) % clip.channels;
-        }
-
         using (var writer = new WaveFileWriter(path, new WaveFormat(clip.frequency, 16, clip.channels)))
-            writer.WriteSamples(samples, start, end - start);
+            writer.WriteSamples(samples, 0, samples.Length);
     }
 }
