@@ -1,4 +1,4 @@
-// Stand-in for DOTween: the DOTween static class (Init, To, Sequence, Kill, Complete), the tween
+// Stand-in for DOTween: the DOTween static class (Init, Sequence, Kill, Complete), the tween
 // manager that the stand-in player's frame drives, and the hidden [DOTween] object.
 using System.Collections;
 using System.Collections.Generic;
@@ -23,18 +23,6 @@ namespace DG.Tweening
     public static class DOTween
     {
         public static void Init() => TweenManager.EnsureHooked();
-
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-            => TweenManager.Create(getter, setter, endValue, duration, Plugs.Float, null);
-
-        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
-            => TweenManager.Create(getter, setter, endValue, duration, Plugs.Vector2, null);
-
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-            => TweenManager.Create(getter, setter, endValue, duration, Plugs.Vector3, null);
-
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => TweenManager.Create(getter, setter, endValue, duration, Plugs.Color, null);
 
         public static Sequence Sequence()
         {

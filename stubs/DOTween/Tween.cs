@@ -27,9 +27,6 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public object target;
-        public TweenCallback onStart;
-        public TweenCallback onUpdate;
-        public TweenCallback onStepComplete;
         public TweenCallback onComplete;
         public TweenCallback onKill;
 
@@ -44,7 +41,6 @@ namespace DG.Tweening
         internal bool active = true;
         internal bool isPlaying = true;
         internal bool isComplete;
-        internal bool playedOnce;
         internal bool startupDone;
         internal bool failed;
         /// <summary>Time reached, across all loops, not counting the delay.</summary>
@@ -73,12 +69,6 @@ namespace DG.Tweening
             }
             loop = (int)Math.Floor(full / duration);
             return Math.Min(duration, full - loop * duration);
-        }
-
-        internal int CompletedLoops(float full)
-        {
-            if (!Infinite && full >= FullDuration) return loops;
-            return duration <= 0 ? 0 : (int)Math.Floor(full / duration);
         }
 
         internal bool IsBackwardLoop(int loop) => loopType == LoopType.Yoyo && loop % 2 == 1;
@@ -110,23 +100,13 @@ namespace DG.Tweening
                 Startup();
             }
             var own = mode != UpdateMode.Silent;
-            if (!playedOnce && own)
-            {
-                playedOnce = true;
-                Fire(onStart);
-                if (!active) return;
-            }
             to = Math.Max(0f, Infinite ? to : Math.Min(to, FullDuration));
             var from = fullPosition;
             var wasComplete = isComplete;
             fullPosition = to;
             isComplete = !Infinite && to >= FullDuration;
             Render(from, to, mode);
-            if (!own || !active) return;
-            Fire(onUpdate);
-            var steps = Math.Min(CompletedLoops(to) - CompletedLoops(from), 1000);
-            for (var i = 0; i < steps && active; i++) Fire(onStepComplete);
-            if (isComplete && !wasComplete && active) Fire(onComplete);
+            if (own && active && isComplete && !wasComplete) Fire(onComplete);
         }
 
         internal void DoComplete(bool withCallbacks)

@@ -51,24 +51,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onStepComplete = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active) t.onComplete = action;

@@ -1,5 +1,5 @@
-// Stand-in for TextMeshPro's text components: TMP_Text (a MaskableGraphic, as in TextMeshPro),
-// TextMeshProUGUI (canvas text) and TextMeshPro (world-space text), with the text the scripts set.
+// Stand-in for TextMeshPro's text components: TMP_Text (a MaskableGraphic, as in TextMeshPro) and
+// TextMeshProUGUI (canvas text), with the text the scripts set.
 // Nothing is laid out or drawn.
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,11 +18,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    [RequireComponent(typeof(MeshRenderer))]
-    public class TextMeshPro : TMP_Text
     {
     }
 }

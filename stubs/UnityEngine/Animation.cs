@@ -20,14 +20,8 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string name;
-        internal float time;
 
         public int fullPathHash => Animator.StringToHash("Base Layer." + name);
-        public int shortNameHash => Animator.StringToHash(name);
-        public float normalizedTime => length > 0 ? time / length : 0f;
-        public float length { get; internal set; }
-
-        public bool IsName(string stateName) => stateName == name || stateName == "Base Layer." + name;
     }
 
     public struct AnimatorClipInfo
@@ -118,7 +112,7 @@ namespace UnityEngine
             => Play(stateName, layer, normalizedTimeOffset);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo { name = CurrentStateName, time = currentTime, length = Clip(CurrentStateName).length };
+            => new AnimatorStateInfo { name = CurrentStateName };
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = Clip(CurrentStateName) } };
 
@@ -143,14 +137,7 @@ namespace UnityEngine
             }
         }
 
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
 
         internal static void AdvanceAll(float deltaTime)
         {
@@ -193,8 +180,6 @@ namespace UnityEngine
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
-        public bool isPlaying => states.Any(s => s.enabled);
-
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
 
         /// <summary>Adds a clip under a name; the first one is the default clip.</summary>
@@ -228,20 +213,6 @@ namespace UnityEngine
         }
 
         public bool IsPlaying(string name) => this[name]?.enabled ?? false;
-
-        public void Stop()
-        {
-            foreach (var s in states)
-            {
-                s.enabled = false;
-                s.time = 0;
-            }
-        }
-
-        public void Rewind()
-        {
-            foreach (var s in states) s.time = 0;
-        }
 
         void Advance(float deltaTime)
         {

@@ -32,17 +32,9 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         public static void OpenURL(string url) => Player.Log("open url: " + url);
 
         public static void Quit() => Player.Quit();
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20,
     }
 
     public struct Resolution

@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         public readonly float height;
         public SpaceAttribute() => height = 8;
-        public SpaceAttribute(float height) => this.height = height;
     }
 
     public sealed class RangeAttribute : PropertyAttribute
@@ -45,11 +44,7 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) => m_Type1 = requiredComponent2;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) => m_Type2 = requiredComponent3;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -60,7 +55,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        public RuntimeInitializeOnLoadMethodAttribute() => loadType = RuntimeInitializeLoadType.AfterSceneLoad;
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) => this.loadType = loadType;
         public RuntimeInitializeLoadType loadType { get; }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's audio: AudioClip (interleaved float samples), AudioSource (playback that
-// advances with game time, output and spectrum data, OnAudioFilterRead), AudioListener,
+// advances with game time, spectrum data, OnAudioFilterRead), AudioListener,
 // AudioSettings and FFTWindow. Nothing is heard: a started sound is written to the output.
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum FFTWindow { Hamming, BlackmanHarris }
 
     public sealed class AudioClip : Object
     {
@@ -62,12 +62,10 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        /// <summary>One playing sound of the source: its clip, or a one-shot.</summary>
+        /// <summary>The playing sound of the source: its clip.</summary>
         internal sealed class Voice
         {
             public AudioClip clip;
-            public bool oneShot;
-            public float scale = 1f;
             public float delay;
             public double position;   // clip frames
             public double elapsed;    // clip frames played since the start
@@ -80,9 +78,7 @@ namespace UnityEngine
         public bool mute;
 
         [NonSerialized] internal Voice main;
-        [NonSerialized] internal readonly List<Voice> shots = new List<Voice>();
         [NonSerialized] internal bool paused;
-        [NonSerialized] double startPosition;
         [NonSerialized] double outputClock;
 
         public AudioClip clip
@@ -93,7 +89,6 @@ namespace UnityEngine
                 if (ReferenceEquals(sourceClip, value)) return;
                 sourceClip = value;
                 main = null;
-                startPosition = 0;
             }
         }
 
@@ -109,27 +104,7 @@ namespace UnityEngine
             set => sourcePitch = Mathf.Clamp(value, -3f, 3f);
         }
 
-        public bool isPlaying => !paused && (main != null || shots.Count > 0);
-
-        /// <summary>The playback position in seconds.</summary>
-        public float time
-        {
-            get => sourceClip == null ? 0f : (float)((main?.position ?? startPosition) / sourceClip.frequency);
-            set { if (sourceClip != null) timeSamples = (int)(value * sourceClip.frequency); }
-        }
-
-        /// <summary>The playback position in samples.</summary>
-        public int timeSamples
-        {
-            get => (int)(main?.position ?? startPosition);
-            set
-            {
-                if (sourceClip == null) return;
-                var position = (double)Mathf.Clamp(value, 0, sourceClip.samples - 1);
-                if (main != null) main.position = position;
-                else startPosition = position;
-            }
-        }
+        public bool isPlaying => !paused && main != null;
 
         public bool playOnAwake { get; set; } = true;
 
@@ -152,8 +127,7 @@ namespace UnityEngine
             // Play again before any time has passed (playOnAwake, then Play in Awake) is one sound.
             var again = main != null && !paused && ReferenceEquals(main.clip, sourceClip) && main.elapsed == 0 && main.delay <= 0;
             paused = false;
-            main = new Voice { clip = sourceClip, position = main != null ? 0 : startPosition };
-            startPosition = 0;
+            main = new Voice { clip = sourceClip };
             if (!again) LogStart(main);
             AudioPlayback.Add(this);
         }
@@ -163,47 +137,19 @@ namespace UnityEngine
             if (delay <= 0f) { Play(); return; }
             if (sourceClip == null || !CanPlay()) return;
             paused = false;
-            main = new Voice { clip = sourceClip, delay = delay, position = main != null ? 0 : startPosition };
-            startPosition = 0;
-            AudioPlayback.Add(this);
-        }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-                return;
-            }
-            if (!CanPlay()) return;
-            var shot = new Voice { clip = clip, oneShot = true, scale = volumeScale };
-            shots.Add(shot);
-            LogStart(shot);
+            main = new Voice { clip = sourceClip, delay = delay };
             AudioPlayback.Add(this);
         }
 
         public void Pause()
         {
-            if (main != null || shots.Count > 0) paused = true;
+            if (main != null) paused = true;
         }
-
-        public void UnPause() => paused = false;
 
         public void Stop()
         {
             main = null;
-            shots.Clear();
             paused = false;
-            startPosition = 0;
-        }
-
-        /// <summary>The last samples.Length samples of the channel up to the playback position, times the volume.</summary>
-        public void GetOutputData(float[] samples, int channel)
-        {
-            if (samples == null) throw new ArgumentNullException(nameof(samples));
-            Render(samples, samples.Length, 1, channel, Gain);
         }
 
         /// <summary>The magnitudes of the first samples.Length bins of an FFT of twice as many recent
@@ -239,14 +185,12 @@ namespace UnityEngine
 
         void LogStart(Voice voice)
         {
-            if (!mute && sourceVolume * voice.scale > 0f) Player.Log("sound: " + voice.clip.name);
+            if (!mute && sourceVolume > 0f) Player.Log("sound: " + voice.clip.name);
         }
 
-        internal IEnumerable<Voice> Voices => main == null ? shots : shots.Prepend(main);
+        internal IEnumerable<Voice> Voices => main == null ? new Voice[0] : new[] { main };
 
-        bool Loops(Voice voice) => !voice.oneShot && loop;
-
-        /// <summary>Mixes the playing voices' last frames output samples (at the output rate) up to
+        /// <summary>Mixes the playing voice's last frames output samples (at the output rate) up to
         /// the playback position into dst: one channel, or all of them interleaved (channel -1).</summary>
         internal void Render(float[] dst, int frames, int channels, int channel, float gain)
         {
@@ -256,15 +200,14 @@ namespace UnityEngine
             {
                 if (v.elapsed <= 0) continue;
                 var step = v.clip.frequency * (double)sourcePitch / AudioSettings.outputSampleRate;
-                var g = gain * v.scale;
                 for (var f = 0; f < frames; f++)
                 {
                     var back = (frames - f) * step;
                     if (Math.Abs(back) > v.elapsed + 1e-9) continue;
-                    if (channel >= 0) dst[f] += g * Sample(v, Math.Min(channel, v.clip.channels - 1), v.position - back);
+                    if (channel >= 0) dst[f] += gain * Sample(v, Math.Min(channel, v.clip.channels - 1), v.position - back);
                     else
                         for (var c = 0; c < channels; c++)
-                            dst[f * channels + c] += g * Sample(v, Math.Min(c, v.clip.channels - 1), v.position - back);
+                            dst[f * channels + c] += gain * Sample(v, Math.Min(c, v.clip.channels - 1), v.position - back);
                 }
             }
         }
@@ -272,20 +215,19 @@ namespace UnityEngine
         float Sample(Voice v, int channel, double position)
         {
             var count = v.clip.samples;
-            var looping = Loops(v);
-            if (looping) position = ((position % count) + count) % count;
+            if (loop) position = ((position % count) + count) % count;
             else if (position < 0 || position >= count) return 0f;
             var i = (long)Math.Floor(position);
             var frac = (float)(position - i);
             var next = i + 1;
-            if (next >= count) next = looping ? 0 : -1;
+            if (next >= count) next = loop ? 0 : -1;
             var a = v.clip.data[i * v.clip.channels + channel];
             var b = next < 0 ? 0f : v.clip.data[next * v.clip.channels + channel];
             return a + (b - a) * frac;
         }
 
-        /// <summary>Advances every voice by a frame of game time, feeds the filters and drops the
-        /// voices that ended; false when nothing plays any more.</summary>
+        /// <summary>Advances the voice by a frame of game time, feeds the filters and drops the
+        /// voice when it ended; false when nothing plays any more.</summary>
         internal bool Advance(float delta)
         {
             if (this == null || !isActiveAndEnabled) { Stop(); return false; }
@@ -307,12 +249,11 @@ namespace UnityEngine
                 var step = playing * (double)v.clip.frequency * sourcePitch;
                 v.position += step;
                 v.elapsed += Math.Abs(step);
-                if (Loops(v) && v.clip.samples > 0) v.position = ((v.position % v.clip.samples) + v.clip.samples) % v.clip.samples;
+                if (loop && v.clip.samples > 0) v.position = ((v.position % v.clip.samples) + v.clip.samples) % v.clip.samples;
             }
             if (frames > 0) Filter(frames);
-            shots.RemoveAll(v => v.position >= v.clip.samples || v.position < 0);
             if (main != null && !loop && (main.position >= main.clip.samples || main.position < 0)) main = null;
-            return main != null || shots.Count > 0;
+            return main != null;
         }
 
         /// <summary>Calls OnAudioFilterRead on this object's behaviours with the frames played,
@@ -323,7 +264,7 @@ namespace UnityEngine
                 .Select(b => (b, m: AudioPlayback.FilterMethod(b.GetType())))
                 .Where(f => f.m != null && f.b.isActiveAndEnabled).ToList();
             if (filters.Count == 0) return;
-            var channels = (main ?? shots.FirstOrDefault())?.clip.channels ?? 1;
+            var channels = main?.clip.channels ?? 1;
             var data = new float[frames * channels];
             foreach (var (behaviour, method) in filters)
             {
@@ -412,15 +353,7 @@ namespace UnityEngine
         internal static double[] Window(FFTWindow window, int size)
         {
             if (windows.TryGetValue((window, size), out var shape)) return shape;
-            FftSharp.IWindow maker = window switch
-            {
-                FFTWindow.Triangle => new FftSharp.Windows.Bartlett(),
-                FFTWindow.Hamming => new FftSharp.Windows.Hamming(),
-                FFTWindow.Hanning => new FftSharp.Windows.Hanning(),
-                FFTWindow.Blackman => new FftSharp.Windows.Blackman(),
-                FFTWindow.BlackmanHarris => new BlackmanHarris(),
-                _ => new FftSharp.Windows.Rectangular(),
-            };
+            FftSharp.IWindow maker = window == FFTWindow.Hamming ? new FftSharp.Windows.Hamming() : new BlackmanHarris();
             return windows[(window, size)] = maker.Create(size);
         }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         static bool IsEngine(Type type) => engineAssemblies.Contains(type.Assembly.GetName().Name);
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Action<Transform> place = null)
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var sourceObject = original as GameObject ?? (original as Component)?.gameObject;
@@ -40,7 +40,6 @@ namespace UnityEngine
                     }
                     copy.transform.SetParent(parent, worldPositionStays);
                 }
-                place?.Invoke(copy.transform);
                 return map[original];
             }
             finally

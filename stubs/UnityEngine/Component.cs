@@ -29,45 +29,17 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; }
         }
 
-        public string tag
-        {
-            get => owner.tag;
-            set => owner.tag = value;
-        }
-
         public bool CompareTag(string tag) => owner.CompareTag(tag);
 
         public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-
-        public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
 
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
-
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
 
         internal void SendAwakeAndEnable()
         {
@@ -100,7 +72,7 @@ namespace UnityEngine
             if (this is MonoBehaviour mb)
             {
                 Coroutines.StopAll(mb);
-                Invokes.Cancel(mb, null);
+                Invokes.Cancel(mb);
             }
         }
     }
@@ -173,20 +145,12 @@ namespace UnityEngine
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
+        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Invokes.Cancel(this, null);
-
-        public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-
-        public bool IsInvoking() => Invokes.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
+        public void CancelInvoke() => Invokes.Cancel(this);
     }
 
-    /// <summary>Invoke and InvokeRepeating: methods called by name after a delay in game time.</summary>
+    /// <summary>Invoke: methods called by name after a delay in game time.</summary>
     internal static class Invokes
     {
         class Entry
@@ -194,18 +158,15 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float time;
-            public float repeat;
             public int minFrame;
         }
 
         static readonly List<Entry> entries = new List<Entry>();
 
-        internal static void Add(MonoBehaviour owner, string method, float delay, float repeat)
-            => entries.Add(new Entry { owner = owner, method = method, time = Time.time + delay, repeat = repeat, minFrame = Time.frameCount + 1 });
+        internal static void Add(MonoBehaviour owner, string method, float delay)
+            => entries.Add(new Entry { owner = owner, method = method, time = Time.time + delay, minFrame = Time.frameCount + 1 });
 
-        internal static void Cancel(MonoBehaviour owner, string method) => entries.RemoveAll(e => e.owner == owner && (method == null || e.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => entries.Any(e => e.owner == owner && (method == null || e.method == method));
+        internal static void Cancel(MonoBehaviour owner) => entries.RemoveAll(e => e.owner == owner);
 
         internal static void Clear() => entries.Clear();
 
@@ -214,9 +175,8 @@ namespace UnityEngine
             foreach (var e in entries.Where(e => e.time <= Time.time && e.minFrame <= Time.frameCount).OrderBy(e => e.time).ToList())
             {
                 if (!entries.Contains(e)) continue;
-                if (e.owner == null) { entries.Remove(e); continue; }
-                if (e.repeat > 0) e.time += e.repeat;
-                else entries.Remove(e);
+                entries.Remove(e);
+                if (e.owner == null) continue;
                 if (!e.owner.gameObject.activeInHierarchy) continue;
                 var method = e.owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .FirstOrDefault(m => m.Name == e.method && m.GetParameters().Length == 0);

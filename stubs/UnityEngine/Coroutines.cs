@@ -32,56 +32,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-
-        public override bool keepWaiting => predicate();
     }
 
     internal enum CoroutinePhase { Update, EndOfFrame }
@@ -165,7 +117,7 @@ namespace UnityEngine
                 var current = top.Current;
                 switch (current)
                 {
-                    case IEnumerator nested when !(top is CustomYieldInstruction):
+                    case IEnumerator nested:
                         c.stack.Push(nested);
                         continue;
                     case WaitForSeconds wait:

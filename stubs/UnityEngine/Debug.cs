@@ -8,18 +8,10 @@ namespace UnityEngine
     {
         public static void Log(object message) => Player.Log("[log] " + message);
 
-        public static void Log(object message, Object context) => Log(message);
-
         public static void LogWarning(object message) => Player.Log("[warning] " + message);
-
-        public static void LogWarning(object message, Object context) => LogWarning(message);
 
         public static void LogError(object message) => Player.Log("[error] " + message);
 
-        public static void LogError(object message, Object context) => LogError(message);
-
         public static void LogException(Exception exception) => Player.Log("[exception] " + exception);
-
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 }

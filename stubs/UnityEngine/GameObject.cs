@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public Scene scene => isAsset ? default : persistent || transform.root.gameObject.persistent ? Scene.DontDestroyOnLoadScene : SceneManager.GetActiveScene();
-
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
@@ -90,8 +88,7 @@ namespace UnityEngine
             components.Add(component);
             if (component is Behaviour behaviour && !isAsset) Player.Behaviours.Add(behaviour);
             foreach (var required in componentType.GetCustomAttributes<RequireComponent>(true))
-                foreach (var t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (required.m_Type0 != null && GetComponent(required.m_Type0) == null) AddComponent(required.m_Type0);
             if (!isAsset && activeInHierarchy) Player.Awaken(component);
             return component;
         }
@@ -110,19 +107,7 @@ namespace UnityEngine
 
         public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
@@ -130,17 +115,9 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
-        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -158,8 +135,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
 
-        public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
-
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -172,8 +147,6 @@ namespace UnityEngine
         // Messages
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
@@ -202,25 +175,6 @@ namespace UnityEngine
                 if (match != null) return match;
             }
             return null;
-        }
-
-        // Find
-
-        /// <summary>The active scene object with that name, or a path "A/B" from a root.</summary>
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var root in Player.RootObjects)
-                    if (root.name == parts[0] && root.activeInHierarchy)
-                    {
-                        var found = root.transform.Find(parts[1]);
-                        if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-                    }
-                return null;
-            }
-            return Player.SceneObjects.FirstOrDefault(go => go != null && go.name == name && go.activeInHierarchy);
         }
 
         internal void DestroyHierarchy()

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input: keys, mouse and touches, set by the host for each frame.
+// Stand-in for UnityEngine.Input: keys and the mouse, set by the host for each frame; the host
+// gives no touches.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,15 +12,10 @@ namespace UnityEngine
         static readonly List<Touch> touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKeyDown => down.Count > 0;
         public static int touchCount => touches.Count;
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static Touch GetTouch(int index) => touches[index];
 
         // The host's side.
@@ -37,12 +33,6 @@ namespace UnityEngine
         }
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
-
-        public static void SetTouches(params Touch[] current)
-        {
-            touches.Clear();
-            touches.AddRange(current);
-        }
 
         internal static void EndFrame()
         {

@@ -20,9 +20,6 @@ namespace UnityEngine
             set => objectName = value ?? "";
         }
 
-
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => $"{name} ({GetType().Name})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -39,29 +36,12 @@ namespace UnityEngine
 
         public static bool operator !=(Object x, Object y) => !(x == y);
 
-        public static implicit operator bool(Object o) => !IsNull(o);
-
         // Instantiate
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
             => (T)Cloner.Clone(original, parent, worldPositionStays);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => Instantiate(original, position, rotation, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
-
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-            => Cloner.Clone(original, parent, worldPositionStays);
 
         // Destroy
 
@@ -72,10 +52,6 @@ namespace UnityEngine
             if (obj == null) return;
             Player.QueueDestroy(obj, t);
         }
-
-        public static void DestroyImmediate(Object obj) => DestroyObject(obj);
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyObject(obj);
 
         internal static void DestroyObject(Object obj)
         {
@@ -100,14 +76,9 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
-
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-            => FindAll(typeof(T), includeInactive).Cast<T>().ToArray();
 
         public static Object[] FindObjectsOfType(Type type) => FindAll(type, false).ToArray();
 

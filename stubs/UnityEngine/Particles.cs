@@ -25,8 +25,6 @@ namespace UnityEngine
         internal bool playOnAwake = true;
         [NonSerialized] bool playing;
 
-        public bool isPlaying => playing;
-
         public EmissionModule emission => new EmissionModule(this);
 
         void Awake()

@@ -36,9 +36,7 @@ namespace UnityEngine
     {
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform => collider?.transform;
     }
 
     public static class Physics
@@ -91,12 +89,9 @@ namespace UnityEngine
     {
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
         public float distance { get; set; }
         public float fraction { get; set; }
         public Transform transform => collider?.transform;
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -124,9 +119,6 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToList();
         }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Cast(origin, direction, distance, layerMask).FirstOrDefault();
 
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {

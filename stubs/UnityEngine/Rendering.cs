@@ -33,8 +33,6 @@ namespace UnityEngine
 
         Color[] Pixels => pixels ??= Enumerable.Repeat(Color.white, width * height).ToArray();
 
-        public Color[] GetPixels() => (Color[])Pixels.Clone();
-
         /// <summary>The block of pixels, rows from the bottom, as Unity counts them.</summary>
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -52,17 +50,7 @@ namespace UnityEngine
             pixels = (Color[])colors.Clone();
         }
 
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (var row = 0; row < blockHeight; row++)
-                Array.Copy(colors, row * blockWidth, Pixels, (y + row) * width + x, blockWidth);
-        }
-
         public void Apply() { }
-
-        public void Apply(bool updateMipmaps) { }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
     }
 
@@ -73,76 +61,36 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
-        /// <summary>The sprite's extent in world units around its pivot.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
-                var center = new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0);
-                return new Bounds(center, size);
-            }
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
             => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
     }
 
     public sealed class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
     {
         public Material(Shader shader) => this.shader = shader;
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
-            name = source.name;
-        }
-
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
     }
 
-    public sealed class Font : Object
-    {
-    }
-
     public class Renderer : Component
     {
-        Material sharedMat;
         Material instanceMat;
 
         public bool enabled { get; set; } = true;
         public int sortingLayerID { get; set; }
-        public int sortingOrder { get; set; }
 
-        /// <summary>The renderer's own copy of its material, made on first use as Unity does.</summary>
+        /// <summary>The renderer's own copy of the default material, made on first use as Unity does.</summary>
         public Material material
         {
-            get => instanceMat ??= new Material(sharedMat ?? new Material((Shader)null) { name = "Default-Material" }) { name = (sharedMat?.name ?? "Default-Material") + " (Instance)" };
+            get => instanceMat ??= new Material((Shader)null) { name = "Default-Material (Instance)" };
             set => instanceMat = value;
         }
-
-        public Material sharedMaterial
-        {
-            get => instanceMat ?? sharedMat;
-            set
-            {
-                sharedMat = value;
-                instanceMat = null;
-            }
-        }
-
-        public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
@@ -152,16 +100,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public SpriteMaskInteraction maskInteraction { get; set; }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
-                var b = sprite.bounds;
-                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
-            }
-        }
     }
 
     public sealed class MeshRenderer : Renderer
@@ -265,7 +203,6 @@ namespace UnityEngine.Rendering
 {
     public sealed class SortingGroup : Behaviour
     {
-        public int sortingLayerID { get; set; }
         public int sortingOrder { get; set; }
     }
 }

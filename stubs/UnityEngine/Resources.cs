@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-        public static Object Load(string path) => Load(path, typeof(Object));
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             var key = (path, systemTypeInstance);
@@ -138,8 +136,6 @@ namespace UnityEngine
             StandIn.Messages.SendPlain(so, "OnEnable");
             return so;
         }
-
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
     }
 
     public class AsyncOperation : YieldInstruction

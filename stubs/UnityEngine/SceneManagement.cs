@@ -15,8 +15,6 @@ namespace UnityEngine.SceneManagement
             this.handle = handle;
         }
 
-        internal static Scene DontDestroyOnLoadScene => new Scene("DontDestroyOnLoad", -1);
-
         public string name { get; }
         public int handle { get; }
 
@@ -25,8 +23,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object other) => other is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
     }
 
     public enum LoadSceneMode { Single, Additive }

@@ -153,26 +153,17 @@ namespace UnityEngine.UI
     }
 
     /// <summary>A scroll view. The normalized positions move the content when it is larger than the
-    /// view; otherwise the values set are kept and read back. onValueChanged fires when they move the
-    /// content and when something else has moved it (checked in LateUpdate).</summary>
+    /// view; otherwise the values set are kept and read back.</summary>
     public class ScrollRect : UIBehaviour
     {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
         [SerializeField] RectTransform m_Content;
-        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         [SerializeField] Vector2 m_KeptPosition = new Vector2(0f, 1f);
-        [NonSerialized] Vector2? m_PrevContentPosition;
 
         protected ScrollRect() { }
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public ScrollRectEvent onValueChanged => m_OnValueChanged;
 
         RectTransform viewRect => transform as RectTransform;
-
-        Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
 
         public float horizontalNormalizedPosition
         {
@@ -216,7 +207,6 @@ namespace UnityEngine.UI
 
         void SetNormalizedPosition(float value, int axis)
         {
-            var before = normalizedPosition;
             m_KeptPosition[axis] = value;
             if (GetBounds(out var view, out var c))
             {
@@ -228,25 +218,12 @@ namespace UnityEngine.UI
                     MoveContent(delta);
                 }
             }
-            if (normalizedPosition != before) Changed();
         }
 
         void MoveContent(Vector2 viewDelta)
         {
             var vr = viewRect;
             m_Content.position += vr.TransformPoint(viewDelta) - vr.TransformPoint(Vector3.zero);
-            m_PrevContentPosition = m_Content.anchoredPosition;
-        }
-
-        void Changed() => m_OnValueChanged.Invoke(normalizedPosition);
-
-        /// <summary>onValueChanged when something else moved the content.</summary>
-        protected virtual void LateUpdate()
-        {
-            if (m_Content == null) return;
-            var position = m_Content.anchoredPosition;
-            if (m_PrevContentPosition.HasValue && m_PrevContentPosition.Value != position) Changed();
-            m_PrevContentPosition = position;
         }
     }
 
