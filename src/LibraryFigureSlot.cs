@@ -49,7 +49,7 @@ public class LibraryFigureSlot : MonoBehaviour
 
 	protected void CreateNewNote(BeatSequenceType sequenceType, FigurizerOptions figurizerOptions, SpriteMaskInteraction maskInteraction, int sortingLayer)
 	{
-		// None creates no figures, leaving the slot empty.
+		// None and UNKNOWN create no figures, leaving the slot empty.
 		if (sequenceType != BeatSequenceType.None && sequenceType != BeatSequenceType.UNKNOWN)
 		{
 			// The parent is activated for creation, then restored to its earlier state, so a
