@@ -69,6 +69,7 @@ namespace Host
                     case "send": Send(rest); break;
                     case "key": Key(rest); break;
                     case "type": TypeText(rest); break;
+                    case "resize": var size = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries); Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), Screen.fullScreen); break;
                     case "screen": foreach (var l in ScreenPrinter.Lines()) Print(l); break;
                     case "quit": Application.Quit(); break;
                     default: Print("[host] unknown command: " + parts[0]); break;
