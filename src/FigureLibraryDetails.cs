@@ -345,6 +345,8 @@ public class FigureLibraryDetails : MonoBehaviour
 
 	private void SetLanguage()
 	{
+		// Nothing is shown before SetOptions, and a locked figure keeps its texts hidden.
+		if (sequenceTypes == null || IsLocked) return;
 		BeatSequenceType beatSequenceType = sequenceTypes[selectedFigureIndex];
 		title.text = GetTitle(beatSequenceType);
 		smallTitle.text = GetSmallTitle(beatSequenceType);

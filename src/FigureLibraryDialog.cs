@@ -28,6 +28,10 @@ public class FigureLibraryDialog : Dialog
 
 	private bool isLearningSequence;
 
+	private Coroutine pageMove;
+
+	private Sequence pageMoveSequence;
+
 	private readonly Vector2 detailsStartPosition = new Vector2(50f, 40f);
 
 	private readonly Vector2 treeStartPosition = new Vector2(100f, -40f);
@@ -69,12 +73,12 @@ public class FigureLibraryDialog : Dialog
 		if (isLearningSequence)
 		{
 			grid.gameObject.SetActive(false);
-			StartCoroutine(GotoDetails(0f));
+			StartPageMove(GotoDetails(0f));
 			details.SetOptions(currentFigurizerOptions, sequenceTypesToLearn, 0, true, false);
 		}
 		else
 		{
-			StartCoroutine(GotoGrid(0f));
+			StartPageMove(GotoGrid(0f));
 			grid.SetOptions(currentFigurizerOptions, false);
 		}
 		DialogTransform.localScale = Vector3.zero;
@@ -124,27 +128,38 @@ public class FigureLibraryDialog : Dialog
 
 	private void OnDetailsBackButtonClick()
 	{
-		StartCoroutine(GotoGrid(0.2f));
+		StartPageMove(GotoGrid(0.2f));
 		grid.RefreshAnimations();
 	}
 
 	private void OnTreeBackButtonClick()
 	{
-		StartCoroutine(GotoDetails(0.2f));
+		StartPageMove(GotoDetails(0.2f));
 		// Passing null appears to keep the details' current options while only refreshing it.
 		details.SetOptions(null);
 	}
 
 	private void OnFigureClick(BeatSequenceType sequenceType, int index)
 	{
-		StartCoroutine(GotoDetails(0.2f));
+		StartPageMove(GotoDetails(0.2f));
 		details.SetOptions(currentFigurizerOptions, grid.GetAllShownNotes(), index, false);
 	}
 
 	private void OnTreeButtonClick()
 	{
-		StartCoroutine(GotoTree(0.2f));
+		StartPageMove(GotoTree(0.2f));
 		tree.SetOptions(currentFigurizerOptions, isLearningSequence);
+	}
+
+	/// <summary>
+	/// A new move stops the one still running, with its tweens, so the end of an earlier move never
+	/// disables the page shown now.
+	/// </summary>
+	private void StartPageMove(IEnumerator move)
+	{
+		this.StopAndNullCoroutine(ref pageMove);
+		pageMoveSequence?.Kill();
+		pageMove = StartCoroutine(move);
 	}
 
 	/// <summary>
@@ -190,9 +205,9 @@ public class FigureLibraryDialog : Dialog
 	{
 		// All three tweens are inserted at time 0, so the pages move together over the same
 		// duration.
-		Sequence sequence = DOTween.Sequence().Insert(0f, grid.transform.DOLocalMove(gridPos, duration).SetEase(Ease.OutQuad))
+		pageMoveSequence = DOTween.Sequence().Insert(0f, grid.transform.DOLocalMove(gridPos, duration).SetEase(Ease.OutQuad))
 			.Insert(0f, details.transform.DOLocalMove(detailsPos, duration).SetEase(Ease.OutQuad))
 			.Insert(0f, tree.transform.DOLocalMove(treePos, duration).SetEase(Ease.OutQuad));
-		yield return sequence.WaitForCompletion();
+		yield return pageMoveSequence.WaitForCompletion();
 	}
 }

@@ -199,11 +199,18 @@ namespace Game.Tests
             Assert.Equal(new[] { "Quarter1", "Half1" }, Open());
             Assert.Equal(12, grid.Figures.Count);
             Assert.Null(Find("See All"));
+            // A language picked before any figure is shown leaves the page to its first figure.
+            UserProfile.Active.Language = LanguageZone.english_UK;
             host.Execute("click Figure Slot(Clone):2");
             host.Wait(1);
             Assert.Equal("Minim", Text("title"));
             host.Execute("click Next Figure");
             Assert.Equal("Crotchet", Text("title"));
+            // A figure picked while the page still slides back to the grid keeps its page.
+            host.Execute("click Back");
+            host.Execute("click Figure Slot(Clone):2");
+            host.Wait(1);
+            Assert.Equal("Minim", Text("title"));
             host.Execute("click Close");
             host.Wait(1);
 
