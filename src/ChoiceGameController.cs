@@ -254,6 +254,9 @@ public class ChoiceGameController : MonoBehaviour
 
     private IEnumerator CallNextMeasure()
     {
+        // A stop that Listen left pending belongs to the measure before, not to this one.
+        CancelInvoke();
+        isListening = false;
         gameplayLastingEvents.AdvanceToNextMeasure();
         InstantiateMeasureAlternatives();
 

@@ -100,6 +100,7 @@ namespace Game.Tests
                 WaitFor(() => Host.GameHost.FindActive("Choice 1") == null);
                 WaitFor(() => Host.GameHost.FindActive("Choice 1") != null);
                 host.Wait(3);
+                var ticks = output.Skip(heardUpTo).Count(l => l.StartsWith("sound: Metronome"));
                 var voices = Voices();
                 var right = CartOf(voices);
                 Assert.NotEqual(0, right);
@@ -110,9 +111,23 @@ namespace Game.Tests
                     host.Wait(3);
                     Assert.Equal(voices, Voices());
                 }
+                // Listen, then the answer before the measure is heard again to its end: the metronome still ticks
+                // through the next measure.
+                if (measure == 3)
+                {
+                    host.Execute("click Listen");
+                    host.Wait(1.5f);
+                }
+                if (measure == 4) Assert.Equal(5, ticks);
                 var choice = measure == 2 ? right % 3 + 1 : right;
                 host.Execute($"click Choice {choice}");
                 Assert.Contains(measure == 2 ? "FailSound" : "WinSound", Heard());
+                if (measure == 3)
+                {
+                    // The replay's last notes, heard before the next carts stop.
+                    host.Wait(1.75f);
+                    Heard();
+                }
             }
 
             WaitFor(() => Host.GameHost.FindActive("ExerciseFinishedDialog(Clone)") != null);
