@@ -92,8 +92,8 @@ public class MetronomeController : MonoBehaviour
 
     public void Pause()
     {
-        // Stores the current animator speed, not a bpm, so Restore can put back exactly what was
-        // playing; calling Pause twice stores 0.
+        // Stores the current animator speed, so Restore knows whether it was playing; calling
+        // Pause twice stores 0.
         restorableBpm = MetronomeAnimator.speed;
         MetronomeAnimator.speed = 0;
     }
@@ -105,7 +105,8 @@ public class MetronomeController : MonoBehaviour
 
     public void Restore()
     {
-        MetronomeAnimator.speed = restorableBpm;
+        // A metronome that was playing plays on at the bpm of the difficulty picked since.
+        MetronomeAnimator.speed = restorableBpm > 0 ? bpm / 60 : 0;
     }
 
     public void ResetMetronome()
@@ -245,8 +246,6 @@ public class MetronomeController : MonoBehaviour
 
     private void OnLanguageChanged()
     {
-        // Uses originalDifficulty, so the label reflects the captured reference speed rather than
-        // a speed changed since.
-        UpdateLabel(originalDifficulty);
+        UpdateLabel(currentDifficulty);
     }
 }

@@ -227,6 +227,11 @@ namespace Game.Tests
             host.Execute("click Speed Down");
             Assert.Equal((Difficulty.Easy, "Easy"), (UserProfile.Active.Difficulty, Text("speedLabel")));
             Assert.False(Host.GameHost.FindActive("Speed Down").GetComponent<UnityEngine.UI.Button>().interactable);
+            host.Execute("click Language");
+            host.Wait(1);
+            host.Execute("click English");
+            host.Wait(1);
+            Assert.Equal("Easy", Text("speedLabel"));
             host.Execute("click Back");
             host.Wait(6);
             Assert.Contains("sound: Totem 1 Backing Track 60bpm", output);
