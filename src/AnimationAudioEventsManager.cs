@@ -52,7 +52,7 @@ public class AnimationAudioEventsManager : MonoBehaviour
         var audioSources = GetComponents<AudioSource>();
         foreach (var src in audioSources)
         {
-            if (src.clip.name == ev.Name)
+            if (src.clip != null && src.clip.name == ev.Name)
             {
                 src.Stop();
                 Destroy(src);

@@ -85,6 +85,8 @@ public class BackingTrackPlayer : MonoBehaviour
         if (!isPlaying)
             return;
 
+        // A fade already running is stopped, so Stop and OnStop come once.
+        StopCoroutine("fadeOutAndStop");
         StartCoroutine("fadeOutAndStop");
     }
 

@@ -100,8 +100,7 @@ public static class BeatLengthTypeExtensions {
         }
         var result = 0;
         if(val > lengths[index]) {
-            // Values beyond the largest entry clamp to the last index, which is past the enum's
-            // named values.
+            // Values beyond the largest entry clamp to the last index, Maxima.
             if (index >= lengths.Length - 1) {
                 result = lengths.Length - 1;
             } else if (Mathf.Abs(val - lengths[index]) < Mathf.Abs(val - lengths[index + 1])) {

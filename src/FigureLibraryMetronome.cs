@@ -53,8 +53,9 @@ public class FigureLibraryMetronome : MonoBehaviour
 
 	private IEnumerator PlayRoutine(TimeSignatureEvent ts, float bpm, float startingTime, float endingTime)
 	{
-		// Start time rounded to the nearest beat index, e.g. 1.6 beats gives beat 2.
-		int currentBeat = (int)(startingTime / ts.BeatUnitLength.Value + 0.5f);
+		// The index of the next beat boundary, the one timeUntilNextBeat counts to, e.g. 1.4 beats
+		// gives beat 2.
+		int currentBeat = Mathf.CeilToInt(startingTime / ts.BeatUnitLength.Value);
 		// Beat units left until the next beat boundary; 0 when starting exactly on a beat.
 		float timeUntilNextBeat = (ts.BeatUnitLength.Value - startingTime % ts.BeatUnitLength.Value) % ts.BeatUnitLength.Value;
 		float bmpSpeed = bpm / 60f;

@@ -278,12 +278,18 @@ public class LevelSelectionSceneController : MonoBehaviour
 
 	public void OnScrollRectValueChanged(Vector2 pos)
 	{
-		// At either end of the scroll only that end's indicator is hidden; anywhere in between
-		// both are shown.
+		// At either end of the scroll only that end's indicator is hidden and the other shown;
+		// anywhere in between both are shown.
 		if(pos.x <= 0)
+		{
 			MoreBackwardIndicator.SetActive(false);
+			MoreForwardIndicator.SetActive(true);
+		}
 		else if(pos.x >= 1)
+		{
 			MoreForwardIndicator.SetActive(false);
+			MoreBackwardIndicator.SetActive(true);
+		}
 		else
 		{
 			if(!MoreForwardIndicator.activeSelf)

@@ -352,7 +352,7 @@ public class OptionsMenuController : MonoBehaviour
            // -40.
            int fixedDelay = ((int)(value/ 10) ) * 10; //limita no multiplo de 10 menor
 
-           delayValue.text = value + " "+ Language.Get("milliseconds-shorthand");
+           delayValue.text = fixedDelay + " "+ Language.Get("milliseconds-shorthand");
            return fixedDelay;
       }
 

@@ -46,9 +46,9 @@ public class SceneLoaderWithLevelInfo : SceneLoader
 
     protected override void KillTransition()
     {
-        // Killing these tweens stops a fade that was cut short from leaving the overlay half
-        // visible.
+        // The overlay is hidden again, so a fade that was cut short does not leave it half visible.
         fadableLevelInfo.DOKill();
+        fadableLevelInfo.alpha = 0f;
 
         base.KillTransition();
     }

@@ -141,6 +141,8 @@ public class SpectrogramAnalyzer_NewAverageSilenceCalculations2 : SpectrogramAna
         int aboveSilenceCount = 0;
         float totalIntensityIncreaseFromAvg = 0;
         float totalIntensityIncreaseFromSilence = 0;
+        float totalAbove0IncreaseFromAvg = 0;
+        float totalAbove0IncreaseFromSilence = 0;
         for (int i = startAnalysisIndex; i < endAnalysisIndex; i++)
         {
             float s = spectrum[i];
@@ -149,9 +151,10 @@ public class SpectrogramAnalyzer_NewAverageSilenceCalculations2 : SpectrogramAna
                 continue;
 
             numAbove0++;
+            totalAbove0IncreaseFromAvg += s / spectrumAverage[i];
+            totalAbove0IncreaseFromSilence += s / silenceValue;
 
-            // Only bins above the scaled floor contribute to the intensity totals, yet those
-            // totals are also divided by numAbove0 in the first threshold set.
+            // Only bins above the scaled floor count toward the second threshold set.
             if (s > silenceValue * perBandSilenceMultiplicativeThreshold)
             {
                 aboveSilenceCount++;
@@ -163,8 +166,8 @@ public class SpectrogramAnalyzer_NewAverageSilenceCalculations2 : SpectrogramAna
         // All seven conditions must hold; a zero aboveSilenceCount makes its ratios NaN, which
         // fails the test.
         bool hadBeat = (float)numAbove0 / (float)(endAnalysisIndex - startAnalysisIndex) >= minPercentOfBandsAbove0 &&
-            totalIntensityIncreaseFromAvg / numAbove0 >= avgForBandsAbove0_IncreaseFromAvg &&
-            totalIntensityIncreaseFromSilence / numAbove0 >= avgForBandsAbove0_IncreaseFromSilence
+            totalAbove0IncreaseFromAvg / numAbove0 >= avgForBandsAbove0_IncreaseFromAvg &&
+            totalAbove0IncreaseFromSilence / numAbove0 >= avgForBandsAbove0_IncreaseFromSilence
 
             && (float)aboveSilenceCount / (float)(endAnalysisIndex - startAnalysisIndex) >= minPercentOfBandsAboveSilence &&
             totalIntensityIncreaseFromAvg / aboveSilenceCount >= avgForBandsAboveSilence_IncreaseFromAvg &&

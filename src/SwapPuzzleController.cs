@@ -520,9 +520,8 @@ public class SwapPuzzleController : MonoBehaviour
         {
             system.SetEmissionRate(emission);
             system.transform.SetLocalPositionY(y);
-            // The height is added back rather than set, restoring roughly the original scale after
-            // the animation shrank it by about one unit.
-            system.transform.AddToLocalScaleY(scaleY);
+            // Adds back what the animation took from the height, so the original scale is restored.
+            system.transform.AddToLocalScaleY(scaleY - system.transform.localScale.y);
 
             system.Stop();
             

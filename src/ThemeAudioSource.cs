@@ -72,13 +72,13 @@ public class ThemeAudioSource : MonoBehaviour
         {
             case "Main Menu":
             case "Level Selection":
-                // Stops earlier tweens on this object first, so two volume fades never fight each
+                // Stops earlier fades of the source first, so two volume fades never fight each
                 // other.
-                DOTween.Kill(gameObject);
+                audioSource.StopFade();
                 this.animateVolumeTo(this.defaultVolume, 1f);
                 break;
             case "Story":
-                DOTween.Kill(gameObject);
+                audioSource.StopFade();
                 this.animateVolumeTo(volumeInStoryScene, 1f);
                 break;
             default:

@@ -149,6 +149,8 @@ public class TutorialController : MonoBehaviour
         if (hit.Length == 0)
             return null;
 
+        // The hits come in no set order, so the nearest is looked at first.
+        System.Array.Sort(hit, (a, b) => a.distance.CompareTo(b.distance));
         foreach (RaycastHit result in hit)
         {
             if (result.collider.gameObject != ClickBlocker)
