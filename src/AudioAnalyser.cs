@@ -10,13 +10,13 @@ public class AudioAnalyser
     protected const FFTWindow SpectrumWindowType = FFTWindow.BlackmanHarris;
     protected AudioSource audioSource;
     protected SpectrogramAnalyzer algorithm;
-    protected float[] spectrum;
+    protected float[] spectrum0;
     protected float[] spectrum1;
 
     public event System.Action OnBeat;
 
     public float[] Spectrum0 {
-        get { return spectrum; }
+        get { return spectrum0; }
     }
 
     public float[] Spectrum1 {
@@ -26,7 +26,7 @@ public class AudioAnalyser
     public void Initialize(AudioSource audioSource, int outputSampleRate, int inputSampleRate, SpectrogramAnalyzer algorithm) {
         this.audioSource = audioSource;
         this.algorithm = algorithm;
-        AudioProcessingUtils.CreateStereoArrays(ref spectrum, ref spectrum1, SpectrumSize);
+        AudioProcessingUtils.CreateStereoArrays(ref spectrum0, ref spectrum1, SpectrumSize);
 
         algorithm.Init(outputSampleRate, inputSampleRate, SpectrumSize);
     }
@@ -34,10 +34,10 @@ public class AudioAnalyser
     private bool showDebug;
 
     public void Update() {
-        AudioProcessingUtils.FillSpectrum(audioSource, spectrum, spectrum1, SpectrumWindowType);
+        AudioProcessingUtils.FillSpectrum(audioSource, spectrum0, spectrum1, SpectrumWindowType);
         // OnBeat is invoked without a null check, so a listener must be attached before Update
         // runs.
-        if (algorithm.AnalyzeSpectrum(spectrum, Time.deltaTime)) {
+        if (algorithm.AnalyzeSpectrum(spectrum0, Time.deltaTime)) {
             OnBeat();
         }
     }

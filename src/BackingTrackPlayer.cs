@@ -47,8 +47,8 @@ public class BackingTrackPlayer : MonoBehaviour
     private void loadClip()
     {
         var totemNum = Overlord.CurrentExercise.TotemNum;
-        if (totemNum > 8)
-            totemNum = UnityEngine.Random.Range(0, 8) + 1; // For projects with > 8Totem, randomly choose one between Totem 1 to 8. 
+        if (totemNum > Progress.NumberOfStoryTotems)
+            totemNum = UnityEngine.Random.Range(0, Progress.NumberOfStoryTotems) + 1; // For projects with > 8Totem, randomly choose one between Totem 1 to 8. 
         string trackPath = string.Format("Backing Tracks/Totem {0} Backing Track {1}bpm", totemNum, UserProfile.Active.Difficulty.DefaultBpm());
         AudioSource.clip = Resources.Load<AudioClip>(trackPath);
     }

@@ -453,7 +453,7 @@ public class ChoiceGameController : MonoBehaviour
 
             cart.name = "Cart (measure " + gameplayLastingEvents.GetCurrentMeasureIndex() + ") [" + (i + 1) + "]";
             // Carts start off screen to the right and are stacked 6 units apart vertically.
-            cart.transform.position = new Vector3(40f, 5.3f - (6 * i), 0f);
+            cart.transform.position = new Vector3(40f, 5.3f - multipleChoicesDistance * i, 0f);
 
             var vehicleOffset = new Vector3(0, 0, -i * 3);
 

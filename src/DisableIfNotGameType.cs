@@ -11,6 +11,6 @@ public class DisableIfNotGameType : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		base.gameObject.SetActive(Overlord.CurrentExercise.GameType == gameType);
+		gameObject.SetActive(Overlord.CurrentExercise.GameType == gameType);
 	}
 }

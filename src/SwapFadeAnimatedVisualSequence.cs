@@ -56,7 +56,7 @@ public class SwapFadeAnimatedVisualSequence : AnimatedVisualSequence
 		canvasGroup.DOComplete();
 
 		// Fading to the current alpha is just a half-second timer before the section is disabled.
-		canvasGroup.DOFade(canvasGroup.alpha, .5f).OnComplete(() =>
+		canvasGroup.DOFade(canvasGroup.alpha, FadeDuration).OnComplete(() =>
 		{
 			SetEnabledSection(sectionIndex, false);
 		});

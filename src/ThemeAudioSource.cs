@@ -98,8 +98,7 @@ public class ThemeAudioSource : MonoBehaviour
         this.audioSource.StopFade();
         // The value passed in is used directly as the target volume, so 0 means silence and 1
         // means full volume.
-        var temp = toPercentage * 1f;
-        this.audioSource.FadeTo(temp, 0.5f);
+        this.audioSource.FadeTo(toPercentage, 0.5f);
     }
 
     private void animateVolumeTo(float volume, float duration = 1f)

@@ -144,14 +144,14 @@ public class TutorialController : MonoBehaviour
     {
         // Casts along +z from the pointer's world position, with the same ClickBlocker exclusion
         // as the UI raycast.
-        RaycastHit[] hit = Physics.RaycastAll(Pointer.position, Vector3.forward, 10000f);
+        RaycastHit[] hits = Physics.RaycastAll(Pointer.position, Vector3.forward, 10000f);
 
-        if (hit.Length == 0)
+        if (hits.Length == 0)
             return null;
 
         // The hits come in no set order, so the nearest is looked at first.
-        System.Array.Sort(hit, (a, b) => a.distance.CompareTo(b.distance));
-        foreach (RaycastHit result in hit)
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+        foreach (RaycastHit result in hits)
         {
             if (result.collider.gameObject != ClickBlocker)
                 return result.collider;

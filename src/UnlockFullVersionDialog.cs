@@ -68,8 +68,8 @@ public class UnlockFullVersionDialog : UnlockFullVersionDialogBase
 		if (IsInteractive)
 		{
 			ConfirmationDialog confirmationDialog = ConfirmationDialog.Create(string.Format(Language.Get("main-menu-really-exit"), Language.Get("app-name")));
-			((Dialog)confirmationDialog).OnEndAnimationAfterConfirm += base.OnExitButtonClick;
-			((Dialog)confirmationDialog).OnEndAnimationAfterConfirm += UnityUtils.ExitApplication;
+			confirmationDialog.OnEndAnimationAfterConfirm += base.OnExitButtonClick;
+			confirmationDialog.OnEndAnimationAfterConfirm += UnityUtils.ExitApplication;
 		}
 	}
 

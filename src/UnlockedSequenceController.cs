@@ -287,14 +287,14 @@ public class UnlockedSequenceController : MonoBehaviour
     /// address them by child index. options.parent is also set here, so later Create calls use this
     /// parent.
     /// </summary>
-    private List<LastingEventObject> createSequenceParents(int index, List<LastingEvent> lastEvents)
+    private List<LastingEventObject> createSequenceParents(int index, List<LastingEvent> lastingEvents)
     {
         var parent = new GameObject("Parent " + (index + 1)).transform;
         parent.parent = SequencesParent;
         options.parent = parent;
 
         List<LastingEventObject> sequenceFigures = new List<LastingEventObject>();
-        FigureCreator.Create(sequenceFigures, lastEvents, options);
+        FigureCreator.Create(sequenceFigures, lastingEvents, options);
         foreach (LastingEventObject fig in sequenceFigures)
         {
             fig.transform.parent = parent;
@@ -330,8 +330,7 @@ public class UnlockedSequenceController : MonoBehaviour
     {
         if (indexSequence < sequencesUnlockedEvents.Count - 1)
         {
-            int outPos;
-            outPos = -30;
+            int outPos = -30;
 
             // Only a following note pattern triggers the run-out, which loads the next pattern
             // when it completes. A following rest replaces the current pattern at once.
