@@ -267,10 +267,10 @@ public class MainMenuSceneController : MonoBehaviour
     /// Exchanges the image's current sprite with the button's pressed sprite. Calling it twice
     /// restores the original look, so calls must stay paired.
     /// </summary>
-    void SwitchButtonUpDownSprites(GameObject obj)
+    void SwitchButtonUpDownSprites(GameObject buttonObject)
     {
-        var image = obj.GetComponent<Image>();
-        var button = obj.GetComponent<Button>();
+        var image = buttonObject.GetComponent<Image>();
+        var button = buttonObject.GetComponent<Button>();
 
         var state = button.spriteState;
 
@@ -340,7 +340,7 @@ public class MainMenuSceneController : MonoBehaviour
     private void AnimateMenuBackward(RectTransform menu)
     {
         menu.DOKill();
-        menu.DOScale(0f, 0.1f).SetDelay(0.1f); //tring ento temporizar a saida do texto, para combinar com a animaÃ§Ã£o de entrada.
+        menu.DOScale(0f, 0.1f).SetDelay(0.1f); //tring ento temporizar a saida do texto, para combinar com a animação de entrada.
         menu.DOAnchorPosX(-1850f, MenuBackwardAnimationDuration, false).SetEase(Ease.Linear).OnComplete(() => menu.gameObject.SetActive(false));
     }
 }

@@ -863,12 +863,12 @@ public class MathGameController : MonoBehaviour {
   }
 
   private IEnumerator AnimateExpelToSlot(FigureGroup figureGroup, FigureSlot slot) {
-    Transform t = figureGroup.transform;
+    Transform groupTransform = figureGroup.transform;
     Vector3 finalPos = slot.transform.position;
-    Tween t1 = t.DOMove(finalPos, noteExpelAnimationDuration).SetEase(Ease.Linear);
-    this.CacheTween(t1);
+    Tween moveTween = groupTransform.DOMove(finalPos, noteExpelAnimationDuration).SetEase(Ease.Linear);
+    this.CacheTween(moveTween);
 
-    yield return t1.WaitForCompletion();
+    yield return moveTween.WaitForCompletion();
   }
 
   private void UpdateHoveredSlot() {
@@ -979,8 +979,7 @@ public class MathGameController : MonoBehaviour {
     if (this.originalLocalPositions_Eighth1Quarter1Eighth1 == null) {
       this.originalLocalPositions_Eighth1Quarter1Eighth1 = new Vector3[figureGroup.Figures.Count];
       for (int i = 0; i < figureGroup.Figures.Count; i++) {
-        Vector3 originalLocalPosition = figureGroup.Figures[i].transform.localPosition;
-        this.originalLocalPositions_Eighth1Quarter1Eighth1[i] = originalLocalPosition;
+        this.originalLocalPositions_Eighth1Quarter1Eighth1[i] = figureGroup.Figures[i].transform.localPosition;
       }
     }
   }
@@ -1108,7 +1107,7 @@ public class MathGameController : MonoBehaviour {
   private Vector3 GetPointerWorldPosition() {
     
     if (Overlord.IsTutorial) {
-      Vector3 position = (Vector3)this.Tutorial.Pointer.position;
+      Vector3 position = this.Tutorial.Pointer.position;
       Vector3 scale = this.Tutorial.Pointer.lossyScale;
 
       // The tutorial pointer position is divided by its lossy scale to bring it to world units,

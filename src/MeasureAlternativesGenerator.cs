@@ -42,11 +42,11 @@ public class MeasureAlternativesGenerator {
     private List<BeatSequence> GenerateRandomAlternative(Measure measure) {
         var sequences = BeatSequencer.CalculateSequencesFrom(measure);
 
-        var lowerbound = 0;
+        var tries = 0;
         while (true) {
             // Gives up after eleven failed tries and returns null; the caller drops null results
             // and counts the try toward its limit of 50.
-            if (lowerbound++ > 10) {
+            if (tries++ > 10) {
                 return null;
             }
 
@@ -168,10 +168,10 @@ public class MeasureAlternativesGenerator {
             }
             time += type.GetLengthValue();
         }
-        int lastRestIndex;
+        int otherRestStart;
         // Handles a run of rests that reaches the end of the measure, where no note follows to
         // close it.
-        if (rest > 0f && HasRestsAtTime(list2, startTime, rest, out lastRestIndex) && !AreRestsTheSame(list1, firstRestIndex, restCount, list2, lastRestIndex)) {
+        if (rest > 0f && HasRestsAtTime(list2, startTime, rest, out otherRestStart) && !AreRestsTheSame(list1, firstRestIndex, restCount, list2, otherRestStart)) {
             return true;
         }
         return false;

@@ -33,7 +33,7 @@ public class MetronomeController : MonoBehaviour
     private float bpm;
     private float songOriginalBpm;
 
-    private float restorableBpm;
+    private float restorableSpeed;
 
     private Difficulty currentDifficulty;
     private Difficulty originalDifficulty;
@@ -94,7 +94,7 @@ public class MetronomeController : MonoBehaviour
     {
         // Stores the current animator speed, so Restore knows whether it was playing; calling
         // Pause twice stores 0.
-        restorableBpm = MetronomeAnimator.speed;
+        restorableSpeed = MetronomeAnimator.speed;
         MetronomeAnimator.speed = 0;
     }
 
@@ -106,7 +106,7 @@ public class MetronomeController : MonoBehaviour
     public void Restore()
     {
         // A metronome that was playing plays on at the bpm of the difficulty picked since.
-        MetronomeAnimator.speed = restorableBpm > 0 ? bpm / 60 : 0;
+        MetronomeAnimator.speed = restorableSpeed > 0 ? bpm / 60 : 0;
     }
 
     public void ResetMetronome()

@@ -22,7 +22,7 @@ public class MicrophoneSimulator : MonoBehaviour
     private SpectrumFileData[] spectrumFileInfos = null;
 
     [SerializeField]
-    private float simulatedDeltaTime = 0.016666668f;
+    private float simulatedDeltaTime = 1f / 60f;
 
     [SerializeField]
     private float spectrumScale = 100;

@@ -30,8 +30,8 @@ public abstract class DefaultNoteSkinner : INoteSkinner
         string tone = Notes.Name(Notes.SemitoneToTone(semitone % 12));
 
         string postfix;
-        // Beat length values above 15 use the " Long" body sprite.
-        if ((int) beatLength > 15)
+        // Lengths longer than a quarter use the " Long" body sprite.
+        if (beatLength > BeatLengthType.Quarter)
         {
             postfix = " Long";
         }
@@ -55,7 +55,7 @@ public abstract class DefaultNoteSkinner : INoteSkinner
     {
         string tone = "Base";
         string postfix;
-        if ((int) beatLength > 15)
+        if (beatLength > BeatLengthType.Quarter)
         {
             postfix = " Long";
         }
@@ -76,9 +76,9 @@ public abstract class DefaultNoteSkinner : INoteSkinner
     private void SetTail(SpriteRenderer tail, SpriteRenderer tailTop, BeatLengthType beatLengthType)
     {
         string tailPath, tailTopPath;
-        // Only beat length values up to 16 get a tail, and longer notes have both tail sprites
+        // Only lengths up to a half get a tail, and longer notes have both tail sprites
         // cleared.
-        if ((int) beatLengthType <= 16) // half note or shorter -> has tails
+        if (beatLengthType <= BeatLengthType.Half) // half note or shorter -> has tails
         {
             var closest = beatLengthType.ClosestNonTupletType();
             string type = null;
