@@ -17,8 +17,7 @@ public abstract class DefaultRestSkinner : IRestSkinner
         BeatLengthType closest = beatLengthType.ClosestNonTupletType();
         // Tuplet lengths fall back to their nearest plain type, since rest sprites exist only for
         // those.
-        string type = null;
-        type = closest.ToString();
+        string type = closest.ToString();
 
         string path = string.Format("Rest Textures/{0}/Rest {1} {0}", size, type);
 

@@ -384,16 +384,16 @@ public class OptionsMenuController : MonoBehaviour
          microphoneDropdown.options.Add(new TMP_Dropdown.OptionData(Language.Get("default-device")));
 
          var devices = Microphone.devices;
-         int num = 1;
+         int optionIndex = 1;
          int devicePosition = 0;
          foreach(var device in devices)
          {
              microphoneDropdown.options.Add(new TMP_Dropdown.OptionData(device));
              if(UserProfile.Active.SelectedMicrophone == device)
              {
-                 devicePosition = num;
+                 devicePosition = optionIndex;
              }
-             num++;
+             optionIndex++;
          }
          microphoneDropdown.SetValueWithoutNotify(devicePosition);
          microphoneDropdown.RefreshShownValue();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -51,7 +50,7 @@ public class OptionsMenuDialog : Dialog
 		originalSoundDelay = UserProfile.Active.SoundDelay;
 		originalDifficulty = UserProfile.Active.Difficulty;
 		originalUseMicrophone = UserProfile.Active.UseMicrophone;
-		BackButton.onClick.AddListener(new UnityAction(OnBackClick));
+		BackButton.onClick.AddListener(OnBackClick);
 	}
 
 	protected override void Start()

@@ -80,17 +80,17 @@ public class PoolManager<T>
 	}
 
 	public int Cleanup (Func<T, bool> shouldClean) {
-		int num = 0;
+		int removedCount = 0;
 		foreach (var pool in pools.Values) {
-			num += pool.RemoveAll(obj => shouldClean(obj));
+			removedCount += pool.RemoveAll(obj => shouldClean(obj));
 		}
 		// Keys are copied because entries are removed while iterating.
 		foreach (var obj in new List<T>(active.Keys)) {
 			if (shouldClean(obj) || shouldClean(active[obj])) {
 				active.Remove(obj);
-				num++;
+				removedCount++;
 			}
 		}
-		return num;
+		return removedCount;
 	}
 }

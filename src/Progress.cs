@@ -161,7 +161,7 @@ public static class Progress
 
         if (isShort)
         {
-            return $"{numAsString}";
+            return numAsString;
         }
         else
         {
@@ -239,28 +239,27 @@ public static class Progress
     {
         for (var totemNum = 1; totemNum <= Progress.NumberOfStoryTotems; totemNum++)
         {
-            var temp = new List<ExerciseInfo>();
+            var totemExercises = new List<ExerciseInfo>();
 
             // Each line of Exercises/N/levels reads "number,gametype". A blank line, such as after
-            // a trailing newline, makes int.Parse or strArray[1] throw inside the static
+            // a trailing newline, makes int.Parse or fields[1] throw inside the static
             // constructor.
             var lines = UnityEngine.Resources.Load<UnityEngine.TextAsset>(string.Format("Exercises/{0}/levels", totemNum)).text.Split(new char[] { '\n' });
 
             for (int j = 0; j < lines.Length; j++)
             {
-                string[] strArray = lines[j].Split(new char[] { ',' });
-                string subLevel = strArray[0].Trim();
-                GameType from = GameTypeUtils.GetFromString(ToTitleCase(strArray[1].Trim()));
-                int key = int.Parse(subLevel);
-                ExerciseInfo item;
-                item = new ExerciseInfo();
+                string[] fields = lines[j].Split(new char[] { ',' });
+                string subLevel = fields[0].Trim();
+                GameType gameType = GameTypeUtils.GetFromString(ToTitleCase(fields[1].Trim()));
+                int exerciseNum = int.Parse(subLevel);
+                ExerciseInfo item = new ExerciseInfo();
                 item.TotemNum = totemNum;
-                item.ExerciseNum = key;
-                item.GameType = from;
-                temp.Add(item);
+                item.ExerciseNum = exerciseNum;
+                item.GameType = gameType;
+                totemExercises.Add(item);
             }
 
-            AllExercises.Add(temp);
+            AllExercises.Add(totemExercises);
         }
     }
 
@@ -270,7 +269,7 @@ public static class Progress
         // totems are added.
         var totemNum = Progress.NumberOfTotemsTotal;
 
-        var temp = new List<ExerciseInfo>
+        var extraExercises = new List<ExerciseInfo>
         {
             new ExerciseInfo
             {
@@ -299,7 +298,7 @@ public static class Progress
             
         };
 
-        AllExercises.Add(temp);
+        AllExercises.Add(extraExercises);
     }
 
     /// <summary>

@@ -36,7 +36,7 @@ public static class Rating
 
     public static void WriteToGlobalRateFile(string text)
     {
-        UnifiedIO.File.WriteText($"Internal/has_rated", text);
+        UnifiedIO.File.WriteText("Internal/has_rated", text);
     }
 
     public static void WriteToUserRateFile(string text)
