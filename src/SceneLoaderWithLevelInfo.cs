@@ -79,9 +79,7 @@ public class SceneLoaderWithLevelInfo : SceneLoader
 
         var maxScore = ScoreController.CalculatePlatinumScore(exerciseInfo, UserProfile.Active.Difficulty);
 
-        var medalType = ScoreMedal.GetMedalType(exerciseInfo, scoreValueForDisplay, maxScore);
-
-        return medalType;
+        return ScoreMedal.GetMedalType(exerciseInfo, scoreValueForDisplay, maxScore);
     }
 
     private void SetupLevelInfoFields(ExerciseInfo ex, MedalType medalType)

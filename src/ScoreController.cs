@@ -47,8 +47,6 @@ public class ScoreController : MonoBehaviour
 	private float rawPlatinumScore;
 	private int total;
 
-    public const float Rhythm_MinTrailDuration = .55f;
-
     private void Awake()
 	{
 		Events.AddListener<SetActiveObjectsEvent>(OnDisplayObjects);
@@ -114,10 +112,10 @@ public class ScoreController : MonoBehaviour
                 {
                     Song song = songLastingEvents.Song;
                     total = song.LastingEvents.Count;
-                    // Only trails longer than Rhythm_MinTrailDuration count toward platinum, each
+                    // Only trails longer than Rhythm.MinTrailDuration count toward platinum, each
                     // worth 10 raw points per second, e.g. 120 notes plus 40 trail seconds gives
                     // 1200 + 400 = 1600.
-                    rawPlatinumScore = (song.LastingEvents.Count * Rhythm.RawPointsPerNote) + (song.LastingEvents.Filter(ev => ev.Type == MusicEventType.Note && ev.Length.Value > Rhythm_MinTrailDuration).Sum(ev => Rhythm.RawPointsPerTrailSecond * ev.Length.Value));
+                    rawPlatinumScore = (song.LastingEvents.Count * Rhythm.RawPointsPerNote) + (song.LastingEvents.Filter(ev => ev.Type == MusicEventType.Note && ev.Length.Value > Rhythm.MinTrailDuration).Sum(ev => Rhythm.RawPointsPerTrailSecond * ev.Length.Value));
                     break;
                 }
 
@@ -273,20 +271,19 @@ public class ScoreController : MonoBehaviour
 		switch (exerciseInfo.GameType)
 		{
             case GameType.Drum:
-                // The cast drops any fraction before the infinite multiplier is applied.
-                rawPlatinumScore = (int)ScoreController.Drum.RawPlatinumScore;
+                rawPlatinumScore = Drum.RawPlatinumScore;
                 break;
 
             case GameType.Rhythm:
-                rawPlatinumScore = (int)ScoreController.Rhythm.RawPlatinumScore;
+                rawPlatinumScore = Rhythm.RawPlatinumScore;
                 break;
 
             case GameType.Choice:
-                rawPlatinumScore = (int)ScoreController.Choice.RawPlatinumScore;
+                rawPlatinumScore = Choice.RawPlatinumScore;
                 break;
 
             case GameType.Math:
-                rawPlatinumScore = (int)ScoreController.Math.RawPlatinumScore;
+                rawPlatinumScore = Math.RawPlatinumScore;
                 break;
 
             default:
@@ -566,7 +563,7 @@ public class ScoreController : MonoBehaviour
 
 		bool hasIncreasedMedal;
 
-		// Infinite ExerciseInfo
+		// Infinite
 		if (isInfinite)
 		{
 			progress = rawScore / rawPlatinumScore;
@@ -632,13 +629,13 @@ public class ScoreController : MonoBehaviour
 			spentTime += timeForThisMedal;
 			index--;
 
-			// Smaller score not including Platinum
+			// Medals above the lowest
 			if (index > 0)
 			{
 				timeForThisMedal = timePerMedal / medals[index].MinScoreRatio;
 			}
 
-			// Platinum
+			// The lowest medal
 			else if (index == 0)
 			{
 				timeForThisMedal = timePerMedal / .35f;
@@ -652,9 +649,9 @@ public class ScoreController : MonoBehaviour
 		}
 
 		// Calculate clock ratio
-		float timeLeftThisMedal = time - spentTime;
+		float timeSpentThisMedal = time - spentTime;
 		// Fraction of the current medal's time still left, from 1 at entry down to 0.
-		scoreRatioThisMedal = 1f - ((timeLeftThisMedal) / timeForThisMedal);
+		scoreRatioThisMedal = 1f - ((timeSpentThisMedal) / timeForThisMedal);
 		if (index < 0)
 		{
 			return 0f;

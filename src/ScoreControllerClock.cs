@@ -47,6 +47,6 @@ public class ScoreControllerClock : MonoBehaviour
 
     public void SetActive(bool isActive)
     {
-        timerObject.gameObject.SetActive(isActive);
+        timerObject.SetActive(isActive);
     }
 }

@@ -45,23 +45,22 @@ public static class ScoreMedal
     {
         // Example: 8 out of 10 gives 0.8, which is Silver, since it is at least 0.7 and under
         // 0.85.
-        var temp = score / maxScore;
-        // MinForWood is 0, so this comparison is against MinForBronze alone.
-        if (temp < MinForWood + MinForBronze) return MedalType.Wood;
-        else if (temp < MinForSilver) return MedalType.Bronze;
-        else if (temp < MinForGold) return MedalType.Silver;
-        else if (temp < MinForPlatinum) return MedalType.Gold;
+        var scoreRatio = score / maxScore;
+        if (scoreRatio < MinForBronze) return MedalType.Wood;
+        else if (scoreRatio < MinForSilver) return MedalType.Bronze;
+        else if (scoreRatio < MinForGold) return MedalType.Silver;
+        else if (scoreRatio < MinForPlatinum) return MedalType.Gold;
         else return MedalType.Platinum;
     }
 
     private static MedalType GetMedalTypeInfinite(float score, float maxScore)
     {
         // Example: 4 out of 10 gives 0.4, which is Silver here but Wood on the normal scale.
-        var temp = score / maxScore;
-        if (temp < MinForBronze_Infinite) return MedalType.Wood;
-        else if (temp < MinForSilver_Infinite) return MedalType.Bronze;
-        else if (temp < MinForGold_Infinite) return MedalType.Silver;
-        else if (temp < MinForPlatinum_Infinite) return MedalType.Gold;
+        var scoreRatio = score / maxScore;
+        if (scoreRatio < MinForBronze_Infinite) return MedalType.Wood;
+        else if (scoreRatio < MinForSilver_Infinite) return MedalType.Bronze;
+        else if (scoreRatio < MinForGold_Infinite) return MedalType.Silver;
+        else if (scoreRatio < MinForPlatinum_Infinite) return MedalType.Gold;
         else return MedalType.Platinum;
     }
 }

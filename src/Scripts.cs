@@ -394,8 +394,7 @@ public class FigureSlot : MonoBehaviour {
 		// Half the spread between the first and last figure heads, e.g. heads at x 0 and 60 give
 		// 30, so the slot position is -144.9.
 		float groupOffset = (figureGroup.Figures.Last().transform.localPosition.x - firstTransform.localPosition.x) / 2f;
-		var slotPosition = new Vector3(-174.9f + groupOffset, 0, 0);
-		return slotPosition;
+		return new Vector3(-174.9f + groupOffset, 0, 0);
 	}
 }
 public class FloatAnimation : MonoBehaviour {

@@ -53,7 +53,7 @@ public class SectionedAnimationController : MonoBehaviour
 
         public override float GetSectionDuration(int sectionIndex)
         {
-            AnimationState animationState = sections[sectionIndex].GetComponent<Animation>().GetAnimationState();
+            AnimationState animationState = sections[sectionIndex].GetAnimationState();
             // Section duration is the clip length divided by play speed, e.g. 4 s at speed 2 lasts
             // 2 s.
             return animationState.length / animationState.speed;

@@ -41,10 +41,10 @@ public class SpectrogramAnalyzer_BestSoFar : SpectrogramAnalyzer
     /// Sensitivity 0 uses the maximum of each threshold and 1 the minimum; e.g. 0.5 sets threshold
     /// to 1.45.
     /// </summary>
-    public override void SetSensitivity(float Sensitivity) {
-        threshold = (1 - Sensitivity) * thresholdMax + Sensitivity * thresholdMin;
-        averageSilenceThreshold = (1 - Sensitivity) * averageSilenceThresholdMax + Sensitivity * averageSilenceThresholdMin;
-        slopeAngleThreshold = (1 - Sensitivity) * slopeAngleThresholdMax + Sensitivity * slopeAngleThresholdMin;
+    public override void SetSensitivity(float sensitivity) {
+        threshold = (1 - sensitivity) * thresholdMax + sensitivity * thresholdMin;
+        averageSilenceThreshold = (1 - sensitivity) * averageSilenceThresholdMax + sensitivity * averageSilenceThresholdMin;
+        slopeAngleThreshold = (1 - sensitivity) * slopeAngleThresholdMax + sensitivity * slopeAngleThresholdMin;
     }
 
     public override void Init(int outputSampleRate, int inputSampleRate, int spectrumSize) {

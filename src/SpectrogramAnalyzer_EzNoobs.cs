@@ -18,11 +18,11 @@ public class SpectrogramAnalyzer_EzNoobs : SpectrogramAnalyzer
     [SerializeField]
     float thresholdMax = 0.001f;
 
-    public override void SetSensitivity(float Sensitivity)
+    public override void SetSensitivity(float sensitivity)
     {
         // Linear blend: sensitivity 0 gives thresholdMax, 1 gives thresholdMin, 0.5 gives about
         // 0.0005; higher sensitivity lowers the bar.
-        threshold = (1 - Sensitivity) * thresholdMax + Sensitivity * thresholdMin;
+        threshold = (1 - sensitivity) * thresholdMax + sensitivity * thresholdMin;
     }
 
     public override void Init(int outputSampleRate, int inputSampleRate, int spectrumSize)

@@ -196,21 +196,21 @@ public class SpectrogramAnalyzer_Final : SpectrogramAnalyzer
 
         // Both ratios are means over bins above the minimum; if no bin qualifies, numAbove0 is 0,
         // both sides become NaN and the test is false.
-        bool hoaaa = totalIntensityIncreaseFromAvg / numAbove0 >= avgForBandsAboveSilence_IncreaseFromAvg &&
+        bool isBeat = totalIntensityIncreaseFromAvg / numAbove0 >= avgForBandsAboveSilence_IncreaseFromAvg &&
             totalIntensityIncreaseFromSilence / numAbove0 >= avgForBandsAboveSilence_IncreaseFromSilence;
 
         if (allowConsecutiveBeats)
-            return hoaaa;
+            return isBeat;
 
         // Edge trigger: returns true only on the first frame of a run of detections and rearms
         // once a frame fails.
-        if (hoaaa && !isInConsecutiveBeats)
+        if (isBeat && !isInConsecutiveBeats)
         {
             isInConsecutiveBeats = true;
             return true;
         }
 
-        if (!hoaaa && isInConsecutiveBeats)
+        if (!isBeat && isInConsecutiveBeats)
             isInConsecutiveBeats = false;
         return false;
     }
