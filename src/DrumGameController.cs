@@ -14,7 +14,7 @@ public class DrumGameController : MonoBehaviour
     /// The pool is created with a factory that instantiates the prefab it is handed; InitializePool
     /// in Start supplies that prefab.
     /// </summary>
-    private readonly PoolManager<NoteContainer> noteContainerPool = new PoolManager<NoteContainer>(NoteContainerPrefab => Instantiate(NoteContainerPrefab), capacity: 1);
+    private readonly PoolManager<NoteContainer> noteContainerPool = new PoolManager<NoteContainer>(original => Instantiate(original), capacity: 1);
 
     [Header("Prefabs")]
     [SerializeField] private SpriteRenderer FingerprintPrefab = null;
@@ -54,7 +54,7 @@ public class DrumGameController : MonoBehaviour
     /// Timing window in seconds, narrowing as tempo rises: at 80 bpm (speed about 1.333) it is 0.2,
     /// at 120 bpm (speed 2) it is 0.2 * 0.8 = 0.16.
     /// </summary>
-    private float allowedTimeOffset => 0.2f * (1 - ((speed - 1.3333334f) * 0.3f));
+    private float allowedTimeOffset => 0.2f * (1 - ((speed - 80f / 60f) * 0.3f));
 
     private NotesSoundPlayer notesPlayer;
     private FigurizerOptions options;

@@ -8,18 +8,18 @@ public class ExerciseInfo {
     /// Only totems up to 8 show a sheet, and only for Drum and Rhythm games.
     /// </summary>
     public bool HasVisibleSheet() {
-        return TotemNum <= 8 && (GameType == GameType.Drum || GameType == GameType.Rhythm);
+        return TotemNum <= Progress.NumberOfStoryTotems && (GameType == GameType.Drum || GameType == GameType.Rhythm);
     }
 
     public bool HasTutorial() {
-        return TotemNum <= 8 && GameType != GameType.Puzzle;
+        return TotemNum <= Progress.NumberOfStoryTotems && GameType != GameType.Puzzle;
     }
 
     /// <summary>
     /// Totem 9 alone is infinite; it also has no tutorial and no visible sheet.
     /// </summary>
     public bool IsInfinite() {
-        return TotemNum == 9;
+        return TotemNum == Progress.NumberOfTotemsTotal;
     }
 
     public string GetID() {

@@ -222,17 +222,17 @@ public class FigureCreator : MonoBehaviour {
         if(options.maxSize > 0) {
             // Total span from the first to the last figure, plus the last event's length when
             // wasteLastEventSize is set.
-            float pounds = results.Last().x - options.initialPosition.x;
+            float span = results.Last().x - options.initialPosition.x;
             if(options.wasteLastEventSize) {
-                pounds += GetEventLength(events.Last(), options);
+                span += GetEventLength(events.Last(), options);
             }
             // Scales the x positions so the span equals maxSize times noteDistanceMultiplier,
             // keeping initialPosition.x fixed; a single event with no span stays at initialPosition.
-            var lpToKgRatio = pounds > 0f ? options.maxSize / pounds : 0f;
-            var reduction = options.initialPosition.x * lpToKgRatio * options.noteDistanceMultiplier - options.initialPosition.x;
+            var scaleRatio = span > 0f ? options.maxSize / span : 0f;
+            var reduction = options.initialPosition.x * scaleRatio * options.noteDistanceMultiplier - options.initialPosition.x;
             for(var i = 0; i < results.Count; i++) {
                 var position = results[i];
-                position.x = position.x * lpToKgRatio * options.noteDistanceMultiplier - reduction;
+                position.x = position.x * scaleRatio * options.noteDistanceMultiplier - reduction;
                 results[i] = position;
             }
         }

@@ -135,7 +135,7 @@ public class FigureLibraryDialog : Dialog
 	private void OnTreeBackButtonClick()
 	{
 		StartPageMove(GotoDetails(0.2f));
-		// Passing null appears to keep the details' current options while only refreshing it.
+		// Passing null keeps the details' current options and only refreshes the page.
 		details.SetOptions(null);
 	}
 

@@ -58,7 +58,7 @@ public class FigureLibraryMetronome : MonoBehaviour
 		int currentBeat = Mathf.CeilToInt(startingTime / ts.BeatUnitLength.Value);
 		// Beat units left until the next beat boundary; 0 when starting exactly on a beat.
 		float timeUntilNextBeat = (ts.BeatUnitLength.Value - startingTime % ts.BeatUnitLength.Value) % ts.BeatUnitLength.Value;
-		float bmpSpeed = bpm / 60f;
+		float beatsPerSecond = bpm / 60f;
 		// An ending time of 0 means the full measure length.
 		if (endingTime == 0f)
 		{
@@ -75,7 +75,7 @@ public class FigureLibraryMetronome : MonoBehaviour
 					if (this.isPlaying)
 					{
 						// Time advances only while not paused, scaled by BPM and PlayingSpeed.
-						timeUntilNextBeat -= Time.deltaTime * bmpSpeed * this.PlayingSpeed;
+						timeUntilNextBeat -= Time.deltaTime * beatsPerSecond * this.PlayingSpeed;
 					}
 				}
 				while (timeUntilNextBeat > 0f);

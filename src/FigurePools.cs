@@ -15,9 +15,9 @@ public class FigurePools : MonoBehaviour
 	/// <summary>
 	/// Prewarmed copies start disabled and parented under poolParent.
 	/// </summary>
-	public void InitializePool <T> (T obj, int num) where T : Component
+	public void InitializePool <T> (T original, int num) where T : Component
 	{
-		poolManager.InitializePool(obj, num, OnAddToPool);
+		poolManager.InitializePool(original, num, OnAddToPool);
 	}
 
 	public void AddToPool<T> (T obj, Action<Component> onAddToPool = null) where T : Component
@@ -31,8 +31,8 @@ public class FigurePools : MonoBehaviour
 	}
 
 	public void Cleanup() {
-		int num = poolManager.Cleanup(ShouldCleanup);
-		Debug.Log("Cleaned "+num+" objects");
+		int cleanedCount = poolManager.Cleanup(ShouldCleanup);
+		Debug.Log("Cleaned "+cleanedCount+" objects");
 	}
 	
 	/// <summary>
@@ -50,7 +50,7 @@ public class FigurePools : MonoBehaviour
 		component.transform.parent = poolParent;
 	}
 
-	private void OnGetFromPool (Component obj) {
+	private void OnGetFromPool (Component component) {
 	}
 
 }

@@ -8,10 +8,10 @@ public class FollowBottomEdge : MonoBehaviour
 
 	public void Follow(RectTransform rectTrans)
 	{
-		Vector2 vector = basePosition;
+		Vector2 position = basePosition;
 		// Moves down by half the height of the tracked rect, for example a height of 200 puts it
 		// 100 units below basePosition.
-		vector.y -= rectTrans.rect.height / 2f;
-		transform.localPosition = vector;
+		position.y -= rectTrans.rect.height / 2f;
+		transform.localPosition = position;
 	}
 }

@@ -62,7 +62,7 @@ public class LevelSelectionSceneController : MonoBehaviour
 
 		CreateTotems();
 		// Nine totems exist, so levels above 9 centre on the last one.
-		int totemToCenterView = Mathf.Min(UserProfile.Active.Level, 9);
+		int totemToCenterView = Mathf.Min(UserProfile.Active.Level, Progress.NumberOfTotemsTotal);
 		CenterViewOnTotem(totemToCenterView);
 		if(Overlord.CurrentExercise != null)
 		{
@@ -129,15 +129,15 @@ public class LevelSelectionSceneController : MonoBehaviour
 		}
 	}
 
-	private void SetupUnlockedTotem(TotemObject totem, int i)
+	private void SetupUnlockedTotem(TotemObject totem, int totemNum)
 	{
-		totem.TotemID = i;
+		totem.TotemID = totemNum;
 		totem.Lock.gameObject.SetActive(false);
-		totem.LevelText.text = RVUtils.ConvertToRomanNumeral(i);
-		totem.TotemButton.image.sprite = Resources.Load<Sprite>("Totems/Sprites/Totem " + i);
+		totem.LevelText.text = RVUtils.ConvertToRomanNumeral(totemNum);
+		totem.TotemButton.image.sprite = Resources.Load<Sprite>("Totems/Sprites/Totem " + totemNum);
 		// Only the current level's totem glows; SetAsFirstSibling draws the glow behind the
 		// button.
-		if(i == UserProfile.Active.Level)
+		if(totemNum == UserProfile.Active.Level)
 		{
 			var glow = Instantiate(GlowPrefab);
 			glow.transform.SetParent(totem.transform, false);
@@ -147,7 +147,7 @@ public class LevelSelectionSceneController : MonoBehaviour
 		totemObjects.Add(totem);
 	}
 
-	private void SetupLockedTotem(TotemObject totem, int i)
+	private void SetupLockedTotem(TotemObject totem, int totemNum)
 	{
 		totem.TotemButton.image.sprite = Resources.Load<Sprite>("Totems/Sprites/Totem Locked");
 		totem.LevelText.enabled = false;
@@ -221,7 +221,7 @@ public class LevelSelectionSceneController : MonoBehaviour
 			actions[currentDialog]();
 		};
 
-		if(UserProfile.Active.Level <= 9)
+		if(UserProfile.Active.Level <= Progress.NumberOfTotemsTotal)
 		{
 			actions.Add(()=>{ TotemUnlockedDialog.Create(UserProfile.Active.Level, displayNextDialog); } );
 		}

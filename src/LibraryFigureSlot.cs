@@ -54,26 +54,26 @@ public class LibraryFigureSlot : MonoBehaviour
 		{
 			// The parent is activated for creation, then restored to its earlier state, so a
 			// locked, hidden slot stays hidden.
-			bool activeSelf = FiguresParent.gameObject.activeSelf;
+			bool wasActive = FiguresParent.gameObject.activeSelf;
 			FiguresParent.gameObject.SetActive(true);
 			// This writes into the shared options object, so the parent must be set right before
 			// each Create.
 			figurizerOptions.parent = FiguresParent;
 			FigureCreator.Create(figures, sequenceType.GetLastingEvents(), figurizerOptions);
-			FiguresParent.gameObject.SetActive(activeSelf);
+			FiguresParent.gameObject.SetActive(wasActive);
 			SetLayerAndMaskInteraction(maskInteraction, sortingLayer);
 		}
 	}
 
 	protected void SetLayerAndMaskInteraction(SpriteMaskInteraction maskInteraction, int sortingLayer)
 	{
-		foreach (Transform transform in FiguresParent.IterateChildrenRecursively())
+		foreach (Transform child in FiguresParent.IterateChildrenRecursively())
 		{
-			SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
-			if (component != null)
+			SpriteRenderer spriteRenderer = child.GetComponent<SpriteRenderer>();
+			if (spriteRenderer != null)
 			{
-				component.sortingLayerID = sortingLayer;
-				component.maskInteraction = maskInteraction;
+				spriteRenderer.sortingLayerID = sortingLayer;
+				spriteRenderer.maskInteraction = maskInteraction;
 			}
 		}
 	}
