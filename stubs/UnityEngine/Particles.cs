@@ -5,22 +5,22 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Serializable]
-    public struct MinMaxCurve
-    {
-        public MinMaxCurve(float constant)
-        {
-            constantMin = constantMax = constant;
-        }
-
-        public float constantMin { get; set; }
-        public float constantMax { get; set; }
-
-        public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-    }
-
     public sealed class ParticleSystem : Component
     {
+        [Serializable]
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant)
+            {
+                constantMin = constantMax = constant;
+            }
+
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
         internal MinMaxCurve rateOverTime = 10f;
         internal bool playOnAwake = true;
         [NonSerialized] bool playing;

@@ -12,8 +12,8 @@ public class Dialog : MonoBehaviour
 	const float OpenAnimationDuration = 0.25f;
 	const float CloseAnimationDuration = 0.2f;
 
-	[Header("Dialog")]
 	/// <summary>Covers the scene behind the dialog so that it takes no clicks.</summary>
+	[Header("Dialog")]
 	public GameObject ClickBlocker;
 
 	[SerializeField] protected RectTransform DialogTransform;
